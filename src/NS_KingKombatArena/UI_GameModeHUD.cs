@@ -1,0 +1,336 @@
+using NS_KingModUtilities;
+using R2API.Utils;
+using RoR2;
+using RoR2.UI;
+using System;
+using System.Collections.Generic;
+using UnityEngine;
+using UnityEngine.UI;
+using UnityEngine.Video;
+
+namespace NS_KingKombatArena
+{
+    public partial class UI_GameModeHUD : UI_Element
+    {
+        private NetworkedGameModeManager m_parent;
+        private Image m_roundTimeBar;
+        private Text m_roundTimeText;
+        private Text m_roundCountText;
+        private Text m_roundStateTitleText;
+
+        private Transform m_duelVSUITransform;
+        private Text[] m_characterNameTexts;
+        private RawImage[] m_portraitRawImages;
+        private Text[] m_kdText;
+        private Image[] m_traitIcons;
+        private Transform[] m_inventoryPanels;
+        private ItemInventoryDisplay[] m_itemInventoryDisplays;
+
+        /// <summary>
+        /// This caps the preview slots. The per-slot arrays must hold at least this many entries.
+        /// </summary>
+        private const int NUMBER_OF_MONSTERS_DISPLAYED = 2;
+
+        private Transform m_preFarmInfoTransform;
+        private Transform[] m_preFarmChildTransforms;
+        private RawImage[] m_monsterPortraitRawImages;
+        private Image[] m_monsterEliteImages;
+        private Text[] m_monsterNameTexts;
+        private Text m_preFarmRoundCountText;
+
+        private Transform m_bottomRightPanel;
+        private Image m_shopImage;
+        private Image m_betImage;
+        private Image m_disabledBetImage;
+
+        private Transform m_characterInfoListHolder;
+        private List<GameObject> m_characterInfoList;
+
+        private VideoPlayer m_videoPlayer;
+        private Image m_videoImage;
+        private VideoClip m_clip_KO;
+
+        public void SetUIActive( bool setActive )
+        {
+            m_uiGO.SetActive( setActive );
+        }
+
+        public bool Init( NetworkedGameModeManager parent )
+        {
+            m_parent = parent;
+            return InternalInit( true );
+        }
+
+        public override void DrawElement()
+        {
+            if ( !ValidateElement() )
+            {
+                return;
+            }
+
+            NetworkedGameModeData data = NetworkedGameModeManager.instance.m_currentNetworkedGameModeData;
+
+            UpdateTopRightHUD( data );
+            UpdateDuelVsHUD( data );
+            UpdateFarmInfoHUD( data );
+            UpdateIcons();
+            UpdateCharacterInfoList();
+
+            // The knockout video image is visible only while the local player is in a duel.
+            m_videoImage.enabled = data.IsCharacterDueling( KingKombatArenaMainPlugin.s_cachedLocalCharacterMaster );
+        }
+
+        public void PlayClip( string clipName )
+        {
+            // The clip is found by field name, so a clip name needs a matching "m_clip_" field.
+            // Only "KO" has one here.
+            VideoClip clickedClip = Reflection.GetFieldValue<VideoClip>( this, "m_clip_" + clipName );
+            m_videoPlayer.clip = clickedClip;
+            m_videoPlayer.Play();
+        }
+
+        private void UpdateCharacterInfoList()
+        {
+            // Rows are built once, on the first frame the data is ready, and only refreshed after
+            // that. If the participant count changes, call RebuildCharacterInfoList, because the
+            // refresh indexes rows by participant position.
+            if ( NetworkedGameModeManager.instance.m_currentNetworkedGameModeData.isBuiltAndReady )
+            {
+                if ( m_characterInfoList.Count == 0 )
+                {
+                    RebuildCharacterInfoList();
+                }
+                RefreshCharacterInfoList();
+            }
+        }
+
+        public void RebuildCharacterInfoList()
+        {
+            for ( int i = 0; i < m_characterInfoList.Count; i++ )
+            {
+                UnityEngine.Object.Destroy( m_characterInfoList[i] );
+            }
+            m_characterInfoList.Clear();
+
+            // Rows stack downward 0.8 local units apart. For example, row 3 sits at -2.4.
+            float padding = 0.8f;
+            for ( int i = 0; i < NetworkedGameModeManager.instance.m_currentNetworkedGameModeData.participantDatas.Length; i++ )
+            {
+                GameObject newHolder = UIManager.CreateUIElement( m_characterInfoListHolder, KingKombatArenaAssets.CharacterListInfo_UIGO, EHUDSkew.None );
+                newHolder.SetActive( true );
+                newHolder.transform.localPosition += new Vector3( 0, -(padding * i), 0 );
+
+
+                // One tooltip provider is added per row and reused by every refresh.
+                TooltipProvider tooltipProvider = newHolder.AddComponent<TooltipProvider>();
+
+                m_characterInfoList.Add( newHolder );
+            }
+        }
+
+        private void RefreshCharacterInfoList()
+        {
+            List<ParticipantData> list = new List<ParticipantData>();
+            list.AddRange( NetworkedGameModeManager.instance.m_currentNetworkedGameModeData.participantDatas );
+
+            // Connected, living entries sort by money earned, highest first, and ties put more
+            // duel wins first. An entry that is not connected and alive sorts after whatever it is
+            // compared with.
+            list.Sort( ( ParticipantData a, ParticipantData b ) =>
+            {
+                return a.IsConnectedAndAlive() ? a.totalMoneyEarnt > b.totalMoneyEarnt ? -1 : a.totalMoneyEarnt < b.totalMoneyEarnt ? 1 : a.GetDuelWins() < b.GetDuelWins() ? 1 : -1 : 1;
+            } );
+
+            for ( int i = 0; i < list.Count; i++ )
+            {
+                ParticipantData participantData = list[i];
+                GameObject holder = m_characterInfoList[i];
+                MainPlugin.FindTransformRecursive( holder.transform, "TitleText" ).GetComponent<Text>().text = participantData.GetBestMasterName();
+                RawImage portraitImage = MainPlugin.FindTransformRecursive( holder.transform, "PortraitImage" ).GetComponent<RawImage>();
+
+                portraitImage.color = participantData.IsConnectedAndAlive() ? Color.white : Color.black;
+                MainPlugin.FindTransformRecursive( holder.transform, "DeadImage" ).GetComponent<Image>().gameObject.SetActive( !participantData.IsConnectedAndAlive() );
+                MainPlugin.FindTransformRecursive( holder.transform, "LivesImage" ).GetComponent<Image>().color = participantData.IsConnectedAndAlive() ? Color.white : Color.black;
+                // Portrait and money update only while the participant is alive. Eliminated rows
+                // keep their last values, tinted black.
+                if ( participantData.IsConnectedAndAlive() )
+                {
+                    CharacterBody cb = participantData.GetCharacterMaster().GetBody();
+                    if ( cb != null )
+                    {
+                        portraitImage.texture = cb.portraitIcon;
+                    }
+
+                    MainPlugin.FindTransformRecursive( holder.transform, "MoneyText" ).GetComponent<Text>().text = participantData.totalMoneyEarnt.ToString( "n0" );
+                }
+
+                Image traitImage = MainPlugin.FindTransformRecursive( holder.transform, "TraitIcon" ).GetComponent<Image>();
+                // An index of -1 means no trait, and the previous sprite is left in place.
+                if ( participantData.GetTraitIndex() != -1 )
+                {
+                    traitImage.sprite = TraitBank.GetTrait( participantData.GetTraitIndex() ).GetSpriteIcon();
+                }
+
+                MainPlugin.FindTransformRecursive( holder.transform, "LivesText" ).GetComponent<Text>().text = participantData.GetLivesCount().ToString( "n0" );
+                MainPlugin.FindTransformRecursive( holder.transform, "KDText" ).GetComponent<Text>().text = GenerateWinLossText( participantData );
+
+                TooltipProvider tooltipProvider = m_characterInfoList[i].GetComponent<TooltipProvider>();
+                Trait tr = TraitBank.GetTrait( participantData.GetTraitIndex() );
+                // The tooltip is only set up when a trait is found.
+                if ( tr != null )
+                {
+                    KingKombatArenaMainPlugin.SetupTraitTooltip( in tr, tooltipProvider, false );
+                }
+            }
+        }
+
+        /// <summary>
+        /// The shop and bet icons show only while the local body is in the waiting area. The
+        /// disabled-bet overlay reflects whether betting is currently allowed.
+        /// </summary>
+        private void UpdateIcons()
+        {
+            bool activateHolder = false;
+            CharacterBody myBody = KingKombatArenaMainPlugin.s_cachedLocalCharacterMaster.GetBody();
+            if ( myBody != null )
+            {
+                if ( KingKombatArenaMainPlugin.IsInWaitingArea( myBody.gameObject ) )
+                {
+                    activateHolder = true;
+                }
+
+                if ( activateHolder )
+                {
+                    KingKombatArenaComponent kka = myBody.GetComponent<KingKombatArenaComponent>();
+                    if ( kka != null )
+                    {
+                        m_disabledBetImage.gameObject.SetActive( !kka.m_bettingHandler.CanBet() );
+                    }
+                }
+            }
+            m_bottomRightPanel.gameObject.SetActive( activateHolder );
+        }
+
+        private void UpdateFarmInfoHUD( NetworkedGameModeData data )
+        {
+            bool showThis = data.IsPreparingFarm();
+            m_preFarmInfoTransform.gameObject.SetActive( showThis );
+
+            if ( showThis )
+            {
+                // Rounds count from 1 but the farming data is read with currentRound - 1. For
+                // example, round 3 reads entry 2.
+                FarmingRoundData frd = FarmingDataContainer.GetCurrentFarmingRoundData( data.currentRound - 1 );
+
+                for ( int i = 0; i < NUMBER_OF_MONSTERS_DISPLAYED; i++ )
+                {
+                    // Slots beyond the round's monster count are hidden, so rounds with fewer
+                    // monsters leave empty slots off.
+                    bool hasMonster = i < frd.farmableMonsterDatas.Count;
+                    m_preFarmChildTransforms[i].gameObject.SetActive( hasMonster );
+                    if ( hasMonster )
+                    {
+                        // Name and portrait come from the body prefab of the spawn card's master
+                        // prefab, not from a live monster.
+                        CharacterBody bodyPrefab = frd.farmableMonsterDatas[i].monsterSpawnCard.prefab.GetComponent<CharacterMaster>().bodyPrefab.GetComponent<CharacterBody>();
+
+                        m_monsterPortraitRawImages[i].texture = bodyPrefab.portraitIcon;
+                        m_monsterNameTexts[i].text = bodyPrefab.GetDisplayName();
+
+                        EliteDef eliteDef = frd.farmableMonsterDatas[i].eliteDef;
+                        bool isElite = eliteDef != null;
+                        m_monsterEliteImages[i].enabled = isElite;
+                        if ( isElite )
+                        {
+                            // The elite icon is the pickup icon of the elite's equipment.
+                            PickupDef pickupDef = PickupCatalog.GetPickupDef( PickupCatalog.FindPickupIndex( eliteDef.eliteEquipmentDef.equipmentIndex ) );
+
+                            PickupIconLoader pil = PickupIconLoader.GetOrAdd( m_monsterEliteImages[i].gameObject );
+                            pil.Show( m_monsterEliteImages[i], pickupDef );
+                        }
+                    }
+                }
+                string str = "Round:" + data.currentRound.ToString( "n0" );
+                if ( frd.isBossRound )
+                {
+                    str = "Boss " + str;
+                }
+                m_preFarmRoundCountText.text = str;
+            }
+        }
+
+        /// <summary>
+        /// A newly added display gets an empty itemIcons list through reflection. An existing one
+        /// without an icon prefab gets the shared prefab and fixed sizes.
+        /// </summary>
+        private ItemInventoryDisplay SetupInventoryDisplay( in Transform inventoryPanel )
+        {
+            ItemInventoryDisplay iid = inventoryPanel.gameObject.GetComponent<ItemInventoryDisplay>();
+            if ( iid == null )
+            {
+                iid = inventoryPanel.gameObject.AddComponent<ItemInventoryDisplay>();
+                Reflection.SetFieldValue<List<ItemIcon>>( iid, "itemIcons", new List<ItemIcon>() );
+            }
+            else
+            {
+                if ( iid.itemIconPrefab == null )
+                {
+                    iid.itemIconPrefab = UIManager.Get().m_itemIconPrefab;
+                    iid.maxHeight = 64f;
+                    iid.maxIconWidth = 30f;
+                    iid.verticalMargin = 0f;
+                }
+            }
+
+            return iid;
+        }
+
+
+
+        /// <summary>
+        /// The result reads as "wins : losses", with wins in green and losses in red.
+        /// </summary>
+        private string GenerateWinLossText( ParticipantData participantData )
+        {
+            return string.Format( "{0} : {1}", Util.GenerateColoredString( participantData.GetDuelWins().ToString( "n0" ), Color.green ), Util.GenerateColoredString( participantData.GetDuelLosses().ToString( "n0" ), Color.red ) );
+        }
+
+        private void UpdateTopRightHUD( NetworkedGameModeData data )
+        {
+            m_roundTimeBar.fillAmount = data.currentRoundTimeRatio;
+            // Rounding up means 0.2 seconds left shows 1. The text reaches 0 only when no time
+            // remains.
+            m_roundTimeText.text = Mathf.CeilToInt( data.currentRoundTime ).ToString( "n0" );
+            m_roundCountText.text = "Round: " + data.currentRound.ToString( "n0" );
+            // An empty state name keeps the previous title rather than blanking it.
+            if ( !string.IsNullOrEmpty( data.currentStateDisplayName ) )
+            {
+                m_roundStateTitleText.text = data.currentStateDisplayName;
+            }
+        }
+
+        public override bool ValidateElement()
+        {
+            return m_parent != null && KingKombatArenaMainPlugin.s_GAME_MODE_ACTIVE && NetworkedGameModeManager.instance != null;
+        }
+
+        public static void AddUIElement_Hook( Transform bottomLeftCluster_Transform, Transform bottomRightCluster_Transform, Transform barRoots_Transform )
+        {
+            if ( KingKombatArenaMainPlugin.s_GAME_MODE_ACTIVE )
+            {
+                // The VS and pre-farm panels are created under TopPanel before the HUD element is
+                // constructed from gameModeHUDGO.
+                GameObject gameModeHUDGO = UIManager.CreateUIElement( bottomRightCluster_Transform, KingKombatArenaAssets.GameModeHUDUIGO, EHUDSkew.Shrink );
+
+                GameObject duelVSUIGO = UIManager.CreateUIElement( MainPlugin.FindTransformRecursive( gameModeHUDGO.transform, "TopPanel" ), KingKombatArenaAssets.CharacterPreDuelVSInfo_UIGO, EHUDSkew.Growth );
+                duelVSUIGO.name = "CharacterPreDuelVSInfo_UIGO";
+
+                GameObject preFarmInfoGO = UIManager.CreateUIElement( MainPlugin.FindTransformRecursive( gameModeHUDGO.transform, "TopPanel" ), KingKombatArenaAssets.PreFarmInfo_UIGO, EHUDSkew.Growth );
+                preFarmInfoGO.name = "PreFarmInfo_UIGO";
+
+                UI_Element newRoundManager_UIElement = new UI_GameModeHUD( gameModeHUDGO );
+                UIManager.Get().AddHUDUIElement( ref newRoundManager_UIElement );
+            }
+        }
+    }
+}

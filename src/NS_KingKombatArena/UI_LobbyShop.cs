@@ -1,0 +1,902 @@
+using HG;
+using NS_KingKombatArena;
+using NS_KingModUtilities;
+using R2API;
+using RoR2;
+using RoR2.UI;
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Runtime.CompilerServices;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.Networking;
+using UnityEngine.UI;
+
+namespace NS_KingKombatArena
+{
+    public class LobbyShopHandler : CharacterModComponent
+    {
+        static LobbyShopHandler()
+        {
+            // Commands
+            LobbyShopHandler.kCmdCmdPurchaseItem        = 2130527218;
+            LobbyShopHandler.kCmdCmdPurchaseEquipment   = 234999823;
+            LobbyShopHandler.kCmdCmdSpendMoney          = -1180497472;
+            NetworkBehaviour.RegisterCommandDelegate(typeof(LobbyShopHandler), LobbyShopHandler.kCmdCmdPurchaseItem, new NetworkBehaviour.CmdDelegate(LobbyShopHandler.InvokeCmdCmdPurchaseItem));
+            NetworkBehaviour.RegisterCommandDelegate(typeof(LobbyShopHandler), LobbyShopHandler.kCmdCmdPurchaseEquipment, new NetworkBehaviour.CmdDelegate(LobbyShopHandler.InvokeCmdCmdPurchaseEquipment));
+            NetworkBehaviour.RegisterCommandDelegate(typeof(LobbyShopHandler), LobbyShopHandler.kCmdCmdSpendMoney, new NetworkBehaviour.CmdDelegate(LobbyShopHandler.InvokeCmdCmdSpendMoney));
+
+            // RPCs
+            LobbyShopHandler.kRpcRpcForceBossItemSelection = 1390678965;
+            NetworkBehaviour.RegisterRpcDelegate(typeof(LobbyShopHandler), LobbyShopHandler.kRpcRpcForceBossItemSelection, new NetworkBehaviour.CmdDelegate(LobbyShopHandler.InvokeRpcRpcForceBossItemSelection));
+
+            // Network CRC
+            NetworkCRC.RegisterBehaviour("LobbyShopHandler", 0);
+        }
+        private static Color GetItemTypeColor(EItemType itemType)
+        {
+            Color color = Color.white;
+            switch (itemType)
+            {
+                case EItemType.WHITE:
+                    color = ColorCatalog.GetColor(ColorCatalog.ColorIndex.Tier1Item);
+                    break;
+
+                case EItemType.GREEN:
+                    color = ColorCatalog.GetColor(ColorCatalog.ColorIndex.Tier2Item);
+                    break;
+
+                case EItemType.RED:
+                    color = ColorCatalog.GetColor(ColorCatalog.ColorIndex.Tier3Item);
+                    break;
+
+                case EItemType.LUNAR:
+                    color = ColorCatalog.GetColor(ColorCatalog.ColorIndex.LunarItem);
+                    break;
+
+                case EItemType.BOSS:
+                    color = ColorCatalog.GetColor(ColorCatalog.ColorIndex.BossItem);
+                    break;
+
+                case EItemType.EQUIPMENT:
+                    color = ColorCatalog.GetColor(ColorCatalog.ColorIndex.Equipment);
+                    break;
+
+                case EItemType.VOID:
+                    color = ColorCatalog.GetColor(ColorCatalog.ColorIndex.VoidItem);
+                    break;
+            }
+            return color;
+        }
+        public static string GenerateChestDescription(EChestType chestType)
+        {
+            string desc = "";
+
+            desc += "Pick an Item from a selection of " + CHEST_ITEM_SELECTION_COUNT.ToString() + "\n";
+            desc += MainPlugin.ColorText("Item Rarity Chances:\n", "#C7B96A");
+
+            for (int i = 0; i < (int)EItemType.MAX; ++i)
+            {
+                EItemType itemType = (EItemType)i;
+                float chance = GetChestItemChance(chestType, itemType);
+                if (chance != 0)
+                {
+                    desc += string.Format("{0} : {1}",
+                        Util.GenerateColoredString(itemType.ToString(), GetItemTypeColor(itemType)),
+                        MainPlugin.ColorText("%" + KingUtil.MultToPercent(chance).ToString("n0"), "#999999")
+                        ) + "\n";
+                }
+            }
+
+            return desc;
+        }
+        public static uint GetCostOfChest(EChestType chestType)
+        {
+            return s_costArray[(int)chestType];
+        }
+
+        public void SetIsOpenShop(bool val)
+        {
+            if (val == true)
+            {
+                if (GetComponent<KingKombatArenaComponent>().HasUIOpen())
+                {
+                    // can not open the shop when other UI's are open
+                    return;
+                }
+            }
+
+            if (m_isShopOpen != val)
+            {
+                m_isShopOpen = val;
+                if (m_isShopOpen == true)
+                {
+                    m_onShopOpen?.Invoke();
+                }
+                else
+                {
+                    m_onShopClose?.Invoke();
+                }
+            }
+        }
+        public bool GetIsShopOpen()
+        {
+            return m_isShopOpen;
+        }
+
+
+        protected override void InternalUpdate()
+        {
+            base.InternalUpdate();
+            if (!hasAuthority)
+            {
+                return;
+            }
+
+            if (NetworkedGameModeManager.instance.m_currentNetworkedGameModeData.isBuiltAndReady == false)
+            {
+                return;
+            }
+
+            if (KingKombatArenaMainPlugin.IsInWaitingArea(gameObject))
+            {
+                if (GetPlayerInput().GetButtonDown(9))
+                {
+                    if (m_ui.IsChoosingItem() == false)
+                    {
+                        SetIsOpenShop(!GetIsShopOpen());
+                    }
+                }
+            }
+            else
+            {
+                m_ui.ForceCloseShop();
+            }
+
+            if (GetIsShopOpen())
+            {
+                m_onShopActive?.Invoke();
+            }
+        }
+
+        protected override bool InitUI()
+        {
+            m_ui = UIManager.Get().FindHUDUIElement("UI_LobbyShop") as UI_LobbyShop;
+            if (m_ui != null && m_ui.Init(this))
+            {
+                return true;
+            }
+            return false;
+        }
+
+        public RoR2.CharacterMaster GetCharacterMaster()
+        {
+            return GetCharacterBody().master;
+        }
+
+
+        #region Chest Drop
+        private static bool IsValidChance(EChestType chestType)
+        {
+            float totalChance = 0;
+            for (int i = 0; i < (int)EItemType.MAX; ++i)
+            {
+                totalChance += GetChestItemChance(chestType, (EItemType)i);
+            }
+
+            return totalChance == 1;
+        }
+        public static float GetChestItemChance(EChestType chestType, EItemType eItemType)
+        {
+            return s_chanceGrid[(int)chestType, (int)eItemType];
+        }
+        public static PickupIndex GeneratePickupIndex(EChestType chestType, ref List<PickupIndex>[] itemPickupLists)
+        {
+            if (MainPlugin.DEBUG_MODE && !IsValidChance(chestType))
+            {
+                MainPlugin.DebugWarning("GetChestItemChance(); Invalid Chance Amount : chestType = " + chestType.ToString());
+            }
+
+            float randomChance = UnityEngine.Random.Range(0f, 1f);
+            EItemType selectedType = EItemType.MAX;
+            for (int i = 0; i < (int)EItemType.MAX; ++i)
+            {
+                EItemType itemType = (EItemType)i;
+                float weight = GetChestItemChance(chestType, itemType);
+
+                randomChance -= weight;
+                if (randomChance <= 0)
+                {
+                    selectedType = itemType;
+                    MainPlugin.DebugLog("GeneratePickupIndex(); Selected: " + selectedType.ToString());
+                    break;
+                }
+            }
+
+            List<PickupIndex> pickupIndexList = itemPickupLists[(int)selectedType];
+            int randomIndex = UnityEngine.Random.Range(0, pickupIndexList.Count);
+            PickupIndex retPickupIndex = pickupIndexList[randomIndex];
+            pickupIndexList.RemoveAt(randomIndex);
+            return retPickupIndex;
+        }
+        public static List<PickupIndex> GeneratePickupIndexes(EChestType chestType, int count)
+        {
+            MainPlugin.DebugLog("GeneratePickupIndexes(); chestType = " + chestType.ToString());
+
+            List<PickupIndex> pickupIndexList = new List<PickupIndex>();
+            List<PickupIndex>[] itemPickupLists = new List<PickupIndex>[(int)EItemType.MAX];
+            for (int i = 0; i < (int)EItemType.MAX; ++i)
+            {
+                itemPickupLists[i] = GetItemPickupList((EItemType)i);
+            }
+
+            for (int i = 0; i < count; ++i)
+            {
+                pickupIndexList.Add(GeneratePickupIndex(chestType, ref itemPickupLists));
+            }
+            
+            return pickupIndexList;
+        }
+        public static List<PickupIndex> GetItemPickupList(EItemType itemType)
+        {
+            List<PickupIndex> pickupList = new List<PickupIndex>();
+            switch (itemType)
+            {
+                case EItemType.WHITE:
+                    pickupList = Run.instance.availableTier1DropList;
+                    break;
+                case EItemType.GREEN:
+                    pickupList = Run.instance.availableTier2DropList;
+                    break;
+                case EItemType.RED:
+                    pickupList = Run.instance.availableTier3DropList;
+                    break;
+                case EItemType.LUNAR:
+                    pickupList = Run.instance.availableLunarItemDropList;
+                    break;
+                case EItemType.BOSS:
+                    pickupList = Run.instance.availableBossDropList;
+                    break;
+                case EItemType.EQUIPMENT:
+                    pickupList = Run.instance.availableEquipmentDropList;
+                    break;
+                case EItemType.VOID:
+                    pickupList.AddRange(Run.instance.availableVoidTier1DropList);
+                    pickupList.AddRange(Run.instance.availableVoidTier2DropList);
+                    pickupList.AddRange(Run.instance.availableVoidTier3DropList);
+                    pickupList = pickupList.Distinct().ToList();
+                    break;
+            }
+
+            List<PickupIndex> retList = new List<PickupIndex>();
+            retList.AddRange(pickupList);
+            return retList;
+        }
+        public void PurchaseItem(RoR2.CharacterMaster purchaserCharacterMaster, RoR2.PickupDef pickupDef)
+        {
+            if (pickupDef.itemIndex != ItemIndex.None)
+            {
+                CallCmdPurchaseItem(purchaserCharacterMaster.gameObject, (int)pickupDef.itemIndex);
+                return;
+            }
+            else if (pickupDef.equipmentIndex != EquipmentIndex.None)
+            {
+                CallCmdPurchaseEquipment(purchaserCharacterMaster.gameObject, (int)pickupDef.equipmentIndex);
+            }
+        }
+        #endregion
+
+
+        private static uint[] s_costArray = new uint[(int)EChestType.MAX]
+        {
+            120, //small
+            250,
+            600,
+            700,
+            800,
+            400,    //boss
+            800,
+        };
+        private readonly static float[,/*Chest Type*/ /*Item Type*/] s_chanceGrid = new float[,]
+        {
+                                     /*White,   Green,  Red,    Lunar,  Boss,   Equipment,  Void*/
+        /*Small*/                    { 0.9f,  0.1f,   0.0f,   0.0f,   0.0f,   0.0f,       0.0f },
+        /*White*/                    { 0.05f, 0.9f,   0.05f,  0.0f,   0.0f,   0.0f,       0.0f },
+        /*Green*/                    { 0.0f,  0.0f,   1f,     0.0f,   0.0f,   0.0f,       0.0f },
+        /*Red*/                      { 0.0f,  0.0f,   0.0f,   1.0F,   0.0f,   0.0f,       0.0f },
+        /*Lunar*/                    { 0.0f,  0.0f,   0.0f,   0.0f,   1f,   0.0f,       0.0f },
+        /*Boss*/                     { 0.0f,  0.0f,   0.0f,   0.0f,   0.0f,   1f,       0.0f },
+        /*Equipment*/                { 0.0f,  0.0f,   0.0f,   0.0f,   0.0f,   0.0f,        1f },
+        };
+
+        public void AttemptPurchaseAI()
+        {
+            float buyChance = .5f;
+            int attemptCount = Mathf.FloorToInt(GetCharacterMaster().money / GetCostOfChest(EChestType.SMALL));
+            for (int i = 0; i < attemptCount; ++i)
+            {
+                if (UnityEngine.Random.Range(0f, 1f) < buyChance)
+                {
+                    List<EChestType> purchasableChests = new List<EChestType>();
+                    for (int t = 0; t < (int)EChestType.MAX; ++t)
+                    {
+                        EChestType chestType = (EChestType)t;
+                        if (chestType == EChestType.BOSS)
+                        {
+                            continue;
+                        }
+
+                        if (CanAfford(GetCharacterMaster(), GetCostOfChest(chestType)) == true)
+                        {
+                            purchasableChests.Add(chestType);
+                        }
+                    }
+
+                    if (purchasableChests.Count > 0)
+                    {
+                        int randomChestIndex = UnityEngine.Random.Range(0, purchasableChests.Count);
+                        EChestType featuredChoice = purchasableChests[randomChestIndex];
+
+                        List<PickupIndex> pickups = GeneratePickupIndexes(featuredChoice, 3);
+                        int pickedItemID = UnityEngine.Random.Range(0, pickups.Count);
+
+                        CallCmdSpendMoney(GetCharacterMaster().gameObject, GetCostOfChest(featuredChoice));
+                        PurchaseItem(GetCharacterMaster(), PickupCatalog.GetPickupDef(pickups[pickedItemID]));
+                    }
+                }
+            }
+        }
+
+        private void OnGUI()
+        {
+            if (!MainPlugin.DEBUG_MODE || !MainPlugin.DEBUG_DISPLAY)
+            {
+                return;
+            }
+
+            if (KingKombatArenaMainPlugin.s_GAME_MODE_ACTIVE == false)
+            {
+                return;
+            }
+
+            if (hasAuthority == false)
+            {
+                return;
+            }
+
+            if (GetCharacterMaster() == null)
+            {
+                return;
+            }
+
+            if (GetCharacterMaster().playerCharacterMasterController == null)
+            {
+                return;
+            }
+
+            if (GUI.Button(new Rect(Screen.width / 2, 50, 100, 30), "Give Money"))
+            {
+                GetCharacterMaster().GiveMoney(1000);
+            }
+
+            if (GUI.Button(new Rect(Screen.width / 2 + 100, 50, 100, 30), "Kill Monsters"))
+            {
+                UnityEngine.Object[] characterBodies = UnityEngine.Object.FindObjectsByType(typeof(CharacterBody), FindObjectsSortMode.None);
+                MainPlugin.DebugLog(string.Format("Found Character Bodies : {0}", characterBodies.Length));
+
+                foreach (RoR2.CharacterBody characterBody in characterBodies)
+                {
+                    if (characterBody.teamComponent.teamIndex == TeamIndex.Monster)
+                    {
+                        RoR2.DamageInfo damageInfo = new RoR2.DamageInfo();
+                        damageInfo.position = characterBody.transform.position;
+                        damageInfo.damage = 99999f;
+                        characterBody.healthComponent.TakeDamage(damageInfo);
+                    }
+                }
+            }
+        }
+
+
+        public bool CanAfford(RoR2.CharacterMaster characterMaster, uint cost)
+        {
+            return characterMaster.money >= cost;
+        }
+
+
+        #region Networking
+
+        #region Cmds
+        [Command]
+        public void CmdPurchaseItem(GameObject characterMasterGO, int itemIndex)
+        {
+            MainPlugin.DebugLog("CmdPurchaseItem() Called! " + characterMasterGO.name + " | itemIndex = " + itemIndex.ToString());
+            RoR2.CharacterMaster characterMaster = characterMasterGO.GetComponent<RoR2.CharacterMaster>();
+            RoR2.Inventory inventory = characterMaster.GetBody().inventory;
+            if (inventory == null)
+            {
+                inventory = characterMaster.inventory;
+            }
+
+            RoR2.ItemDef itemDef = ItemCatalog.GetItemDef((RoR2.ItemIndex)itemIndex);
+            if (itemDef != null)
+            {
+                inventory.GiveItem(itemDef, 1);
+            }
+        }
+
+        [Command]
+        public void CmdPurchaseEquipment(GameObject characterMasterGO, int equipmentIndex)
+        {
+            MainPlugin.DebugLog("CmdPurchaseItem() Called! " + characterMasterGO.name + " | equipmentIndex = " + equipmentIndex.ToString());
+            RoR2.CharacterMaster characterMaster = characterMasterGO.GetComponent<RoR2.CharacterMaster>();
+            RoR2.Inventory inventory = characterMaster.GetBody().inventory;
+            if (inventory == null)
+            {
+                inventory = characterMaster.inventory;
+            }
+
+            RoR2.EquipmentDef equipmentDef = EquipmentCatalog.GetEquipmentDef((RoR2.EquipmentIndex)equipmentIndex);
+            if (equipmentDef != null)
+            {
+                inventory.SetEquipmentIndex(equipmentDef.equipmentIndex);
+            }
+        }
+
+        [Command]
+        public void CmdSpendMoney(GameObject characterMasterGO, uint moneyAmount)
+        {
+            RoR2.CharacterMaster characterMaster = characterMasterGO.GetComponent<RoR2.CharacterMaster>();
+            if (characterMaster != null && CanAfford(characterMaster, moneyAmount))
+            {
+                characterMaster.money -= moneyAmount;
+            }
+        }
+        #endregion
+
+        #region RPCs
+        [ClientRpc]
+        public void RpcForceBossItemSelection()
+        {
+            if (hasAuthority)
+            {
+                SetIsOpenShop(true);
+                if (m_ui != null)
+                {
+                    m_ui.ForceBossItemSelection();
+                }
+            }
+        }
+
+        // dont use
+        public override bool OnSerialize(NetworkWriter writer, bool forceAll)
+        {
+            bool flag = false;
+            return base.OnSerialize(writer, forceAll) || flag;
+        }
+
+        // dont use
+        public override void OnDeserialize(NetworkReader reader, bool initialState)
+        {
+            base.OnDeserialize(reader, initialState);
+        }
+        #endregion
+
+        #region Reflection Functions
+        private void UNetVersion()
+        {
+        }
+        protected static void InvokeCmdCmdPurchaseItem(NetworkBehaviour obj, NetworkReader reader)
+        {
+            if (!NetworkServer.active)
+            {
+                Debug.LogError("Command CmdPurchaseItem called on client.");
+                return;
+            }
+
+            ((LobbyShopHandler)obj).CmdPurchaseItem(reader.ReadGameObject(), (int)reader.ReadPackedUInt32());
+        }
+        protected static void InvokeCmdCmdPurchaseEquipment(NetworkBehaviour obj, NetworkReader reader)
+        {
+            if (!NetworkServer.active)
+            {
+                Debug.LogError("Command CmdPurchaseEquipment called on client.");
+                return;
+            }
+            ((LobbyShopHandler)obj).CmdPurchaseEquipment(reader.ReadGameObject(), (int)reader.ReadPackedUInt32());
+        }
+        protected static void InvokeCmdCmdSpendMoney(NetworkBehaviour obj, NetworkReader reader)
+        {
+            if (!NetworkServer.active)
+            {
+                Debug.LogError("Command CmdSpendMoney called on client.");
+                return;
+            }
+            ((LobbyShopHandler)obj).CmdSpendMoney(reader.ReadGameObject(), reader.ReadPackedUInt32());
+        }
+        public void CallCmdPurchaseItem(GameObject characterMasterGO, int itemIndex)
+        {
+            if (!NetworkClient.active)
+            {
+                Debug.LogError("Command function CmdPurchaseItem called on server.");
+                return;
+            }
+
+            if (isServer)
+            {
+                CmdPurchaseItem(characterMasterGO, itemIndex);
+                return;
+            }
+
+            NetworkWriter networkWriter = new NetworkWriter();
+            networkWriter.Write((short)0);
+            networkWriter.Write((short)5);
+            networkWriter.WritePackedUInt32((uint)kCmdCmdPurchaseItem);
+            networkWriter.Write(GetComponent<NetworkIdentity>().netId);
+            networkWriter.Write(characterMasterGO);
+            networkWriter.WritePackedUInt32((uint)itemIndex);
+            SendCommandInternal(networkWriter, 0, "CmdPurchaseItem");
+        }
+        public void CallCmdPurchaseEquipment(GameObject characterMasterGO, int equipmentIndex)
+        {
+            if (!NetworkClient.active)
+            {
+                Debug.LogError("Command function CmdPurchaseEquipment called on server.");
+                return;
+            }
+
+            if (isServer)
+            {
+                CmdPurchaseEquipment(characterMasterGO, equipmentIndex);
+                return;
+            }
+
+            NetworkWriter networkWriter = new NetworkWriter();
+            networkWriter.Write((short)0);
+            networkWriter.Write((short)5);
+            networkWriter.WritePackedUInt32((uint)kCmdCmdPurchaseEquipment);
+            networkWriter.Write(GetComponent<NetworkIdentity>().netId);
+            networkWriter.Write(characterMasterGO);
+            networkWriter.WritePackedUInt32((uint)equipmentIndex);
+            SendCommandInternal(networkWriter, 0, "CmdPurchaseEquipment");
+        }
+        public void CallCmdSpendMoney(GameObject characterMasterGO, uint moneyAmount)
+        {
+            if (!NetworkClient.active)
+            {
+                Debug.LogError("Command function CmdSpendMoney called on server.");
+                return;
+            }
+
+            if (isServer)
+            {
+                CmdSpendMoney(characterMasterGO, moneyAmount);
+                return;
+            }
+
+            NetworkWriter networkWriter = new NetworkWriter();
+            networkWriter.Write((short)0);
+            networkWriter.Write((short)5);
+            networkWriter.WritePackedUInt32((uint)kCmdCmdSpendMoney);
+            networkWriter.Write(GetComponent<NetworkIdentity>().netId);
+            networkWriter.Write(characterMasterGO);
+            networkWriter.WritePackedUInt32(moneyAmount);
+            SendCommandInternal(networkWriter, 0, "CmdSpendMoney");
+        }
+        protected static void InvokeRpcRpcForceBossItemSelection(NetworkBehaviour obj, NetworkReader reader)
+        {
+            if (!NetworkClient.active)
+            {
+                Debug.LogError("RPC RpcForceBossItemSelection called on server.");
+            }
+            else
+            {
+                ((LobbyShopHandler)obj).RpcForceBossItemSelection();
+            }
+        }
+        public void CallRpcForceBossItemSelection()
+        {
+            if (!NetworkServer.active)
+            {
+                Debug.LogError("RPC Function RpcForceBossItemSelection called on client.");
+                return;
+            }
+            NetworkWriter networkWriter = new NetworkWriter();
+            networkWriter.Write((short)0);
+            networkWriter.Write((short)2);
+            networkWriter.WritePackedUInt32((uint)kRpcRpcForceBossItemSelection);
+            networkWriter.Write(GetComponent<NetworkIdentity>().netId);
+            SendRPCInternal(networkWriter, 0, "RpcForceBossItemSelection");
+        }
+        #endregion
+
+        #endregion
+
+        public Action m_onShopOpen;
+        public Action m_onShopClose;
+        public Action m_onShopActive;
+
+        public const int CHEST_ITEM_SELECTION_COUNT = 3;
+
+        private bool m_isShopOpen = false;
+        private UI_LobbyShop m_ui;
+
+        private static int kCmdCmdPurchaseItem;
+        private static int kCmdCmdPurchaseEquipment;
+        private static int kCmdCmdSpendMoney;
+        private static int kRpcRpcForceBossItemSelection;
+    }
+    public class TraitHandler : CharacterModComponent
+    {
+        static TraitHandler()
+        {
+            // CMD
+            TraitHandler.kCmdCmdSetTrait = -1862245976;
+            NetworkBehaviour.RegisterCommandDelegate(typeof(TraitHandler), TraitHandler.kCmdCmdSetTrait, new NetworkBehaviour.CmdDelegate(TraitHandler.InvokeCmdCmdSetTrait));
+
+            // RPC
+            TraitHandler.kRpcRpcPromptTraitSelection = 6952788;
+            NetworkBehaviour.RegisterRpcDelegate(typeof(TraitHandler), TraitHandler.kRpcRpcPromptTraitSelection, new NetworkBehaviour.CmdDelegate(TraitHandler.InvokeRpcRpcPromptTraitSelection));
+            NetworkCRC.RegisterBehaviour("TraitHandler", 0);
+        }
+
+        public void AssignTrait(Trait newTrait)
+        {
+            m_currentTrait = newTrait;
+            if (GetCurrentTrait() != null)
+            {
+                GetCurrentTrait().OnTraitEnabled(GetCharacterBody());
+            }
+        }
+
+        protected override void InternalUpdate()
+        {
+            base.InternalUpdate();
+            if (KingKombatArenaMainPlugin.s_GAME_MODE_ACTIVE == false)
+            {
+                return;
+            }
+
+            if(GetCurrentTrait() != null)
+            {
+                if (this.hasAuthority || NetworkServer.active)
+                {
+                    UpdateActiveTrait();
+                }
+            }
+            else
+            {
+                if (NetworkedGameModeManager.instance.m_currentNetworkedGameModeData.isBuiltAndReady)
+                {
+                    int findTraitIndex = NetworkedGameModeManager.instance.m_currentNetworkedGameModeData.AccessParticipantData(GetCharacterBody().master).GetTraitIndex();
+                    if (findTraitIndex != -1)
+                    {
+                        Trait findTrait = TraitBank.GetTrait(findTraitIndex);
+                        Trait newTrait = Activator.CreateInstance(findTrait.GetType()) as Trait;
+                        newTrait.SetBuffDef(findTrait.GetBuffDef());
+                        AssignTrait(newTrait);
+                    }
+                }
+            }
+        }
+
+        public Trait GetCurrentTrait()
+        {
+            return m_currentTrait;
+        }
+
+        private void UpdateActiveTrait()
+        {
+            GetCurrentTrait().OnUpdate();
+        }
+
+        protected override void OnFirstUpdate()
+        {
+            base.OnFirstUpdate();
+        }
+
+        private void ShowTraitSelectionUI()
+        {
+            KingKombatArenaComponent kombatArenaComponent = GetComponent<KingKombatArenaComponent>();
+            if (kombatArenaComponent != null)
+            {
+                kombatArenaComponent.CloseAllUIButTraitSelection();
+            }
+
+            UI_TraitSelection ui_traitSelection = UIManager.Get().FindHUDUIElement("UI_TraitSelection") as UI_TraitSelection;
+            if (ui_traitSelection.IsActive() == false)
+            {
+                MainPlugin.DebugWarning("ShowTraitSelectionUI()");
+
+                ui_traitSelection.SetupTraitOptions(GenerateSelectableTraitIndexes());
+                ui_traitSelection.SetTraitSelectionActive(true);
+
+            }
+        }
+
+        public int[] GenerateSelectableTraitIndexes()
+        {
+            List<string> bannedTraitNames = KingUtil.CreateListFromString(NetworkedGameModeManager.instance.m_currentNetworkedGameModeData.m_cachedKombatArenaRules.config_bannedTraits);
+            List<int> selectableTraitIndices = new List<int>();
+            for (int i = 0; i < TraitBank.Traits.GetCount(); ++i)
+            {
+                if (Bans.IsTraitBanned(TraitBank.GetTrait(i).GetDBName(), bannedTraitNames) == false)
+                {
+                    selectableTraitIndices.Add(i);
+                }
+            }
+
+            int[] traitOptions = new int[3];
+            for (int i = 0; i < 3; ++i)
+            {
+                int randomTraitOptionIndex = UnityEngine.Random.Range(0, selectableTraitIndices.Count);
+                traitOptions[i] = selectableTraitIndices[randomTraitOptionIndex];
+                selectableTraitIndices.RemoveAt(randomTraitOptionIndex);
+            }
+            return traitOptions;
+        }
+
+        private void OnDestroy()
+        {
+            if (GetCurrentTrait() != null)
+            {
+                GetCurrentTrait().OnTraitDisabled();
+            }
+        }
+
+        protected override bool InitUI()
+        {
+            UI_TraitSelection ui_traitSelection = UIManager.Get().FindHUDUIElement("UI_TraitSelection") as UI_TraitSelection;
+            if (ui_traitSelection != null && ui_traitSelection.Init(this))
+            {
+                return true;
+            }
+            return false;
+        }
+
+        public bool IsTraitSelectionOpen()
+        {
+            UI_TraitSelection ui_traitSelection = UIManager.Get().FindHUDUIElement("UI_TraitSelection") as UI_TraitSelection;
+            return (ui_traitSelection != null && ui_traitSelection.IsActive() == true);
+        }
+
+        [Command]
+        public void CmdSetTrait(int traitIndex)
+        {
+            if (NetworkedGameModeManager.instance.m_currentNetworkedGameModeData.isBuiltAndReady == false)
+            {
+                return;
+            }
+
+            ref ParticipantData controlledParticipant = ref NetworkedGameModeManager.instance.m_currentNetworkedGameModeData.AccessParticipantData(GetCharacterBody().master);
+            if (controlledParticipant.SetTraitIndex(traitIndex))
+            {
+                Trait appliedTrait = TraitBank.GetTrait(traitIndex);
+                MainPlugin.SendChatMessageToAll(string.Format("{0} Selected Trait: {1}",
+                    controlledParticipant.GetBestMasterName(),
+                    Util.GenerateColoredString(appliedTrait.GetDisplayName(), ColorCatalog.GetColor(ColorCatalog.ColorIndex.BossItem)))
+                    );
+            }
+        }
+
+        [ClientRpc]
+        public void RpcPromptTraitSelection()
+        {
+            if (hasAuthority)
+            {
+                ShowTraitSelectionUI();
+            }
+            else
+            {
+                if (NetworkServer.active && GetCharacterBody() != null && GetCharacterBody().master != null && GetCharacterBody().master.playerCharacterMasterController == null)
+                {
+                    CallCmdSetTrait(TraitBank.GetRandomTraitIndex(false));
+                }
+            }
+        }
+
+        private void OnGUI()
+        {
+            if (MainPlugin.DEBUG_MODE == false || hasAuthority == false || IsInit() == false)
+            {
+                return;
+            }
+
+            if (IsTraitSelectionOpen())
+            {
+                for (int i = 0; i < TraitBank.Traits.GetCount(); ++i)
+                {
+                    if (GUI.Button(new Rect(100, 100 + 30 * i, 100, 30), TraitBank.GetTrait(i).GetDisplayName()))
+                    {
+                        CallCmdSetTrait(i);
+                    }
+                }
+            }
+        }
+
+
+        #region Reflection Functions
+        private void UNetVersion()
+        {
+        }
+        protected static void InvokeCmdCmdSetTrait(NetworkBehaviour obj, NetworkReader reader)
+        {
+            if (!NetworkServer.active)
+            {
+                Debug.LogError("Command CmdSetTrait called on client.");
+                return;
+            }
+            ((TraitHandler)obj).CmdSetTrait((int)reader.ReadPackedUInt32());
+        }
+        public void CallCmdSetTrait(int traitIndex)
+        {
+            if (!NetworkClient.active)
+            {
+                Debug.LogError("Command function CmdSetTrait called on server.");
+                return;
+            }
+            if (isServer)
+            {
+                CmdSetTrait(traitIndex);
+                return;
+            }
+            NetworkWriter networkWriter = new NetworkWriter();
+            networkWriter.Write((short)0);
+            networkWriter.Write((short)5);
+            networkWriter.WritePackedUInt32((uint)kCmdCmdSetTrait);
+            networkWriter.Write(GetComponent<NetworkIdentity>().netId);
+            networkWriter.WritePackedUInt32((uint)traitIndex);
+            SendCommandInternal(networkWriter, 0, "CmdSetTrait");
+        }
+        protected static void InvokeRpcRpcPromptTraitSelection(NetworkBehaviour obj, NetworkReader reader)
+        {
+            if (!NetworkClient.active)
+            {
+                Debug.LogError("RPC RpcPromptTraitSelection called on server.");
+            }
+            else
+            {
+                ((TraitHandler)obj).RpcPromptTraitSelection();
+            }
+        }
+        public void CallRpcPromptTraitSelection()
+        {
+            if (!NetworkServer.active)
+            {
+                Debug.LogError("RPC Function RpcPromptTraitSelection called on client.");
+                return;
+            }
+            NetworkWriter networkWriter = new NetworkWriter();
+            networkWriter.Write((short)0);
+            networkWriter.Write((short)2);
+            networkWriter.WritePackedUInt32((uint)kRpcRpcPromptTraitSelection);
+            networkWriter.Write(GetComponent<NetworkIdentity>().netId);
+            SendRPCInternal(networkWriter, 0, "RpcPromptTraitSelection");
+        }
+
+        #region Networking
+
+        // dont use
+        public override bool OnSerialize(NetworkWriter writer, bool forceAll)
+        {
+            bool flag = false;
+            return base.OnSerialize(writer, forceAll) || flag;
+        }
+
+        // dont use
+        public override void OnDeserialize(NetworkReader reader, bool initialState)
+        {
+            base.OnDeserialize(reader, initialState);
+        }
+        #endregion
+
+        #endregion
+
+
+        private Trait m_currentTrait;
+
+        private static int kCmdCmdSetTrait;
+        private static int kRpcRpcPromptTraitSelection;
+    }
+}
