@@ -24,7 +24,7 @@ namespace NS_KingKombatArena
         /// Per-AI movement pick for duelists; it exists only between OnEnter and OnExit, and is
         /// null outside that window, which the fixed-update hook checks before use.
         /// </summary>
-        private Dictionary<BaseAI, DuelCombatAIController.AIMovementChoice> m_aiToMovementChoice;
+        private Dictionary<BaseAI, AIMovementChoice> m_aiToMovementChoice;
 
         public DuelCombatAIController(DuelCombatState owner)
         {
@@ -35,7 +35,7 @@ namespace NS_KingKombatArena
         {
             // A fresh map each time the state is entered, so movement picks never carry over from
             // a previous duel.
-            this.m_aiToMovementChoice = new Dictionary<BaseAI, DuelCombatAIController.AIMovementChoice>();
+            this.m_aiToMovementChoice = new Dictionary<BaseAI, AIMovementChoice>();
             // Hooks are global to every BaseAI in the game, so they must be added only while this
             // state is active and removed in OnExit.
             this.EnableHooks();

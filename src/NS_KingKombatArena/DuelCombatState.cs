@@ -172,13 +172,15 @@ namespace NS_KingKombatArena
                 for (int i = 0; i < m_roundCharacterMasters.Count;i++)
                 {
                     RoR2.CharacterBody currCharacterBody = m_roundCharacterMasters[i].GetBody();
-                    // A later body replaces the pick only when its combined health fraction is
-                    // strictly higher. A body at fraction 0 is never picked here.
+                    // Every duelist's fraction is recorded for the equality check below. A later
+                    // body replaces the pick only when its combined health fraction is strictly
+                    // higher. A body at fraction 0 is never picked here.
+                    if (currCharacterBody != null)
+                        healthList.Add(currCharacterBody.healthComponent.combinedHealthFraction);
                     if(currCharacterBody != null && currCharacterBody.healthComponent.combinedHealthFraction > maxRemainingHealthFraction)
                     {
                         maxRemainingHealthFraction = currCharacterBody.healthComponent.combinedHealthFraction;
                         pWinnerBody = currCharacterBody;
-                        healthList.Add(currCharacterBody.healthComponent.combinedHealthFraction);
                     }
                 }
 
@@ -192,7 +194,8 @@ namespace NS_KingKombatArena
                     }
                 }
 
-                // This is reached when no body was picked by fraction. The highest raw health
+                // This is reached when no body was picked by fraction, or when the fractions are
+                // equal. The highest raw health
                 // wins; if every body has zero health, pWinnerBody stays null and the round is a
                 // draw.
                 if (pWinnerBody == null)

@@ -121,7 +121,7 @@ namespace NS_KingKombatArena {
         private void RequestSpawnMonsters() {
             for (int i = 0; i < m_monsterFarms.Length; i++) {
                 if (IsMonsterFarmOwnerValid(i)) {
-                    FarmableMonsterData[] farmableMonsterDatas = GetCurrentFarmingRoundData().farmableMonsterDatas;
+                    List<FarmableMonsterData> farmableMonsterDatas = GetCurrentFarmingRoundData().farmableMonsterDatas;
                     foreach (FarmableMonsterData farmMonsterData in farmableMonsterDatas) {
                         uint spawnCount = farmMonsterData.count;
                         for(int i2 = 0; i2 < spawnCount; i2++) {

@@ -11,7 +11,6 @@ using RoR2.UI;
 using UnityEngine.UI;
 using UnityEngine;
 using R2API;
-using System.Runtime.Remoting.Contexts;
 using UnityEngine.AddressableAssets;
 using RoR2.Skills;
 

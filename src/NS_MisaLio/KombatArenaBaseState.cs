@@ -4,7 +4,7 @@ using System.Collections.Generic;
 using System;
 using UnityEngine;
 
-namespace NS_MisaLio
+namespace NS_KingKombatArena
 {
     /// <summary>
     /// Shared base for every arena state. It handles the round countdown and keeps everyone in the
@@ -125,7 +125,7 @@ namespace NS_MisaLio
             {
                 if (characterMaster != null &&
                     characterMaster.GetBody() != null &&
-                    MisaLioMainPlugin.IsInWaitingArea(characterMaster.GetBody().gameObject) &&
+                    KingKombatArenaMainPlugin.IsInWaitingArea(characterMaster.GetBody().gameObject) &&
                     !characterMaster.GetBody().HasBuff(RoR2Content.Buffs.Immune))
                 {
                     characterMaster.GetBody().AddTimedBuff(RoR2Content.Buffs.Immune.buffIndex, 1f);
@@ -143,7 +143,7 @@ namespace NS_MisaLio
             {
                 if (characterMaster != null &&
                     characterMaster.GetBody() != null &&
-                    MisaLioMainPlugin.IsInWaitingArea(characterMaster.GetBody().gameObject))
+                    KingKombatArenaMainPlugin.IsInWaitingArea(characterMaster.GetBody().gameObject))
                 {
                     HealthComponent healthComponent = characterMaster.GetBody().healthComponent;
                     if (healthComponent != null)

@@ -5,7 +5,7 @@ using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.Networking;
 
-namespace NS_MisaLio
+namespace NS_KingKombatArena
 {
     /// <summary>
     /// Lobby phase between rounds. Each frame it selects combatants, counts down, and lets humans
@@ -79,10 +79,10 @@ namespace NS_MisaLio
             {
                 if (characterMaster != null)
                 {
-                    characterMaster.teamIndex = MisaLioMainPlugin.CHARACTER_TEAM_INDEX;
+                    characterMaster.teamIndex = KingKombatArenaMainPlugin.CHARACTER_TEAM_INDEX;
 
                     if (characterMaster.GetBody() != null)
-                        characterMaster.GetBody().teamComponent.teamIndex = MisaLioMainPlugin.CHARACTER_TEAM_INDEX;
+                        characterMaster.GetBody().teamComponent.teamIndex = KingKombatArenaMainPlugin.CHARACTER_TEAM_INDEX;
                 }
             }
         }

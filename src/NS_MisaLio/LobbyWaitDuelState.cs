@@ -5,10 +5,10 @@ using System;
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.Networking;
-using static NS_MisaLio.Configuration;
-using static NS_MisaLio.NetworkedGameModeManager;
+using static NS_KingKombatArena.Configuration;
+using static NS_KingKombatArena.NetworkedGameModeManager;
 
-namespace NS_MisaLio
+namespace NS_KingKombatArena
 {
     /// <summary>
     /// This State is when the players are waiting for a Duel

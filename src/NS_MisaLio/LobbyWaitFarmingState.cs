@@ -4,9 +4,9 @@ using RoR2;
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.Networking;
-using static NS_MisaLio.NetworkedGameModeManager;
+using static NS_KingKombatArena.NetworkedGameModeManager;
 
-namespace NS_MisaLio
+namespace NS_KingKombatArena
 {
     /// <summary>
     /// This State is when the players are waiting for a farming round
