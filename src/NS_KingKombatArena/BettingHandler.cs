@@ -7,6 +7,15 @@ namespace NS_KingKombatArena
 {
   public class BettingHandler : CharacterModComponent
   {
+    static BettingHandler()
+    {
+      // Commands
+      BettingHandler.kCmdCmdAddBet = -1070123534;
+      NetworkBehaviour.RegisterCommandDelegate(typeof(BettingHandler), BettingHandler.kCmdCmdAddBet, new NetworkBehaviour.CmdDelegate(BettingHandler.InvokeCmdCmdAddBet));
+
+      // Network CRC
+      NetworkCRC.RegisterBehaviour("BettingHandler", 0);
+    }
 
     private bool m_isBettingWindowOpen = false;
 
@@ -112,5 +121,59 @@ namespace NS_KingKombatArena
       }
       return result;
     }
+
+    #region Reflection Functions
+    protected static void InvokeCmdCmdAddBet(NetworkBehaviour obj, NetworkReader reader)
+    {
+      if (!NetworkServer.active)
+      {
+        Debug.LogError("Command CmdAddBet called on client.");
+        return;
+      }
+      ((BettingHandler)obj).CmdAddBet(reader.ReadPackedUInt32(), reader.ReadGameObject(), reader.ReadGameObject());
+    }
+    public void CallCmdAddBet(uint amount, GameObject ownerMasterGO, GameObject targetMasterGO)
+    {
+      if (!NetworkClient.active)
+      {
+        Debug.LogError("Command function CmdAddBet called on server.");
+        return;
+      }
+
+      if (isServer)
+      {
+        CmdAddBet(amount, ownerMasterGO, targetMasterGO);
+        return;
+      }
+
+      NetworkWriter networkWriter = new NetworkWriter();
+      networkWriter.Write((short)0);
+      networkWriter.Write((short)5);
+      networkWriter.WritePackedUInt32((uint)kCmdCmdAddBet);
+      networkWriter.Write(GetComponent<NetworkIdentity>().netId);
+      networkWriter.WritePackedUInt32(amount);
+      networkWriter.Write(ownerMasterGO);
+      networkWriter.Write(targetMasterGO);
+      SendCommandInternal(networkWriter, 0, "CmdAddBet");
+    }
+
+    #region Networking
+
+    // dont use
+    public override bool OnSerialize(NetworkWriter writer, bool forceAll)
+    {
+      bool flag = false;
+      return base.OnSerialize(writer, forceAll) || flag;
+    }
+
+    // dont use
+    public override void OnDeserialize(NetworkReader reader, bool initialState)
+    {
+      base.OnDeserialize(reader, initialState);
+    }
+    #endregion
+    #endregion
+
+    private static int kCmdCmdAddBet;
   }
 }

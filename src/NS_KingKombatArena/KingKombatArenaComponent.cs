@@ -11,6 +11,12 @@ namespace NS_KingKombatArena
 {
   public class KingKombatArenaComponent : CharacterModComponent
   {
+    static KingKombatArenaComponent()
+    {
+      KingKombatArenaComponent.kCmdCmdRequestSkip = 959379010;
+      NetworkBehaviour.RegisterCommandDelegate(typeof(KingKombatArenaComponent), KingKombatArenaComponent.kCmdCmdRequestSkip, new NetworkBehaviour.CmdDelegate(KingKombatArenaComponent.InvokeCmdCmdRequestSkip));
+      NetworkCRC.RegisterBehaviour("KingKombatArenaComponent", 0);
+    }
 
     public LobbyShopHandler m_lobbyShopHandler;
 
@@ -39,7 +45,7 @@ namespace NS_KingKombatArena
       {
         if (KingKombatArenaMainPlugin.IsInWaitingArea(gameObject) && GetPlayerInput().GetButtonDown(6))
         {
-          CmdRequestSkip(GetCharacterBody().master.gameObject);
+          CallCmdRequestSkip(GetCharacterBody().master.gameObject);
         }
       }
       if (m_forcedRecalculationTimer <= 0f)
@@ -88,5 +94,39 @@ namespace NS_KingKombatArena
         }
       }
     }
+
+    protected static void InvokeCmdCmdRequestSkip(NetworkBehaviour obj, NetworkReader reader)
+    {
+      if (!NetworkServer.active)
+      {
+        Debug.LogError("Command CmdRequestSkip called on client.");
+        return;
+      }
+      ((KingKombatArenaComponent)obj).CmdRequestSkip(reader.ReadGameObject());
+    }
+    public void CallCmdRequestSkip(GameObject _characterMasterGO)
+    {
+      if (!NetworkClient.active)
+      {
+        Debug.LogError("Command function CmdRequestSkip called on server.");
+        return;
+      }
+
+      if (isServer)
+      {
+        CmdRequestSkip(_characterMasterGO);
+        return;
+      }
+
+      NetworkWriter networkWriter = new NetworkWriter();
+      networkWriter.Write((short)0);
+      networkWriter.Write((short)5);
+      networkWriter.WritePackedUInt32((uint)kCmdCmdRequestSkip);
+      networkWriter.Write(GetComponent<NetworkIdentity>().netId);
+      networkWriter.Write(_characterMasterGO);
+      SendCommandInternal(networkWriter, 0, "CmdRequestSkip");
+    }
+
+    private static int kCmdCmdRequestSkip;
   }
 }

@@ -11,6 +11,64 @@ namespace NS_KingKombatArena
 {
     public class NetworkedGameModeManager : NetworkBehaviour
     {
+        static NetworkedGameModeManager()
+        {
+            // Commands
+            NetworkedGameModeManager.kCmdCmdSendNetworkedGameModeData = 2017462456;
+            NetworkedGameModeManager.kCmdCmdSendPopUpText = -770569705;
+            NetworkedGameModeManager.kCmdCmdSpawnAboveHeadFX = -447224048;
+            NetworkedGameModeManager.kCmdCmdPlayExclusiveAnnouncerSoundEvent = -909686944;
+            NetworkedGameModeManager.kCmdCmdPlayAnnouncerGameOverSound = 1042403504;
+            NetworkedGameModeManager.kCmdCmdPlayMusicEvent = 1301002531;
+            NetworkedGameModeManager.kCmdCmdPlayAnnouncerSoundEvent = -902627184;
+            NetworkedGameModeManager.kCmdCmdPlaySoundEvent = 1194658843;
+            NetworkedGameModeManager.kCmdCmdSetCurrentMusic = -1782053972;
+            NetworkedGameModeManager.kCmdCmdForceSpectateBody = -1873579388;
+            NetworkBehaviour.RegisterCommandDelegate(typeof(NetworkedGameModeManager), NetworkedGameModeManager.kCmdCmdSendNetworkedGameModeData, new NetworkBehaviour.CmdDelegate(NetworkedGameModeManager.InvokeCmdCmdSendNetworkedGameModeData));
+            NetworkBehaviour.RegisterCommandDelegate(typeof(NetworkedGameModeManager), NetworkedGameModeManager.kCmdCmdSendPopUpText, new NetworkBehaviour.CmdDelegate(NetworkedGameModeManager.InvokeCmdCmdSendPopUpText));
+            NetworkBehaviour.RegisterCommandDelegate(typeof(NetworkedGameModeManager), NetworkedGameModeManager.kCmdCmdSpawnAboveHeadFX, new NetworkBehaviour.CmdDelegate(NetworkedGameModeManager.InvokeCmdCmdSpawnAboveHeadFX));
+            NetworkBehaviour.RegisterCommandDelegate(typeof(NetworkedGameModeManager), NetworkedGameModeManager.kCmdCmdPlayExclusiveAnnouncerSoundEvent, new NetworkBehaviour.CmdDelegate(NetworkedGameModeManager.InvokeCmdCmdPlayExclusiveAnnouncerSoundEvent));
+            NetworkBehaviour.RegisterCommandDelegate(typeof(NetworkedGameModeManager), NetworkedGameModeManager.kCmdCmdPlayAnnouncerGameOverSound, new NetworkBehaviour.CmdDelegate(NetworkedGameModeManager.InvokeCmdCmdPlayAnnouncerGameOverSound));
+            NetworkBehaviour.RegisterCommandDelegate(typeof(NetworkedGameModeManager), NetworkedGameModeManager.kCmdCmdPlayMusicEvent, new NetworkBehaviour.CmdDelegate(NetworkedGameModeManager.InvokeCmdCmdPlayMusicEvent));
+            NetworkBehaviour.RegisterCommandDelegate(typeof(NetworkedGameModeManager), NetworkedGameModeManager.kCmdCmdPlayAnnouncerSoundEvent, new NetworkBehaviour.CmdDelegate(NetworkedGameModeManager.InvokeCmdCmdPlayAnnouncerSoundEvent));
+            NetworkBehaviour.RegisterCommandDelegate(typeof(NetworkedGameModeManager), NetworkedGameModeManager.kCmdCmdPlaySoundEvent, new NetworkBehaviour.CmdDelegate(NetworkedGameModeManager.InvokeCmdCmdPlaySoundEvent));
+            NetworkBehaviour.RegisterCommandDelegate(typeof(NetworkedGameModeManager), NetworkedGameModeManager.kCmdCmdSetCurrentMusic, new NetworkBehaviour.CmdDelegate(NetworkedGameModeManager.InvokeCmdCmdSetCurrentMusic));
+            NetworkBehaviour.RegisterCommandDelegate(typeof(NetworkedGameModeManager), NetworkedGameModeManager.kCmdCmdForceSpectateBody, new NetworkBehaviour.CmdDelegate(NetworkedGameModeManager.InvokeCmdCmdForceSpectateBody));
+
+            // RPCs
+            NetworkedGameModeManager.kRpcRpcSendNetworkedGameModeData = 1704664477;
+            NetworkedGameModeManager.kRpcRpcSendPopUpText = -10526122;
+            NetworkedGameModeManager.kRpcRpcSpawnAboveHeadFX = 1592077467;
+            NetworkedGameModeManager.kRpcRpcPlayExclusiveAnnouncerSoundEvent = 1742911799;
+            NetworkedGameModeManager.kRpcRpcPlayAnnouncerGameOverSound = -1455661973;
+            NetworkedGameModeManager.kRpcRpcPlayMusicEvent = -2031535624;
+            NetworkedGameModeManager.kRpcRpcPlayAnnouncerSoundEvent = 797921737;
+            NetworkedGameModeManager.kRpcRpcPlaySoundEvent = 817487496;
+            NetworkedGameModeManager.kRpcRpcSetCurrentMusic = -1077455579;
+            NetworkedGameModeManager.kRpcRpcForceSpectateBody = -359449403;
+            NetworkedGameModeManager.kRpcRpcSendItemAndEquipmentBans = -1801621453;
+            NetworkedGameModeManager.kRpcRpcAllPlayVideoClip = 1121659069;
+            NetworkedGameModeManager.kRpcRpcResetRerolls = -1819090343;
+            NetworkedGameModeManager.kRpcRpcNotifyGrantLunarCoins = 85444286;
+            NetworkBehaviour.RegisterRpcDelegate(typeof(NetworkedGameModeManager), NetworkedGameModeManager.kRpcRpcSendNetworkedGameModeData, new NetworkBehaviour.CmdDelegate(NetworkedGameModeManager.InvokeRpcRpcSendNetworkedGameModeData));
+            NetworkBehaviour.RegisterRpcDelegate(typeof(NetworkedGameModeManager), NetworkedGameModeManager.kRpcRpcSendPopUpText, new NetworkBehaviour.CmdDelegate(NetworkedGameModeManager.InvokeRpcRpcSendPopUpText));
+            NetworkBehaviour.RegisterRpcDelegate(typeof(NetworkedGameModeManager), NetworkedGameModeManager.kRpcRpcSpawnAboveHeadFX, new NetworkBehaviour.CmdDelegate(NetworkedGameModeManager.InvokeRpcRpcSpawnAboveHeadFX));
+            NetworkBehaviour.RegisterRpcDelegate(typeof(NetworkedGameModeManager), NetworkedGameModeManager.kRpcRpcPlayExclusiveAnnouncerSoundEvent, new NetworkBehaviour.CmdDelegate(NetworkedGameModeManager.InvokeRpcRpcPlayExclusiveAnnouncerSoundEvent));
+            NetworkBehaviour.RegisterRpcDelegate(typeof(NetworkedGameModeManager), NetworkedGameModeManager.kRpcRpcPlayAnnouncerGameOverSound, new NetworkBehaviour.CmdDelegate(NetworkedGameModeManager.InvokeRpcRpcPlayAnnouncerGameOverSound));
+            NetworkBehaviour.RegisterRpcDelegate(typeof(NetworkedGameModeManager), NetworkedGameModeManager.kRpcRpcPlayMusicEvent, new NetworkBehaviour.CmdDelegate(NetworkedGameModeManager.InvokeRpcRpcPlayMusicEvent));
+            NetworkBehaviour.RegisterRpcDelegate(typeof(NetworkedGameModeManager), NetworkedGameModeManager.kRpcRpcPlayAnnouncerSoundEvent, new NetworkBehaviour.CmdDelegate(NetworkedGameModeManager.InvokeRpcRpcPlayAnnouncerSoundEvent));
+            NetworkBehaviour.RegisterRpcDelegate(typeof(NetworkedGameModeManager), NetworkedGameModeManager.kRpcRpcPlaySoundEvent, new NetworkBehaviour.CmdDelegate(NetworkedGameModeManager.InvokeRpcRpcPlaySoundEvent));
+            NetworkBehaviour.RegisterRpcDelegate(typeof(NetworkedGameModeManager), NetworkedGameModeManager.kRpcRpcSetCurrentMusic, new NetworkBehaviour.CmdDelegate(NetworkedGameModeManager.InvokeRpcRpcSetCurrentMusic));
+            NetworkBehaviour.RegisterRpcDelegate(typeof(NetworkedGameModeManager), NetworkedGameModeManager.kRpcRpcForceSpectateBody, new NetworkBehaviour.CmdDelegate(NetworkedGameModeManager.InvokeRpcRpcForceSpectateBody));
+            NetworkBehaviour.RegisterRpcDelegate(typeof(NetworkedGameModeManager), NetworkedGameModeManager.kRpcRpcSendItemAndEquipmentBans, new NetworkBehaviour.CmdDelegate(NetworkedGameModeManager.InvokeRpcRpcSendItemAndEquipmentBans));
+            NetworkBehaviour.RegisterRpcDelegate(typeof(NetworkedGameModeManager), NetworkedGameModeManager.kRpcRpcAllPlayVideoClip, new NetworkBehaviour.CmdDelegate(NetworkedGameModeManager.InvokeRpcRpcAllPlayVideoClip));
+            NetworkBehaviour.RegisterRpcDelegate(typeof(NetworkedGameModeManager), NetworkedGameModeManager.kRpcRpcResetRerolls, new NetworkBehaviour.CmdDelegate(NetworkedGameModeManager.InvokeRpcRpcResetRerolls));
+            NetworkBehaviour.RegisterRpcDelegate(typeof(NetworkedGameModeManager), NetworkedGameModeManager.kRpcRpcNotifyGrantLunarCoins, new NetworkBehaviour.CmdDelegate(NetworkedGameModeManager.InvokeRpcRpcNotifyGrantLunarCoins));
+
+            // Network CRC
+            NetworkCRC.RegisterBehaviour("NetworkedGameModeManager", 0);
+        }
+
         const float DATA_SEND_INTERVAL = 0.5f;
         float m_dataSendTimer;
 
@@ -511,5 +569,838 @@ namespace NS_KingKombatArena
 
             Chat.AddMessage(Util.GenerateColoredString($"You earned {lunarCoinCount} lunar coins!", ColorCatalog.GetColor(ColorCatalog.ColorIndex.LunarCoin)));
         }
+
+        #region Reflection Functions
+        protected static void InvokeCmdCmdSendNetworkedGameModeData(NetworkBehaviour obj, NetworkReader reader)
+        {
+            if (!NetworkServer.active)
+            {
+                Debug.LogError("Command CmdSendNetworkedGameModeData called on client.");
+                return;
+            }
+            ((NetworkedGameModeManager)obj).CmdSendNetworkedGameModeData(ReadNetworkedGameModeData(reader));
+        }
+        protected static void InvokeCmdCmdSendPopUpText(NetworkBehaviour obj, NetworkReader reader)
+        {
+            if (!NetworkServer.active)
+            {
+                Debug.LogError("Command CmdSendPopUpText called on client.");
+                return;
+            }
+            ((NetworkedGameModeManager)obj).CmdSendPopUpText(reader.ReadString());
+        }
+        protected static void InvokeCmdCmdSpawnAboveHeadFX(NetworkBehaviour obj, NetworkReader reader)
+        {
+            if (!NetworkServer.active)
+            {
+                Debug.LogError("Command CmdSpawnAboveHeadFX called on client.");
+                return;
+            }
+            ((NetworkedGameModeManager)obj).CmdSpawnAboveHeadFX(reader.ReadGameObject(), reader.ReadString(), reader.ReadSingle());
+        }
+        protected static void InvokeCmdCmdPlayExclusiveAnnouncerSoundEvent(NetworkBehaviour obj, NetworkReader reader)
+        {
+            if (!NetworkServer.active)
+            {
+                Debug.LogError("Command CmdPlayExclusiveAnnouncerSoundEvent called on client.");
+                return;
+            }
+            ((NetworkedGameModeManager)obj).CmdPlayExclusiveAnnouncerSoundEvent(reader.ReadGameObject(), reader.ReadPackedUInt32());
+        }
+        protected static void InvokeCmdCmdPlayAnnouncerGameOverSound(NetworkBehaviour obj, NetworkReader reader)
+        {
+            if (!NetworkServer.active)
+            {
+                Debug.LogError("Command CmdPlayAnnouncerGameOverSound called on client.");
+                return;
+            }
+            ((NetworkedGameModeManager)obj).CmdPlayAnnouncerGameOverSound(reader.ReadGameObject());
+        }
+        protected static void InvokeCmdCmdPlayMusicEvent(NetworkBehaviour obj, NetworkReader reader)
+        {
+            if (!NetworkServer.active)
+            {
+                Debug.LogError("Command CmdPlayMusicEvent called on client.");
+                return;
+            }
+            ((NetworkedGameModeManager)obj).CmdPlayMusicEvent(reader.ReadGameObject(), reader.ReadPackedUInt32());
+        }
+        protected static void InvokeCmdCmdPlayAnnouncerSoundEvent(NetworkBehaviour obj, NetworkReader reader)
+        {
+            if (!NetworkServer.active)
+            {
+                Debug.LogError("Command CmdPlayAnnouncerSoundEvent called on client.");
+                return;
+            }
+            ((NetworkedGameModeManager)obj).CmdPlayAnnouncerSoundEvent(reader.ReadPackedUInt32());
+        }
+        protected static void InvokeCmdCmdPlaySoundEvent(NetworkBehaviour obj, NetworkReader reader)
+        {
+            if (!NetworkServer.active)
+            {
+                Debug.LogError("Command CmdPlaySoundEvent called on client.");
+                return;
+            }
+            ((NetworkedGameModeManager)obj).CmdPlaySoundEvent(reader.ReadGameObject(), reader.ReadPackedUInt32());
+        }
+        protected static void InvokeCmdCmdSetCurrentMusic(NetworkBehaviour obj, NetworkReader reader)
+        {
+            if (!NetworkServer.active)
+            {
+                Debug.LogError("Command CmdSetCurrentMusic called on client.");
+                return;
+            }
+            ((NetworkedGameModeManager)obj).CmdSetCurrentMusic(reader.ReadPackedUInt32());
+        }
+        protected static void InvokeCmdCmdForceSpectateBody(NetworkBehaviour obj, NetworkReader reader)
+        {
+            if (!NetworkServer.active)
+            {
+                Debug.LogError("Command CmdForceSpectateBody called on client.");
+                return;
+            }
+            ((NetworkedGameModeManager)obj).CmdForceSpectateBody(reader.ReadGameObject(), reader.ReadBoolean());
+        }
+        public void CallCmdSendNetworkedGameModeData(NetworkedGameModeData dataToSend)
+        {
+            if (!NetworkClient.active)
+            {
+                Debug.LogError("Command function CmdSendNetworkedGameModeData called on server.");
+                return;
+            }
+
+            if (isServer)
+            {
+                CmdSendNetworkedGameModeData(dataToSend);
+                return;
+            }
+
+            NetworkWriter networkWriter = new NetworkWriter();
+            networkWriter.Write((short)0);
+            networkWriter.Write((short)5);
+            networkWriter.WritePackedUInt32((uint)kCmdCmdSendNetworkedGameModeData);
+            networkWriter.Write(GetComponent<NetworkIdentity>().netId);
+            WriteNetworkedGameModeData(networkWriter, dataToSend);
+            SendCommandInternal(networkWriter, 0, "CmdSendNetworkedGameModeData");
+        }
+        public void CallCmdSendPopUpText(string popUpText)
+        {
+            if (!NetworkClient.active)
+            {
+                Debug.LogError("Command function CmdSendPopUpText called on server.");
+                return;
+            }
+
+            if (isServer)
+            {
+                CmdSendPopUpText(popUpText);
+                return;
+            }
+
+            NetworkWriter networkWriter = new NetworkWriter();
+            networkWriter.Write((short)0);
+            networkWriter.Write((short)5);
+            networkWriter.WritePackedUInt32((uint)kCmdCmdSendPopUpText);
+            networkWriter.Write(GetComponent<NetworkIdentity>().netId);
+            networkWriter.Write(popUpText);
+            SendCommandInternal(networkWriter, 0, "CmdSendPopUpText");
+        }
+        public void CallCmdSpawnAboveHeadFX(GameObject winnerBodyGO, string fxToSpawnName, float duration)
+        {
+            if (!NetworkClient.active)
+            {
+                Debug.LogError("Command function CmdSpawnAboveHeadFX called on server.");
+                return;
+            }
+
+            if (isServer)
+            {
+                CmdSpawnAboveHeadFX(winnerBodyGO, fxToSpawnName, duration);
+                return;
+            }
+
+            NetworkWriter networkWriter = new NetworkWriter();
+            networkWriter.Write((short)0);
+            networkWriter.Write((short)5);
+            networkWriter.WritePackedUInt32((uint)kCmdCmdSpawnAboveHeadFX);
+            networkWriter.Write(GetComponent<NetworkIdentity>().netId);
+            networkWriter.Write(winnerBodyGO);
+            networkWriter.Write(fxToSpawnName);
+            networkWriter.Write(duration);
+            SendCommandInternal(networkWriter, 0, "CmdSpawnAboveHeadFX");
+        }
+        public void CallCmdPlayExclusiveAnnouncerSoundEvent(GameObject bodyGO, uint soundID)
+        {
+            if (!NetworkClient.active)
+            {
+                Debug.LogError("Command function CmdPlayExclusiveAnnouncerSoundEvent called on server.");
+                return;
+            }
+
+            if (isServer)
+            {
+                CmdPlayExclusiveAnnouncerSoundEvent(bodyGO, soundID);
+                return;
+            }
+
+            NetworkWriter networkWriter = new NetworkWriter();
+            networkWriter.Write((short)0);
+            networkWriter.Write((short)5);
+            networkWriter.WritePackedUInt32((uint)kCmdCmdPlayExclusiveAnnouncerSoundEvent);
+            networkWriter.Write(GetComponent<NetworkIdentity>().netId);
+            networkWriter.Write(bodyGO);
+            networkWriter.WritePackedUInt32(soundID);
+            SendCommandInternal(networkWriter, 0, "CmdPlayExclusiveAnnouncerSoundEvent");
+        }
+        public void CallCmdPlayAnnouncerGameOverSound(GameObject winnerBodyGO)
+        {
+            if (!NetworkClient.active)
+            {
+                Debug.LogError("Command function CmdPlayAnnouncerGameOverSound called on server.");
+                return;
+            }
+
+            if (isServer)
+            {
+                CmdPlayAnnouncerGameOverSound(winnerBodyGO);
+                return;
+            }
+
+            NetworkWriter networkWriter = new NetworkWriter();
+            networkWriter.Write((short)0);
+            networkWriter.Write((short)5);
+            networkWriter.WritePackedUInt32((uint)kCmdCmdPlayAnnouncerGameOverSound);
+            networkWriter.Write(GetComponent<NetworkIdentity>().netId);
+            networkWriter.Write(winnerBodyGO);
+            SendCommandInternal(networkWriter, 0, "CmdPlayAnnouncerGameOverSound");
+        }
+        public void CallCmdPlayMusicEvent(GameObject soundSourceGO, uint soundIDToPlay)
+        {
+            if (!NetworkClient.active)
+            {
+                Debug.LogError("Command function CmdPlayMusicEvent called on server.");
+                return;
+            }
+
+            if (isServer)
+            {
+                CmdPlayMusicEvent(soundSourceGO, soundIDToPlay);
+                return;
+            }
+
+            NetworkWriter networkWriter = new NetworkWriter();
+            networkWriter.Write((short)0);
+            networkWriter.Write((short)5);
+            networkWriter.WritePackedUInt32((uint)kCmdCmdPlayMusicEvent);
+            networkWriter.Write(GetComponent<NetworkIdentity>().netId);
+            networkWriter.Write(soundSourceGO);
+            networkWriter.WritePackedUInt32(soundIDToPlay);
+            SendCommandInternal(networkWriter, 0, "CmdPlayMusicEvent");
+        }
+        public void CallCmdPlayAnnouncerSoundEvent(uint soundIDToPlay)
+        {
+            if (!NetworkClient.active)
+            {
+                Debug.LogError("Command function CmdPlayAnnouncerSoundEvent called on server.");
+                return;
+            }
+
+            if (isServer)
+            {
+                CmdPlayAnnouncerSoundEvent(soundIDToPlay);
+                return;
+            }
+
+            NetworkWriter networkWriter = new NetworkWriter();
+            networkWriter.Write((short)0);
+            networkWriter.Write((short)5);
+            networkWriter.WritePackedUInt32((uint)kCmdCmdPlayAnnouncerSoundEvent);
+            networkWriter.Write(GetComponent<NetworkIdentity>().netId);
+            networkWriter.WritePackedUInt32(soundIDToPlay);
+            SendCommandInternal(networkWriter, 0, "CmdPlayAnnouncerSoundEvent");
+        }
+        public void CallCmdPlaySoundEvent(GameObject soundSourceGO, uint soundIDToPlay)
+        {
+            if (!NetworkClient.active)
+            {
+                Debug.LogError("Command function CmdPlaySoundEvent called on server.");
+                return;
+            }
+
+            if (isServer)
+            {
+                CmdPlaySoundEvent(soundSourceGO, soundIDToPlay);
+                return;
+            }
+
+            NetworkWriter networkWriter = new NetworkWriter();
+            networkWriter.Write((short)0);
+            networkWriter.Write((short)5);
+            networkWriter.WritePackedUInt32((uint)kCmdCmdPlaySoundEvent);
+            networkWriter.Write(GetComponent<NetworkIdentity>().netId);
+            networkWriter.Write(soundSourceGO);
+            networkWriter.WritePackedUInt32(soundIDToPlay);
+            SendCommandInternal(networkWriter, 0, "CmdPlaySoundEvent");
+        }
+        public void CallCmdSetCurrentMusic(uint musicSoundID)
+        {
+            if (!NetworkClient.active)
+            {
+                Debug.LogError("Command function CmdSetCurrentMusic called on server.");
+                return;
+            }
+
+            if (isServer)
+            {
+                CmdSetCurrentMusic(musicSoundID);
+                return;
+            }
+
+            NetworkWriter networkWriter = new NetworkWriter();
+            networkWriter.Write((short)0);
+            networkWriter.Write((short)5);
+            networkWriter.WritePackedUInt32((uint)kCmdCmdSetCurrentMusic);
+            networkWriter.Write(GetComponent<NetworkIdentity>().netId);
+            networkWriter.WritePackedUInt32(musicSoundID);
+            SendCommandInternal(networkWriter, 0, "CmdSetCurrentMusic");
+        }
+        public void CallCmdForceSpectateBody(GameObject bodyGO, bool doSpectate)
+        {
+            if (!NetworkClient.active)
+            {
+                Debug.LogError("Command function CmdForceSpectateBody called on server.");
+                return;
+            }
+
+            if (isServer)
+            {
+                CmdForceSpectateBody(bodyGO, doSpectate);
+                return;
+            }
+
+            NetworkWriter networkWriter = new NetworkWriter();
+            networkWriter.Write((short)0);
+            networkWriter.Write((short)5);
+            networkWriter.WritePackedUInt32((uint)kCmdCmdForceSpectateBody);
+            networkWriter.Write(GetComponent<NetworkIdentity>().netId);
+            networkWriter.Write(bodyGO);
+            networkWriter.Write(doSpectate);
+            SendCommandInternal(networkWriter, 0, "CmdForceSpectateBody");
+        }
+        protected static void InvokeRpcRpcSendNetworkedGameModeData(NetworkBehaviour obj, NetworkReader reader)
+        {
+            if (!NetworkClient.active)
+            {
+                Debug.LogError("RPC RpcSendNetworkedGameModeData called on server.");
+            }
+            else
+            {
+                ((NetworkedGameModeManager)obj).RpcSendNetworkedGameModeData(ReadNetworkedGameModeData(reader));
+            }
+        }
+        protected static void InvokeRpcRpcSendPopUpText(NetworkBehaviour obj, NetworkReader reader)
+        {
+            if (!NetworkClient.active)
+            {
+                Debug.LogError("RPC RpcSendPopUpText called on server.");
+            }
+            else
+            {
+                ((NetworkedGameModeManager)obj).RpcSendPopUpText(reader.ReadString());
+            }
+        }
+        protected static void InvokeRpcRpcSpawnAboveHeadFX(NetworkBehaviour obj, NetworkReader reader)
+        {
+            if (!NetworkClient.active)
+            {
+                Debug.LogError("RPC RpcSpawnAboveHeadFX called on server.");
+            }
+            else
+            {
+                ((NetworkedGameModeManager)obj).RpcSpawnAboveHeadFX(reader.ReadGameObject(), reader.ReadString(), reader.ReadSingle());
+            }
+        }
+        protected static void InvokeRpcRpcPlayExclusiveAnnouncerSoundEvent(NetworkBehaviour obj, NetworkReader reader)
+        {
+            if (!NetworkClient.active)
+            {
+                Debug.LogError("RPC RpcPlayExclusiveAnnouncerSoundEvent called on server.");
+            }
+            else
+            {
+                ((NetworkedGameModeManager)obj).RpcPlayExclusiveAnnouncerSoundEvent(reader.ReadGameObject(), reader.ReadPackedUInt32());
+            }
+        }
+        protected static void InvokeRpcRpcPlayAnnouncerGameOverSound(NetworkBehaviour obj, NetworkReader reader)
+        {
+            if (!NetworkClient.active)
+            {
+                Debug.LogError("RPC RpcPlayAnnouncerGameOverSound called on server.");
+            }
+            else
+            {
+                ((NetworkedGameModeManager)obj).RpcPlayAnnouncerGameOverSound(reader.ReadGameObject());
+            }
+        }
+        protected static void InvokeRpcRpcPlayMusicEvent(NetworkBehaviour obj, NetworkReader reader)
+        {
+            if (!NetworkClient.active)
+            {
+                Debug.LogError("RPC RpcPlayMusicEvent called on server.");
+            }
+            else
+            {
+                ((NetworkedGameModeManager)obj).RpcPlayMusicEvent(reader.ReadGameObject(), reader.ReadPackedUInt32());
+            }
+        }
+        protected static void InvokeRpcRpcPlayAnnouncerSoundEvent(NetworkBehaviour obj, NetworkReader reader)
+        {
+            if (!NetworkClient.active)
+            {
+                Debug.LogError("RPC RpcPlayAnnouncerSoundEvent called on server.");
+            }
+            else
+            {
+                ((NetworkedGameModeManager)obj).RpcPlayAnnouncerSoundEvent(reader.ReadPackedUInt32());
+            }
+        }
+        protected static void InvokeRpcRpcPlaySoundEvent(NetworkBehaviour obj, NetworkReader reader)
+        {
+            if (!NetworkClient.active)
+            {
+                Debug.LogError("RPC RpcPlaySoundEvent called on server.");
+            }
+            else
+            {
+                ((NetworkedGameModeManager)obj).RpcPlaySoundEvent(reader.ReadGameObject(), reader.ReadPackedUInt32());
+            }
+        }
+        protected static void InvokeRpcRpcSetCurrentMusic(NetworkBehaviour obj, NetworkReader reader)
+        {
+            if (!NetworkClient.active)
+            {
+                Debug.LogError("RPC RpcSetCurrentMusic called on server.");
+            }
+            else
+            {
+                ((NetworkedGameModeManager)obj).RpcSetCurrentMusic(reader.ReadPackedUInt32());
+            }
+        }
+        protected static void InvokeRpcRpcForceSpectateBody(NetworkBehaviour obj, NetworkReader reader)
+        {
+            if (!NetworkClient.active)
+            {
+                Debug.LogError("RPC RpcForceSpectateBody called on server.");
+            }
+            else
+            {
+                ((NetworkedGameModeManager)obj).RpcForceSpectateBody(reader.ReadGameObject(), reader.ReadBoolean());
+            }
+        }
+        protected static void InvokeRpcRpcSendItemAndEquipmentBans(NetworkBehaviour obj, NetworkReader reader)
+        {
+            if (!NetworkClient.active)
+            {
+                Debug.LogError("RPC RpcSendItemAndEquipmentBans called on server.");
+            }
+            else
+            {
+                ((NetworkedGameModeManager)obj).RpcSendItemAndEquipmentBans(reader.ReadString());
+            }
+        }
+        protected static void InvokeRpcRpcAllPlayVideoClip(NetworkBehaviour obj, NetworkReader reader)
+        {
+            if (!NetworkClient.active)
+            {
+                Debug.LogError("RPC RpcAllPlayVideoClip called on server.");
+            }
+            else
+            {
+                ((NetworkedGameModeManager)obj).RpcAllPlayVideoClip(reader.ReadString());
+            }
+        }
+        protected static void InvokeRpcRpcResetRerolls(NetworkBehaviour obj, NetworkReader reader)
+        {
+            if (!NetworkClient.active)
+            {
+                Debug.LogError("RPC RpcResetRerolls called on server.");
+            }
+            else
+            {
+                ((NetworkedGameModeManager)obj).RpcResetRerolls();
+            }
+        }
+        protected static void InvokeRpcRpcNotifyGrantLunarCoins(NetworkBehaviour obj, NetworkReader reader)
+        {
+            if (!NetworkClient.active)
+            {
+                Debug.LogError("RPC RpcNotifyGrantLunarCoins called on server.");
+            }
+            else
+            {
+                ((NetworkedGameModeManager)obj).RpcNotifyGrantLunarCoins(reader.ReadGameObject(), (int)reader.ReadPackedUInt32());
+            }
+        }
+        public void CallRpcSendNetworkedGameModeData(NetworkedGameModeData dataToReceive)
+        {
+            if (!NetworkServer.active)
+            {
+                Debug.LogError("RPC Function RpcSendNetworkedGameModeData called on client.");
+                return;
+            }
+            NetworkWriter networkWriter = new NetworkWriter();
+            networkWriter.Write((short)0);
+            networkWriter.Write((short)2);
+            networkWriter.WritePackedUInt32((uint)kRpcRpcSendNetworkedGameModeData);
+            networkWriter.Write(GetComponent<NetworkIdentity>().netId);
+            WriteNetworkedGameModeData(networkWriter, dataToReceive);
+            SendRPCInternal(networkWriter, 0, "RpcSendNetworkedGameModeData");
+        }
+        public void CallRpcSendPopUpText(string popUpText)
+        {
+            if (!NetworkServer.active)
+            {
+                Debug.LogError("RPC Function RpcSendPopUpText called on client.");
+                return;
+            }
+            NetworkWriter networkWriter = new NetworkWriter();
+            networkWriter.Write((short)0);
+            networkWriter.Write((short)2);
+            networkWriter.WritePackedUInt32((uint)kRpcRpcSendPopUpText);
+            networkWriter.Write(GetComponent<NetworkIdentity>().netId);
+            networkWriter.Write(popUpText);
+            SendRPCInternal(networkWriter, 0, "RpcSendPopUpText");
+        }
+        public void CallRpcSpawnAboveHeadFX(GameObject winnerBodyGO, string fxToSpawnName, float duration)
+        {
+            if (!NetworkServer.active)
+            {
+                Debug.LogError("RPC Function RpcSpawnAboveHeadFX called on client.");
+                return;
+            }
+            NetworkWriter networkWriter = new NetworkWriter();
+            networkWriter.Write((short)0);
+            networkWriter.Write((short)2);
+            networkWriter.WritePackedUInt32((uint)kRpcRpcSpawnAboveHeadFX);
+            networkWriter.Write(GetComponent<NetworkIdentity>().netId);
+            networkWriter.Write(winnerBodyGO);
+            networkWriter.Write(fxToSpawnName);
+            networkWriter.Write(duration);
+            SendRPCInternal(networkWriter, 0, "RpcSpawnAboveHeadFX");
+        }
+        public void CallRpcPlayExclusiveAnnouncerSoundEvent(GameObject bodyGO, uint soundID)
+        {
+            if (!NetworkServer.active)
+            {
+                Debug.LogError("RPC Function RpcPlayExclusiveAnnouncerSoundEvent called on client.");
+                return;
+            }
+            NetworkWriter networkWriter = new NetworkWriter();
+            networkWriter.Write((short)0);
+            networkWriter.Write((short)2);
+            networkWriter.WritePackedUInt32((uint)kRpcRpcPlayExclusiveAnnouncerSoundEvent);
+            networkWriter.Write(GetComponent<NetworkIdentity>().netId);
+            networkWriter.Write(bodyGO);
+            networkWriter.WritePackedUInt32(soundID);
+            SendRPCInternal(networkWriter, 0, "RpcPlayExclusiveAnnouncerSoundEvent");
+        }
+        public void CallRpcPlayAnnouncerGameOverSound(GameObject winnerBodyGO)
+        {
+            if (!NetworkServer.active)
+            {
+                Debug.LogError("RPC Function RpcPlayAnnouncerGameOverSound called on client.");
+                return;
+            }
+            NetworkWriter networkWriter = new NetworkWriter();
+            networkWriter.Write((short)0);
+            networkWriter.Write((short)2);
+            networkWriter.WritePackedUInt32((uint)kRpcRpcPlayAnnouncerGameOverSound);
+            networkWriter.Write(GetComponent<NetworkIdentity>().netId);
+            networkWriter.Write(winnerBodyGO);
+            SendRPCInternal(networkWriter, 0, "RpcPlayAnnouncerGameOverSound");
+        }
+        public void CallRpcPlayMusicEvent(GameObject soundSourceGO, uint soundIDToPlay)
+        {
+            if (!NetworkServer.active)
+            {
+                Debug.LogError("RPC Function RpcPlayMusicEvent called on client.");
+                return;
+            }
+            NetworkWriter networkWriter = new NetworkWriter();
+            networkWriter.Write((short)0);
+            networkWriter.Write((short)2);
+            networkWriter.WritePackedUInt32((uint)kRpcRpcPlayMusicEvent);
+            networkWriter.Write(GetComponent<NetworkIdentity>().netId);
+            networkWriter.Write(soundSourceGO);
+            networkWriter.WritePackedUInt32(soundIDToPlay);
+            SendRPCInternal(networkWriter, 0, "RpcPlayMusicEvent");
+        }
+        public void CallRpcPlayAnnouncerSoundEvent(uint soundIDToPlay)
+        {
+            if (!NetworkServer.active)
+            {
+                Debug.LogError("RPC Function RpcPlayAnnouncerSoundEvent called on client.");
+                return;
+            }
+            NetworkWriter networkWriter = new NetworkWriter();
+            networkWriter.Write((short)0);
+            networkWriter.Write((short)2);
+            networkWriter.WritePackedUInt32((uint)kRpcRpcPlayAnnouncerSoundEvent);
+            networkWriter.Write(GetComponent<NetworkIdentity>().netId);
+            networkWriter.WritePackedUInt32(soundIDToPlay);
+            SendRPCInternal(networkWriter, 0, "RpcPlayAnnouncerSoundEvent");
+        }
+        public void CallRpcPlaySoundEvent(GameObject soundSourceGO, uint soundIDToPlay)
+        {
+            if (!NetworkServer.active)
+            {
+                Debug.LogError("RPC Function RpcPlaySoundEvent called on client.");
+                return;
+            }
+            NetworkWriter networkWriter = new NetworkWriter();
+            networkWriter.Write((short)0);
+            networkWriter.Write((short)2);
+            networkWriter.WritePackedUInt32((uint)kRpcRpcPlaySoundEvent);
+            networkWriter.Write(GetComponent<NetworkIdentity>().netId);
+            networkWriter.Write(soundSourceGO);
+            networkWriter.WritePackedUInt32(soundIDToPlay);
+            SendRPCInternal(networkWriter, 0, "RpcPlaySoundEvent");
+        }
+        public void CallRpcSetCurrentMusic(uint musicSoundID)
+        {
+            if (!NetworkServer.active)
+            {
+                Debug.LogError("RPC Function RpcSetCurrentMusic called on client.");
+                return;
+            }
+            NetworkWriter networkWriter = new NetworkWriter();
+            networkWriter.Write((short)0);
+            networkWriter.Write((short)2);
+            networkWriter.WritePackedUInt32((uint)kRpcRpcSetCurrentMusic);
+            networkWriter.Write(GetComponent<NetworkIdentity>().netId);
+            networkWriter.WritePackedUInt32(musicSoundID);
+            SendRPCInternal(networkWriter, 0, "RpcSetCurrentMusic");
+        }
+        public void CallRpcForceSpectateBody(GameObject bodyGO, bool doSpectate)
+        {
+            if (!NetworkServer.active)
+            {
+                Debug.LogError("RPC Function RpcForceSpectateBody called on client.");
+                return;
+            }
+            NetworkWriter networkWriter = new NetworkWriter();
+            networkWriter.Write((short)0);
+            networkWriter.Write((short)2);
+            networkWriter.WritePackedUInt32((uint)kRpcRpcForceSpectateBody);
+            networkWriter.Write(GetComponent<NetworkIdentity>().netId);
+            networkWriter.Write(bodyGO);
+            networkWriter.Write(doSpectate);
+            SendRPCInternal(networkWriter, 0, "RpcForceSpectateBody");
+        }
+        public void CallRpcSendItemAndEquipmentBans(string bannedItemAndEquipmentString)
+        {
+            if (!NetworkServer.active)
+            {
+                Debug.LogError("RPC Function RpcSendItemAndEquipmentBans called on client.");
+                return;
+            }
+            NetworkWriter networkWriter = new NetworkWriter();
+            networkWriter.Write((short)0);
+            networkWriter.Write((short)2);
+            networkWriter.WritePackedUInt32((uint)kRpcRpcSendItemAndEquipmentBans);
+            networkWriter.Write(GetComponent<NetworkIdentity>().netId);
+            networkWriter.Write(bannedItemAndEquipmentString);
+            SendRPCInternal(networkWriter, 0, "RpcSendItemAndEquipmentBans");
+        }
+        public void CallRpcAllPlayVideoClip(string clipName)
+        {
+            if (!NetworkServer.active)
+            {
+                Debug.LogError("RPC Function RpcAllPlayVideoClip called on client.");
+                return;
+            }
+            NetworkWriter networkWriter = new NetworkWriter();
+            networkWriter.Write((short)0);
+            networkWriter.Write((short)2);
+            networkWriter.WritePackedUInt32((uint)kRpcRpcAllPlayVideoClip);
+            networkWriter.Write(GetComponent<NetworkIdentity>().netId);
+            networkWriter.Write(clipName);
+            SendRPCInternal(networkWriter, 0, "RpcAllPlayVideoClip");
+        }
+        public void CallRpcResetRerolls()
+        {
+            if (!NetworkServer.active)
+            {
+                Debug.LogError("RPC Function RpcResetRerolls called on client.");
+                return;
+            }
+            NetworkWriter networkWriter = new NetworkWriter();
+            networkWriter.Write((short)0);
+            networkWriter.Write((short)2);
+            networkWriter.WritePackedUInt32((uint)kRpcRpcResetRerolls);
+            networkWriter.Write(GetComponent<NetworkIdentity>().netId);
+            SendRPCInternal(networkWriter, 0, "RpcResetRerolls");
+        }
+        public void CallRpcNotifyGrantLunarCoins(GameObject characterMasterGO, int lunarCoinCount)
+        {
+            if (!NetworkServer.active)
+            {
+                Debug.LogError("RPC Function RpcNotifyGrantLunarCoins called on client.");
+                return;
+            }
+            NetworkWriter networkWriter = new NetworkWriter();
+            networkWriter.Write((short)0);
+            networkWriter.Write((short)2);
+            networkWriter.WritePackedUInt32((uint)kRpcRpcNotifyGrantLunarCoins);
+            networkWriter.Write(GetComponent<NetworkIdentity>().netId);
+            networkWriter.Write(characterMasterGO);
+            networkWriter.WritePackedUInt32((uint)lunarCoinCount);
+            SendRPCInternal(networkWriter, 0, "RpcNotifyGrantLunarCoins");
+        }
+
+        public static void WriteNetworkedGameModeData(NetworkWriter writer, NetworkedGameModeData value)
+        {
+            writer.Write(value.isBuiltAndReady);
+            KombatArenaRules rules = value.m_cachedKombatArenaRules;
+            writer.WritePackedUInt32((uint)rules.aiCount);
+            writer.WritePackedUInt32((uint)rules.lifeCount);
+            writer.WritePackedUInt32((uint)rules.startingMoney);
+            writer.WritePackedUInt32((uint)rules.rerollCount);
+            writer.WritePackedUInt32((uint)rules.peaceRounds);
+            writer.Write(rules.duelTimeLimit);
+            writer.Write(rules.farmingTimeLimit);
+            writer.Write(rules.lobbyWaitTimeLimit);
+            writer.Write(rules.duelStartImmunityTime);
+            writer.Write(rules.hardAIMult);
+            writer.WritePackedUInt32((uint)rules.farmingDifficulty);
+            writer.Write(rules.config_bannedTraits);
+            writer.Write(value.currentRoundTime);
+            writer.Write(value.currentRoundTimeRatio);
+            writer.WritePackedUInt32((uint)value.currentRound);
+            writer.Write(value.currentStateDisplayName);
+
+            // A null array is sent as an empty one.
+            ParticipantData[] participantDatas = value.participantDatas ?? new ParticipantData[0];
+            writer.Write((ushort)participantDatas.Length);
+            foreach (ParticipantData participantData in participantDatas)
+            {
+                writer.Write(participantData.characterBodyGO);
+                writer.Write(participantData.isAi);
+                writer.Write(participantData.isDeadAndOutOfLives);
+                writer.Write(participantData.m_bestMasterName);
+                writer.WritePackedUInt32((uint)participantData.duelWins);
+                writer.WritePackedUInt32((uint)participantData.duelTotal);
+                writer.WritePackedUInt32(participantData.totalBetMoney);
+                writer.Write(participantData.betMultiplier);
+                writer.WritePackedUInt32((uint)participantData.traitIndex);
+                writer.Write(participantData.traitAssigned);
+                writer.WritePackedUInt32(participantData.totalMoneyEarnt);
+            }
+
+            int[] duelIndexes = value.participantDataDuelIndexes ?? new int[0];
+            writer.Write((ushort)duelIndexes.Length);
+            foreach (int duelIndex in duelIndexes)
+            {
+                writer.WritePackedUInt32((uint)duelIndex);
+            }
+
+            writer.WritePackedUInt32((uint)value.lastWinnerParticipantDataIndex);
+        }
+        public static NetworkedGameModeData ReadNetworkedGameModeData(NetworkReader reader)
+        {
+            // The skip requests are server-only and are not sent.
+            NetworkedGameModeData value = new NetworkedGameModeData();
+            value.isBuiltAndReady = reader.ReadBoolean();
+            value.m_cachedKombatArenaRules = new KombatArenaRules
+            {
+                aiCount = (int)reader.ReadPackedUInt32(),
+                lifeCount = (int)reader.ReadPackedUInt32(),
+                startingMoney = (int)reader.ReadPackedUInt32(),
+                rerollCount = (int)reader.ReadPackedUInt32(),
+                peaceRounds = (int)reader.ReadPackedUInt32(),
+                duelTimeLimit = reader.ReadSingle(),
+                farmingTimeLimit = reader.ReadSingle(),
+                lobbyWaitTimeLimit = reader.ReadSingle(),
+                duelStartImmunityTime = reader.ReadSingle(),
+                hardAIMult = reader.ReadSingle(),
+                farmingDifficulty = (int)reader.ReadPackedUInt32(),
+                config_bannedTraits = reader.ReadString()
+            };
+            value.currentRoundTime = reader.ReadSingle();
+            value.currentRoundTimeRatio = reader.ReadSingle();
+            value.currentRound = (int)reader.ReadPackedUInt32();
+            value.currentStateDisplayName = reader.ReadString();
+
+            value.participantDatas = new ParticipantData[reader.ReadUInt16()];
+            for (int i = 0; i < value.participantDatas.Length; i++)
+            {
+                value.participantDatas[i] = new ParticipantData
+                {
+                    characterBodyGO = reader.ReadGameObject(),
+                    isAi = reader.ReadBoolean(),
+                    isDeadAndOutOfLives = reader.ReadBoolean(),
+                    m_bestMasterName = reader.ReadString(),
+                    duelWins = (int)reader.ReadPackedUInt32(),
+                    duelTotal = (int)reader.ReadPackedUInt32(),
+                    totalBetMoney = reader.ReadPackedUInt32(),
+                    betMultiplier = reader.ReadSingle(),
+                    traitIndex = (int)reader.ReadPackedUInt32(),
+                    traitAssigned = reader.ReadBoolean(),
+                    totalMoneyEarnt = reader.ReadPackedUInt32()
+                };
+            }
+
+            value.participantDataDuelIndexes = new int[reader.ReadUInt16()];
+            for (int i = 0; i < value.participantDataDuelIndexes.Length; i++)
+            {
+                value.participantDataDuelIndexes[i] = (int)reader.ReadPackedUInt32();
+            }
+
+            value.lastWinnerParticipantDataIndex = (int)reader.ReadPackedUInt32();
+            return value;
+        }
+
+        #region Networking
+
+        // dont use
+        public override bool OnSerialize(NetworkWriter writer, bool forceAll)
+        {
+            bool flag = false;
+            return base.OnSerialize(writer, forceAll) || flag;
+        }
+
+        // dont use
+        public override void OnDeserialize(NetworkReader reader, bool initialState)
+        {
+            base.OnDeserialize(reader, initialState);
+        }
+        #endregion
+
+        #endregion
+
+        private static int kCmdCmdSendNetworkedGameModeData;
+        private static int kCmdCmdSendPopUpText;
+        private static int kCmdCmdSpawnAboveHeadFX;
+        private static int kCmdCmdPlayExclusiveAnnouncerSoundEvent;
+        private static int kCmdCmdPlayAnnouncerGameOverSound;
+        private static int kCmdCmdPlayMusicEvent;
+        private static int kCmdCmdPlayAnnouncerSoundEvent;
+        private static int kCmdCmdPlaySoundEvent;
+        private static int kCmdCmdSetCurrentMusic;
+        private static int kCmdCmdForceSpectateBody;
+        private static int kRpcRpcSendNetworkedGameModeData;
+        private static int kRpcRpcSendPopUpText;
+        private static int kRpcRpcSpawnAboveHeadFX;
+        private static int kRpcRpcPlayExclusiveAnnouncerSoundEvent;
+        private static int kRpcRpcPlayAnnouncerGameOverSound;
+        private static int kRpcRpcPlayMusicEvent;
+        private static int kRpcRpcPlayAnnouncerSoundEvent;
+        private static int kRpcRpcPlaySoundEvent;
+        private static int kRpcRpcSetCurrentMusic;
+        private static int kRpcRpcForceSpectateBody;
+        private static int kRpcRpcSendItemAndEquipmentBans;
+        private static int kRpcRpcAllPlayVideoClip;
+        private static int kRpcRpcResetRerolls;
+        private static int kRpcRpcNotifyGrantLunarCoins;
     }
 }

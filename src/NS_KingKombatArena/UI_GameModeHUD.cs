@@ -50,6 +50,102 @@ namespace NS_KingKombatArena
         private Image m_videoImage;
         private VideoClip m_clip_KO;
 
+        /// <summary>
+        /// The VS and pre-farm panels must already sit under TopPanel with their plain names (see
+        /// AddUIElement_Hook). Both have one child per slot, numbered from 0.
+        /// </summary>
+        public UI_GameModeHUD( GameObject newUIGO )
+        {
+            m_uiGO = newUIGO;
+
+            Transform topRightPanel = MainPlugin.FindTransformRecursive( m_uiGO.transform, "TopRightPanel" );
+            m_roundTimeBar = MainPlugin.FindTransformRecursive( topRightPanel, "RoundTimeBar" ).GetComponent<Image>();
+            m_roundTimeText = MainPlugin.FindTransformRecursive( topRightPanel, "RoundTimeText" ).GetComponent<Text>();
+            m_roundCountText = MainPlugin.FindTransformRecursive( topRightPanel, "RoundCountText" ).GetComponent<Text>();
+            m_roundStateTitleText = MainPlugin.FindTransformRecursive( topRightPanel, "TitleText" ).GetComponent<Text>();
+
+            m_duelVSUITransform = MainPlugin.FindTransformRecursive( m_uiGO.transform, "CharacterPreDuelVSInfo_UIGO" );
+            int duelistCount = KingKombatArenaMainPlugin.NUMBER_OF_DUELISTS;
+            m_characterNameTexts = new Text[duelistCount];
+            m_portraitRawImages = new RawImage[duelistCount];
+            m_kdText = new Text[duelistCount];
+            m_traitIcons = new Image[duelistCount];
+            m_inventoryPanels = new Transform[duelistCount];
+            m_itemInventoryDisplays = new ItemInventoryDisplay[duelistCount];
+            for ( int i = 0; i < duelistCount; i++ )
+            {
+                Transform duelistInfo = MainPlugin.FindTransformRecursive( m_duelVSUITransform, "CharacterPreDuelInfo_UIGO_" + i.ToString() );
+                m_characterNameTexts[i] = MainPlugin.FindTransformRecursive( duelistInfo, "TitleText" ).GetComponent<Text>();
+                m_portraitRawImages[i] = MainPlugin.FindTransformRecursive( duelistInfo, "PortraitImage" ).GetComponent<RawImage>();
+                m_kdText[i] = MainPlugin.FindTransformRecursive( duelistInfo, "KDText" ).GetComponent<Text>();
+                m_traitIcons[i] = MainPlugin.FindTransformRecursive( duelistInfo, "TraitIcon" ).GetComponent<Image>();
+                m_inventoryPanels[i] = MainPlugin.FindTransformRecursive( duelistInfo, "InventoryPanel" );
+                m_itemInventoryDisplays[i] = SetupInventoryDisplay( m_inventoryPanels[i] );
+            }
+
+            m_preFarmInfoTransform = MainPlugin.FindTransformRecursive( m_uiGO.transform, "PreFarmInfo_UIGO" );
+            m_preFarmChildTransforms = new Transform[NUMBER_OF_MONSTERS_DISPLAYED];
+            m_monsterPortraitRawImages = new RawImage[NUMBER_OF_MONSTERS_DISPLAYED];
+            m_monsterEliteImages = new Image[NUMBER_OF_MONSTERS_DISPLAYED];
+            m_monsterNameTexts = new Text[NUMBER_OF_MONSTERS_DISPLAYED];
+            for ( int i = 0; i < NUMBER_OF_MONSTERS_DISPLAYED; i++ )
+            {
+                m_preFarmChildTransforms[i] = MainPlugin.FindTransformRecursive( m_preFarmInfoTransform, "MonsterInfo_UIGO_" + i.ToString() );
+                m_monsterPortraitRawImages[i] = MainPlugin.FindTransformRecursive( m_preFarmChildTransforms[i], "PortraitImage" ).GetComponent<RawImage>();
+                m_monsterEliteImages[i] = MainPlugin.FindTransformRecursive( m_preFarmChildTransforms[i], "EliteImage" ).GetComponent<Image>();
+                m_monsterNameTexts[i] = MainPlugin.FindTransformRecursive( m_preFarmChildTransforms[i], "TitleText" ).GetComponent<Text>();
+            }
+            m_preFarmRoundCountText = MainPlugin.FindTransformRecursive( m_preFarmInfoTransform, "RoundCountText" ).GetComponent<Text>();
+
+            m_bottomRightPanel = MainPlugin.FindTransformRecursive( m_uiGO.transform, "BottomRightPanel" );
+            m_shopImage = MainPlugin.FindTransformRecursive( m_bottomRightPanel, "ShopImage" ).GetComponent<Image>();
+            m_betImage = MainPlugin.FindTransformRecursive( m_bottomRightPanel, "BetImage" ).GetComponent<Image>();
+            m_disabledBetImage = MainPlugin.FindTransformRecursive( m_bottomRightPanel, "DisabledBetImage" ).GetComponent<Image>();
+
+            m_characterInfoListHolder = MainPlugin.FindTransformRecursive( m_uiGO.transform, "CharacterInfoListHolder" );
+            m_characterInfoList = new List<GameObject>();
+
+            // The player draws into the image's projection material; PlayClip picks the clip.
+            m_videoImage = MainPlugin.FindTransformRecursive( m_uiGO.transform, "VideoImageUIGO" ).GetComponent<Image>();
+            m_videoPlayer = m_videoImage.GetComponent<VideoPlayer>();
+            AssetLoader.LoadAsset( ref m_clip_KO, "KO", KingKombatArenaAssets.LocalAssetBundle );
+        }
+
+        /// <summary>
+        /// The VS panel shows the two chosen duelists while the duel is being prepared. It stays
+        /// hidden while fewer than two could be chosen.
+        /// </summary>
+        private void UpdateDuelVsHUD( NetworkedGameModeData data )
+        {
+            bool showThis = data.IsPreparingDuel() && data.participantDataDuelIndexes.Length == m_characterNameTexts.Length;
+            m_duelVSUITransform.gameObject.SetActive( showThis );
+
+            if ( showThis )
+            {
+                for ( int i = 0; i < m_characterNameTexts.Length; i++ )
+                {
+                    ParticipantData participantData = data.GetDuelingParticipantData( i );
+                    CharacterMaster characterMaster = participantData.GetCharacterMaster();
+                    CharacterBody cb = characterMaster != null ? characterMaster.GetBody() : null;
+                    if ( cb != null )
+                    {
+                        m_portraitRawImages[i].texture = cb.portraitIcon;
+                    }
+                    m_characterNameTexts[i].text = participantData.GetBestMasterName();
+                    m_kdText[i].text = GenerateWinLossText( participantData );
+
+                    Trait trait = TraitBank.GetTrait( participantData.GetTraitIndex() );
+                    m_traitIcons[i].enabled = trait != null;
+                    if ( trait != null )
+                    {
+                        m_traitIcons[i].sprite = trait.GetSpriteIcon();
+                    }
+
+                    m_itemInventoryDisplays[i].SetSubscribedInventory( characterMaster != null ? characterMaster.inventory : null );
+                }
+            }
+        }
+
         public void SetUIActive( bool setActive )
         {
             m_uiGO.SetActive( setActive );
