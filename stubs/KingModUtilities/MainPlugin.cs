@@ -50,6 +50,16 @@ namespace NS_KingModUtilities
             };
         }
 
+        // After every plug-in's Awake: the body prefabs get the added components, so each spawned
+        // body has them all before any of their Awakes runs (and in the same order on every peer).
+        void Start()
+        {
+            foreach (CharacterBody bodyPrefab in BodyCatalog.allBodyPrefabBodyBodyComponents)
+            {
+                s_delegate_ForceAddComponents?.Invoke(bodyPrefab.gameObject);
+            }
+        }
+
         void Update()
         {
             UIManager.Get().DrawElements();

@@ -315,7 +315,13 @@ namespace UnityEngine
         public static void Log(object message) => Console.WriteLine(message);
         public static void LogWarning(object message) => Console.WriteLine("[Warning] " + message);
         public static void LogError(object message) => Console.WriteLine("[Error] " + message);
-        public static void LogException(Exception e) => Console.WriteLine("[Exception] " + e);
+        // Like a collapsed console: the first of each kind in full, later repeats are not printed again.
+        private static readonly HashSet<string> s_loggedExceptions = new HashSet<string>();
+        public static void LogException(Exception e)
+        {
+            if (s_loggedExceptions.Add(e.GetType() + e.StackTrace))
+                Console.WriteLine("[Exception] " + e);
+        }
         public static void LogFormat(string format, params object[] args) => Log(string.Format(format, args));
         public static void LogErrorFormat(string format, params object[] args) => LogError(string.Format(format, args));
     }

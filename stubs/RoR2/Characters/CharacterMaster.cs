@@ -75,6 +75,8 @@ namespace RoR2
             body.SetMaster(this);
             body.SetLoadoutServer(loadout);
             NetworkServer.Spawn(bodyObject);
+            if (playerCharacterMasterController)
+                bodyObject.GetComponent<NetworkIdentity>().AssignClientAuthority(ClientScene.readyConnection);
             return body;
         }
 

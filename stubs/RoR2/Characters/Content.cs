@@ -98,13 +98,15 @@ namespace StandIn
             "MonstersOnShrineUse L,LunarDagger L,LunarBadLuck L,GoldOnHit L,RepeatHeal L,LunarSun L,TitanGoldDuringTP B,RoboBallBuddy B,Knurl B," +
             "BeetleGland B,Pearl B,ShinyPearl B,ScrapYellow B,SprintWisp B,FireballsOnHit B,LightningStrikeOnHit B,BleedOnHitAndExplode B," +
             "ExtraLifeConsumed N,ArtifactKey N,TonicAffliction N,UseAmbientLevel N,CrippleWardOnLevel N,ExtraLifeVoidConsumed N," +
-            "CritGlassesVoid V1,TreasureCacheVoid V1,BleedOnHitVoid V1,ChainLightningVoid V2,MissileVoid V2,ExtraLifeVoid V3,CloverVoid V3";
+            "CritGlassesVoid V1,TreasureCacheVoid V1,BleedOnHitVoid V1,ChainLightningVoid V2,MissileVoid V2,ExtraLifeVoid V3,CloverVoid V3,"+
+            "AncestralIncubator 2,BarrageOnBoss 2,BurnNearby 2,CaptainDefenseMatrix 2,CritHeal 2,DroneWeapons 2,Duplicator 2,ExtraShrineItem 2,ExtraStatsOnLevelUp 2,FreeChest 2,HelpWake 2,ItemDropChanceOnKill 2,LemurianHarness 2,LowerPricedChests 2,MasterBattery 2,MasterCore 2,MinorConstructOnKill 2,MushShot 2,OnLevelUpFreeUnlock 2,PermanentDebuffOnHit 2,PhysicsProjectile 2,RandomEquipmentTrigger 2,RandomlyLunar 2,RegeneratingScrap 2,SkullCounter 2,SpeedBoostPickup 2,TeleportOnLowHealth 2,TempestOnKill 2,TransferDebuffOnHit 2,VoidMegaCrabItem 2,WarCryOnCombat 2,FragileDamageBonusConsumed N,HealingPotionConsumed N,LowerPricedChestsConsumed N,RegeneratingScrapConsumed N,ScrapGreenSuppressed N,ScrapRedSuppressed N,ScrapWhiteSuppressed N,TeleportOnLowHealthConsumed N";
 
         // name, kind: E(quipment) L(unar) A(ffix, boss)
         const string EquipmentTable =
             "CommandMissile E,Fruit E,Blackhole E,Lightning E,BFG E,Cleanse E,Jetpack E,CritOnUse E,DroneBackup E,TeamWarCry E,Gateway E," +
             "Scanner E,Recycle E,QuestVolatileBattery E,Meteor L,BurnNearby L,LunarPotion L,Tonic L,CrippleWard L,AffixRed A,AffixBlue A," +
-            "AffixWhite A,AffixPoison A,AffixHaunted A,AffixLunar A";
+            "AffixWhite A,AffixPoison A,AffixHaunted A,AffixLunar A,"+
+            "BossHunter E,GummyClone E,LunarPortalOnUse E,MultiShopCard E,OrbOnUse E,VendingMachine E,HealAndRevive E,GroundEnemies E,GhostGun E,OrbitalLaser E,SoulCorruptor E,SoulJar E,SpawnAltar E,BossHunterConsumed N,AffixEarth A,AffixSecretSpeed A,AffixVoid A,AffixBead A,AffixAurelionite A,AffixCollective A,AffixDeath A,AffixGold A";
 
         const string BuffTable = "Immune,HiddenInvincibility,ElephantArmorBoost,Cloak,ChakraBuff,RevitalizeBuff";
 
@@ -150,7 +152,7 @@ namespace StandIn
                 def.descriptionToken = "EQUIPMENT_" + p[0].ToUpperInvariant() + "_DESC";
                 def.isLunar = p[1] == "L";
                 def.isBoss = p[1] == "A";
-                def.canDrop = p[1] != "A";
+                def.canDrop = p[1] == "E" || p[1] == "L";
                 def.pickupIconSprite = new Sprite { name = "tex" + p[0] + "Icon" };
                 if (p[1] == "A")
                     Publish(def.passiveBuffDef = NewBuff(p[0], false));
@@ -226,7 +228,7 @@ namespace StandIn
         {
             var go = new GameObject(name + "Body");
             EngineLoop.MarkAsPrefab(go);
-            go.AddComponent<NetworkIdentity>();
+            go.AddComponent<NetworkIdentity>().localPlayerAuthority = true;
             var body = go.AddComponent<CharacterBody>();
             body.baseNameToken = name.ToUpperInvariant() + "_BODY_NAME";
             body.baseMaxHealth = health;

@@ -70,7 +70,6 @@ namespace RoR2.Navigation
         }
 
         public IReadOnlyList<Node> GetNodes() => nodes;
-        public int linkCount => links.Length;
     }
 
     public class NodeGraphNavigationSystem

@@ -30,7 +30,6 @@ namespace RoR2
     {
         public GameObject prefab;
         public EffectIndex index = EffectIndex.Invalid;
-        public string prefabName => prefab != null ? prefab.name : null;
 
         public EffectDef(GameObject prefab)
         {
@@ -41,10 +40,6 @@ namespace RoR2
     public static class EffectCatalog
     {
         private static readonly List<EffectDef> defs = new List<EffectDef>();
-
-        public static int effectCount => defs.Count;
-
-        public static EffectDef GetEffectDef(EffectIndex index) => index >= 0 && (int)index < defs.Count ? defs[(int)index] : null;
 
         public static EffectIndex FindEffectIndexFromPrefab(GameObject prefab)
         {

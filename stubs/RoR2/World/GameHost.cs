@@ -45,8 +45,8 @@ namespace StandIn
         }
 
         // Loads a stage: the run picks the scene (sceneName, or any first stage when null), the scene's objects
-        // appear (terrain, prop holders, zones, node graph, directors) with each local player's HUD, and the next
-        // frame runs Stage.Start, SceneDirector.Start (PopulateScene) and the players' respawns.
+        // appear (terrain, prop holders, zones, node graph, directors), the next frames run Stage.Start,
+        // SceneDirector.Start (PopulateScene) and the players' respawns, and then each local player's HUD appears.
         public static Stage StartStage(string sceneName = null)
         {
             Run run = Run.instance;
@@ -81,12 +81,13 @@ namespace StandIn
             Stage stage = stageObject.AddComponent<Stage>();
             stage.sceneDef = sceneDef;
             NetworkServer.Spawn(stageObject);
+            EngineLoop.Tick();
+            EngineLoop.Tick();
             foreach (NetworkUser user in NetworkUser.readOnlyInstancesList)
             {
                 if (user.isLocalPlayer)
                     GameUI.CreateHUD(user.master);
             }
-            EngineLoop.Tick();
             return stage;
         }
 

@@ -45,8 +45,6 @@ namespace RoR2
 
         public static ArtifactDef GetArtifactDef(ArtifactIndex artifactIndex)
             => artifactIndex >= 0 && (int)artifactIndex < defs.Length ? defs[(int)artifactIndex] : null;
-
-        public static ArtifactDef FindArtifactDef(string name) => Array.Find(defs, d => d.cachedName == name);
     }
 
     public class RunArtifactManager : NetworkBehaviour

@@ -12,7 +12,6 @@ namespace RoR2
     {
         public string cachedName;
         public string endingTextToken;
-        public bool isWin;
     }
 
     public enum SceneType
@@ -36,7 +35,6 @@ namespace RoR2
         public bool suppressPlayerEntry;
         public bool suppressNpcEntry;
         public List<string> sceneNameOverrides = new List<string>();
-        public string baseSceneName => cachedName;
     }
 
     public static class SceneCatalog
@@ -107,8 +105,6 @@ namespace RoR2
         public List<PickupIndex> availableVoidTier2DropList = new List<PickupIndex>();
         public List<PickupIndex> availableVoidTier3DropList = new List<PickupIndex>();
         public List<PickupIndex> availableVoidBossDropList = new List<PickupIndex>();
-
-        public int participatingPlayerCount => PlayerCharacterMasterController.instances.Count;
 
         private void OnEnable()
         {

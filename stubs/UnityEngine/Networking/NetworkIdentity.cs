@@ -16,8 +16,17 @@ namespace UnityEngine.Networking
 
         public bool isServer => NetworkServer.active && isSpawned;
         public bool isClient => NetworkClient.active && isSpawned;
-        // The host is the only peer, so it has authority over every object it spawned.
-        public bool hasAuthority => isServer;
+        // An object with local-player authority is driven by the client it was handed to
+        // (AssignClientAuthority); any other object is the server's, and the host is the server.
+        public bool localPlayerAuthority;
+        public NetworkConnection clientAuthorityOwner { get; private set; }
+        public bool hasAuthority => localPlayerAuthority ? isClient && clientAuthorityOwner == ClientScene.readyConnection : isServer;
+
+        public bool AssignClientAuthority(NetworkConnection conn)
+        {
+            clientAuthorityOwner = conn;
+            return true;
+        }
         public bool isLocalPlayer => m_IsLocalPlayer && isClient;
 
         // For prefab cloning (R2API's PrefabAPI) in this assembly: gives a runtime prefab its own asset id.
