@@ -286,7 +286,8 @@ namespace NS_KingKombatArena
             else
             {
                 MainPlugin.DebugLog("ROUND DRAW! : duelResult = " + duelResult);
-
+                // No duelist won, so no bet pays out, but the bets are still cleared.
+                NetworkedGameModeManager.instance.m_betManager.ProcessWinnings(null);
             }
 
             //Process participant history

@@ -335,7 +335,7 @@ namespace NS_KingKombatArena {
                                 
                                 // Monsters that can see their farm's owner are forced to target
                                 // that owner.
-                                if (monsterBody.GetVisibilityLevel(monsterFarm.owningCharacterMaster.GetBody()) == VisibilityLevel.Visible) {
+                                if (monsterFarm.owningCharacterMaster.GetBody().GetVisibilityLevel(monsterBody) == VisibilityLevel.Visible) {
                                     monsterMaster.GetComponent<BaseAI>().currentEnemy.gameObject = monsterFarm.owningCharacterMaster.GetBody().gameObject;
                                 }
                             }

@@ -79,8 +79,8 @@ namespace NS_KingKombatArena
             duelTimeLimit = Mathf.Max(duelTimeLimit, duelStartImmunityTime + TIME_LIMIT_STEP);
             farmingTimeLimit = Mathf.Max(farmingTimeLimit, TIME_LIMIT_STEP);
             lobbyWaitTimeLimit = Mathf.Max(lobbyWaitTimeLimit, TIME_LIMIT_STEP);
-            // The AI multiplier starts at -0.5; 0 is normal stats.
-            hardAIMult = Mathf.Max(hardAIMult, -0.5f);
+            // 0 is normal stats (the menu shows it as NORMAL and every other value as a bonus).
+            hardAIMult = Mathf.Max(hardAIMult, 0f);
             farmingDifficulty = Mathf.Max(farmingDifficulty, 0);
         }
 

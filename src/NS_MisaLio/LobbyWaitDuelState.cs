@@ -41,6 +41,9 @@ namespace NS_KingKombatArena
         public override void OnUpdate()
         {
             base.OnUpdate();
+            // The base may have ended the match (last one standing); then nothing else runs.
+            if (m_parent.GetCurrentState() != this)
+                return;
 
             // After 5 seconds in this state with only AI left, the countdown is skipped so AI
             // duels resolve at once.

@@ -24,6 +24,7 @@ namespace StandIn
             Time.time += deltaTime;
             Time.fixedTime = Time.time;
             Time.frameCount++;
+            UnityEngine.Networking.NetworkBehaviour.DeliverPendingRpcs();
             var list = behaviours.ToArray();
             foreach (var b in list)
             {

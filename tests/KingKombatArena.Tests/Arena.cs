@@ -53,17 +53,17 @@ namespace KingKombatArena.Tests
             root.GetComponentsInChildren<Text>(true).First(t => t.name == "TitleText" && t.text == optionName).transform.parent;
 
         /// <summary>
-        /// Starts a hosted match with the mode on: default rules, then the given changes; players
-        /// local players and the arena stage. Returns after the stage's first frames.
+        /// Starts a hosted match with the mode on: default rules, then the given changes (made to
+        /// Arena.Rules); players local players and the arena stage. Returns after the stage's first frames.
         /// </summary>
-        public static void StartMatch(int cpus = 1, int players = 1, Action<KombatArenaRules> rules = null, ulong seed = 1UL, string survivor = "CommandoBody")
+        public static void StartMatch(int cpus = 1, int players = 1, Action rules = null, ulong seed = 1UL, string survivor = "CommandoBody")
         {
             OpenCharacterSelect();
             KingKombatArenaMainPlugin.s_GAME_MODE_ACTIVE = true;
             Rules.SetupDefault();
             Rules.aiCount = cpus;
             Rules.lifeCount = 1;
-            rules?.Invoke(Rules);
+            rules?.Invoke();
             UnityEngine.Random.InitState((int)seed);
             GameHost.StartRun(players, survivor, seed);
             GameHost.StartStage();

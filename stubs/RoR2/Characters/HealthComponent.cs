@@ -214,6 +214,11 @@ namespace RoR2
                 Heal(regenAccumulator, default, false);
                 regenAccumulator = 0f;
             }
+            else if (health >= fullHealth)
+            {
+                // Regeneration at full health is lost, not banked for a later hit.
+                regenAccumulator = 0f;
+            }
             if (shield < fullShield && Time.fixedTime - lastHitTime >= shieldRechargeDelay)
                 shield = Mathf.Min(fullShield, shield + fullShield * 0.5f * deltaTime);
             if (barrier > 0f)

@@ -73,6 +73,9 @@ namespace StandIn
         public static CharacterSelectController OpenCharacterSelect()
         {
             CloseCharacterSelect();
+            // The lobby is hosted: the host's server is already up while character select shows.
+            if (!UnityEngine.Networking.NetworkServer.active)
+                NetworkHost.StartHost();
             GameObject root = new GameObject("CharacterSelectUI");
             Child(Child(root.transform, "SafeArea"), "ReadyPanel");
             characterSelect = root.AddComponent<CharacterSelectController>();

@@ -110,16 +110,16 @@ namespace StandIn
             }
         }
 
-        // The run ends: the stage unloads, the run object is destroyed (its OnDisable runs), and the host stops.
+        // The run ends: the run object is destroyed (its OnDisable runs), the stage unloads, and the host stops.
         public static void EndRun()
         {
-            EngineLoop.UnloadScene();
             foreach (GameObject runObject in s_runObjects)
             {
                 if (runObject != null)
                     Object.DestroyImmediate(runObject);
             }
             s_runObjects.Clear();
+            EngineLoop.UnloadScene();
             NetworkHost.StopHost();
         }
 

@@ -62,7 +62,22 @@ namespace UnityEngine.Networking
             }
             if (NetworkClient.active)
             {
-                Deliver(writer, RpcMsgType);
+                s_PendingRpcs.Add(writer);
+            }
+        }
+
+        // As on a real host, an RPC reaches the host's own client through its local connection's queue,
+        // handled in the next frame's network update, not inside the sender's call.
+        private static readonly List<NetworkWriter> s_PendingRpcs = new List<NetworkWriter>();
+
+        internal static void DeliverPendingRpcs()
+        {
+            NetworkWriter[] pending = s_PendingRpcs.ToArray();
+            s_PendingRpcs.Clear();
+            foreach (NetworkWriter writer in pending)
+            {
+                if (NetworkClient.active)
+                    Deliver(writer, RpcMsgType);
             }
         }
 

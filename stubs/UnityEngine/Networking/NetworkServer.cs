@@ -115,6 +115,7 @@ namespace StandIn
             NetworkClient.active = false;
             ClientScene.readyConnection = null;
             NetworkServer.objects.Clear();
+            NetworkBehaviour.DeliverPendingRpcs();
         }
     }
 }
