@@ -29,7 +29,7 @@ namespace KingKombatArena.Tests
         static string BansExcept(string unbanned) => string.Join(",", Enumerable.Range(0, TraitBank.Traits.GetCount())
             .Select(i => TraitBank.GetTrait(i).GetDBName()).Where(n => !unbanned.Split(',').Contains(n)));
 
-        // Arena.StartMatch hands its rules callback a copy of the struct, so the rules are set here.
+        // A match with one CPU, short lobby and farming times, and only the given traits unbanned.
         static void InMatch(Action test, int lives = 1, string unbanned = Quiet)
         {
             Arena.Load();
