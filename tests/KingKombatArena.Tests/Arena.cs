@@ -92,6 +92,9 @@ namespace KingKombatArena.Tests
             return condition();
         }
 
+        /// <summary>Runs on until the farming wave is out (past "Spawning In...").</summary>
+        public static void ToFarming() => Assert.True(RunUntil(() => CurrentState is FarmingCombatState f && f.GetDisplayName() == "Farming", 30f), Describe());
+
         public static bool RunUntilState<T>(float maxSeconds = 600f) where T : BaseState => RunUntil(() => CurrentState is T, maxSeconds);
 
         public static string Describe() => (CurrentState?.GetType().Name ?? "no state") + ": " + string.Join(" | ", Chat.readOnlyLog.Skip(System.Math.Max(0, Chat.readOnlyLog.Count - 12)));

@@ -30,11 +30,9 @@ namespace KingKombatArena.Tests
             Me.GetComponent<TraitHandler>().CallCmdSetTrait(TraitBank.FindTraitIndex("CapitalistTrait"));
         }
 
-        static void ToFarming() => Assert.True(Arena.RunUntil(() => Arena.CurrentState is FarmingCombatState f && f.GetDisplayName() == "Farming", 30f), Arena.Describe());
-
         static DuelCombatState ToDuel()
         {
-            ToFarming();
+            Arena.ToFarming();
             foreach (CharacterBody m in Monsters)
                 Lost(m, Me, 1e7f);
             Assert.True(Arena.RunUntilState<DuelCombatState>(10f), Arena.Describe());
@@ -56,7 +54,7 @@ namespace KingKombatArena.Tests
         public void While_farming_only_the_owner_hurts_its_monsters_nobody_hurts_a_teammate_a_fellow_monster_or_itself_and_monsters_drop_a_cloaked_target()
         {
             Start();
-            ToFarming();
+            Arena.ToFarming();
             Arena.RunFor(3.1f);
             CharacterBody monster = Monsters[0], other = Monsters[1];
             Assert.Equal(0f, Lost(monster, Cpu));
@@ -142,7 +140,7 @@ namespace KingKombatArena.Tests
             Assert.Equal((cpuPrefab.baseMaxHealth * 1.5f, cpuPrefab.baseArmor * 1.5f, cpuPrefab.baseRegen * 1.5f), (Cpu.baseMaxHealth, Cpu.baseArmor, Cpu.baseRegen));
             Assert.Equal((myPrefab.baseMaxHealth, myPrefab.baseDamage * 1.16f), (Me.baseMaxHealth, Me.baseDamage));
 
-            ToFarming();
+            Arena.ToFarming();
             CharacterBody monster = Monsters[0];
             Assert.Equal(monster.master.bodyPrefab.GetComponent<CharacterBody>().baseMaxHealth * 2f, monster.baseMaxHealth, 3);
             foreach (CharacterBody m in Monsters)
@@ -177,7 +175,7 @@ namespace KingKombatArena.Tests
         public void Dying_in_a_peace_round_gives_the_extra_life_back_and_the_respawn_is_in_the_waiting_area(int peaceRounds)
         {
             Start(() => { Arena.Rules.lifeCount = 2; Arena.Rules.peaceRounds = peaceRounds; });
-            ToFarming();
+            Arena.ToFarming();
             CharacterMaster me = Arena.LocalMaster;
             Me.healthComponent.Suicide();
             Assert.Equal(peaceRounds, me.inventory.GetItemCount(RoR2Content.Items.ExtraLife));

@@ -30,8 +30,6 @@ namespace KingKombatArena.Tests
             Assert.True(Arena.RunUntilState<LobbyWaitFarmingState>(30f), Arena.Describe());
         }
 
-        static void ToFarming() => Assert.True(Arena.RunUntil(() => Arena.CurrentState is FarmingCombatState f && f.GetDisplayName() == "Farming", 30f), Arena.Describe());
-
         static void KillMonsters()
         {
             foreach (CharacterMaster m in CharacterMaster.readOnlyInstancesList.Where(m => m.teamIndex == TeamIndex.Monster).ToList())
@@ -63,7 +61,7 @@ namespace KingKombatArena.Tests
             Assert.Equal(cpuTrait.GetSpriteIcon(), Hud("TraitIcon", cpuRow).GetComponent<Image>().sprite);
             Assert.Equal((cpuTrait.GetDisplayName(), cpuTrait.GetDescription()), (cpuRow.GetComponent<TooltipProvider>().overrideTitleText, cpuRow.GetComponent<TooltipProvider>().overrideBodyText));
 
-            ToFarming();
+            Arena.ToFarming();
             Arena.RunFor(0.6f);
             Assert.False(Shown("BottomRightPanel") || Shown("PreFarmInfo_UIGO"));
             Assert.Equal("Farming", Text("TitleText", topRight));
@@ -98,7 +96,7 @@ namespace KingKombatArena.Tests
                 Configuration.EnableMusic.Value = Configuration.EnableAnnouncer.Value = on;
                 int from = AkSoundEngine.postedEvents.Count, chat = Chat.readOnlyLog.Count;
                 Start(duelTime: 20f);
-                ToFarming();
+                Arena.ToFarming();
                 KillMonsters();
                 Assert.True(Arena.RunUntil(() => Arena.CurrentState is DuelCombatState d && d.CanAIPlayersBeActive(), 20f), Arena.Describe());
                 Me.AddBuff(RoR2Content.Buffs.Immune);

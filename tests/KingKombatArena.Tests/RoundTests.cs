@@ -26,7 +26,6 @@ namespace KingKombatArena.Tests
         static string LastChat(string part) => Chat.readOnlyLog.Skip(chatFrom).LastOrDefault(l => l.Contains(part)) ?? "";
         static int BossItems(CharacterMaster m) => m.inventory.itemAcquisitionOrder.Where(i => ItemCatalog.GetItemDef(i).tier == ItemTier.Boss).Sum(i => m.inventory.GetItemCount(i));
 
-        // Arena.StartMatch hands its callback a copy of the rules, so they are set through Arena.Rules.
         // The player takes a trait that changes no reward or damage.
         static void Start(int cpus, int lives = 1, Action rules = null, int round = 0)
         {

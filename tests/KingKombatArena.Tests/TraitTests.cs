@@ -38,16 +38,7 @@ namespace KingKombatArena.Tests
             {
                 Configuration.BannedTraits.Value = BansExcept(unbanned);
                 s_chatStart = Chat.readOnlyLog.Count;
-                Arena.OpenCharacterSelect();
-                KingKombatArenaMainPlugin.s_GAME_MODE_ACTIVE = true;
-                ref KombatArenaRules rules = ref Arena.Rules;
-                rules.SetupDefault();
-                rules.aiCount = 1;
-                rules.lifeCount = lives;
-                rules.lobbyWaitTimeLimit = rules.farmingTimeLimit = 5f;
-                UnityEngine.Random.InitState(1);
-                GameHost.StartRun(1, "CommandoBody", 1UL);
-                GameHost.StartStage();
+                Arena.StartMatch(cpus: 1, rules: () => { Arena.Rules.lifeCount = lives; Arena.Rules.lobbyWaitTimeLimit = Arena.Rules.farmingTimeLimit = 5f; });
                 Assert.True(Arena.RunUntilState<LobbyWaitFarmingState>(30f), Arena.Describe());
                 Arena.RunFor(0.1f);
                 test();
