@@ -34,7 +34,15 @@ namespace KingKombatArena.Tests
             EngineLoop.Tick();
         }
 
-        public static ref KombatArenaRules Rules => ref KingKombatArenaMainPlugin.s_kombatArenaRulesForSetup;
+        // Loads first: the plug-in's Awake sets the default rules, which would overwrite earlier changes.
+        public static ref KombatArenaRules Rules
+        {
+            get
+            {
+                Load();
+                return ref KingKombatArenaMainPlugin.s_kombatArenaRulesForSetup;
+            }
+        }
 
         /// <summary>Opens character select, with the mode's menu built into it.</summary>
         public static GameObject OpenCharacterSelect()
