@@ -146,10 +146,9 @@ namespace NS_KingKombatArena
 				{
 					RebuildBanElements_AISurvivor();
 
-					// Unban All runs whatever this delegate holds. This list's clear method is
-					// attached when this press opens the panel and detached when this press closes
-					// it. Removing a method that is not attached does nothing.
-					m_unbanAllAction += ClearAllAISurvivorBans;
+					// Unban All runs whatever this delegate holds. Opening the panel sets it to this
+					// list's clear method alone, so Unban All only clears the list on screen.
+					m_unbanAllAction = ClearAllAISurvivorBans;
 				}
 				else
                 {
@@ -163,7 +162,7 @@ namespace NS_KingKombatArena
 				if (m_banPanelGO.activeInHierarchy)
 				{
 					RebuildBanElements_ItemsAndEquipment();
-					m_unbanAllAction += ClearAllItemAndEquipmenBans;
+					m_unbanAllAction = ClearAllItemAndEquipmenBans;
 				}
 				else
 				{
@@ -176,7 +175,7 @@ namespace NS_KingKombatArena
 				if (m_banPanelGO.activeInHierarchy)
 				{
 					RebuildBanElements_Traits();
-					m_unbanAllAction += ClearAllTraitBans;
+					m_unbanAllAction = ClearAllTraitBans;
 				}
 				else
 				{

@@ -958,7 +958,7 @@ namespace NS_KingKombatArena
                 if(characterMaster != null && characterBody != null)
                 {
                     NetworkedGameModeData networkedGameModeData = NetworkedGameModeManager.instance.m_currentNetworkedGameModeData;
-                    if (networkedGameModeData.IsCharacterDueling(characterMaster) && networkedGameModeData.IsIntroDuelActive())
+                    if (networkedGameModeData.IsDueling() && networkedGameModeData.IsCharacterDueling(characterMaster) && networkedGameModeData.IsIntroDuelActive())
                     {
                         CharacterMaster otherMaster = networkedGameModeData.AccessOtherCharacterDueling(characterMaster).GetCharacterMaster();
                         if (otherMaster != null)

@@ -1,6 +1,6 @@
 // Stand-in for the game's camera rig (RoR2.CameraRigController), forced cameras (RoR2.ForcedCamera),
-// visibility levels and the effect duration scaler: the rig's scene camera follows its target, or the latest
-// enabled forced camera.
+// visibility levels and the effect duration scaler: the rig's scene camera follows the latest enabled forced camera,
+// else the target of the latest live ForceSpectate, else its own target.
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Linq;
@@ -60,7 +60,8 @@ namespace RoR2
             }
             else
             {
-                GameObject followed = target != null ? target : hud != null ? hud.targetBodyObject : null;
+                ForceSpectate spectate = ForceSpectate.instances.LastOrDefault(f => f != null && f.enabled && f.gameObject.activeInHierarchy && f.target != null);
+                GameObject followed = spectate != null ? spectate.target : target != null ? target : hud != null ? hud.targetBodyObject : null;
                 if (followed != null)
                     sceneCam.transform.position = followed.transform.position + targetOffset;
             }

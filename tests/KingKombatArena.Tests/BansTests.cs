@@ -97,6 +97,13 @@ namespace KingKombatArena.Tests
                 Assert.Equal(new[] { "AlienHead", "Clover", "Icicle", "ShockNearby" }, tier3.OrderBy(n => n));
                 Assert.DoesNotContain(Run.instance.availableEquipmentDropList, p => EquipmentCatalog.GetEquipmentDef(PickupCatalog.GetPickupDef(p).equipmentIndex).name == "Fruit");
                 Assert.NotEmpty(Run.instance.availableEquipmentDropList);
+
+                select = OpenBanGrid("TRAITS");
+                ClickElement(Grid(select)[4]);
+                Arena.Click(Arena.OptionRow(select, "ITEMS AND EQUIPMENT").gameObject, "Button");
+                Arena.Click(Arena.OptionRow(select, "ITEMS AND EQUIPMENT").gameObject, "Button");
+                Arena.Click(MainPlugin.FindTransformRecursive(select.transform, "BanPanel").gameObject, "UnbanAllButton");
+                Assert.NotEqual("", Configuration.BannedTraits.Value);
             }
             finally { ClearBans(); }
         }

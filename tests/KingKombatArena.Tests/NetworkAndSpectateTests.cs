@@ -85,6 +85,7 @@ namespace KingKombatArena.Tests
             Assert.Equal(cpu, ((GameOverState)Arena.CurrentState).winnerMaster);
             Arena.RunFor(0.1f);
             Assert.Equal(cpu.GetBody().gameObject, Object.FindObjectsOfType<ForceSpectate>().Single().target);
+            Assert.True(Vector3.Distance(cpu.GetBody().transform.position + new Vector3(0f, 3f, -8f), CameraRigController.readOnlyInstancesList[0].sceneCam.transform.position) < 0.01f);
             Assert.True(Arena.RunUntil(() => Run.instance.isGameOverServer, 4f));
             Arena.RunFor(0.1f);
             Assert.Equal(0u, Arena.LocalMaster.playerCharacterMasterController.networkUser.lunarCoins);

@@ -1,4 +1,4 @@
-// Stand-in host part: builds the game's interface objects as the game would (the HUD with its camera rig,
+// Stand-in host part: builds the game's interface objects as the game would (a local player's camera rig, the HUD,
 // the character-select screen, the main menu) and the blank prefabs that game types hold.
 using System;
 using UnityEngine;
@@ -29,7 +29,15 @@ namespace StandIn
             return child.transform;
         }
 
-        public static HUD CreateHUD(CharacterMaster localMaster)
+        public static CameraRigController CreateCameraRig()
+        {
+            GameObject rigObject = new GameObject("CameraRig");
+            CameraRigController rig = rigObject.AddComponent<CameraRigController>();
+            rig.sceneCam = Child(rigObject.transform, "Scene Camera", typeof(Camera), typeof(AkAudioListener)).GetComponent<Camera>();
+            return rig;
+        }
+
+        public static HUD CreateHUD(CharacterMaster localMaster, CameraRigController rig)
         {
             GameObject root = new GameObject("HUDSimple");
             Transform main = Child(root.transform, "MainContainer");
@@ -58,10 +66,6 @@ namespace StandIn
             inventoryDisplay.itemIconPrefab = itemIconPrefab;
             Child(area, "ScoreboardPanel", typeof(ScoreboardController));
             Child(main, "CombatHealthBarViewer", typeof(CombatHealthBarViewer));
-
-            GameObject rigObject = new GameObject("CameraRig");
-            CameraRigController rig = rigObject.AddComponent<CameraRigController>();
-            rig.sceneCam = Child(rigObject.transform, "Scene Camera", typeof(Camera), typeof(AkAudioListener)).GetComponent<Camera>();
 
             HUD hud = root.AddComponent<HUD>();
             hud.cameraRigController = rig;

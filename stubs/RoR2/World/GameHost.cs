@@ -11,9 +11,10 @@ namespace StandIn
     public static class GameHost
     {
         private static readonly List<GameObject> s_runObjects = new List<GameObject>();
+        private static readonly Dictionary<NetworkUser, CameraRigController> s_cameraRigs = new Dictionary<NetworkUser, CameraRigController>();
 
         // The lobby closes; the host starts networking, the run object (with its artifact manager), and one network user with a player
-        // master per local player, whose body will be survivorBodyName. The first frame runs the run's Start.
+        // master and a camera rig per local player, whose body will be survivorBodyName. The first frame runs the run's Start.
         public static Run StartRun(int localPlayerCount, string survivorBodyName, ulong seed = 0UL)
         {
             GameUI.CloseCharacterSelect();
@@ -39,6 +40,9 @@ namespace StandIn
                 pcmc.networkUser = user;
                 user.masterObject = masterObject;
                 NetworkServer.Spawn(masterObject);
+                CameraRigController rig = GameUI.CreateCameraRig();
+                Keep(rig.gameObject);
+                s_cameraRigs[user] = rig;
             }
             EngineLoop.Tick();
             return run;
@@ -86,7 +90,7 @@ namespace StandIn
             foreach (NetworkUser user in NetworkUser.readOnlyInstancesList)
             {
                 if (user.isLocalPlayer)
-                    GameUI.CreateHUD(user.master);
+                    GameUI.CreateHUD(user.master, s_cameraRigs[user]);
             }
             return stage;
         }
@@ -110,7 +114,7 @@ namespace StandIn
             }
         }
 
-        // The run ends: the run object is destroyed (its OnDisable runs), the stage unloads, and the host stops.
+        // The run ends: the run object and the camera rigs are destroyed (the run's OnDisable runs), the stage unloads, and the host stops.
         public static void EndRun()
         {
             foreach (GameObject runObject in s_runObjects)
@@ -119,6 +123,7 @@ namespace StandIn
                     Object.DestroyImmediate(runObject);
             }
             s_runObjects.Clear();
+            s_cameraRigs.Clear();
             EngineLoop.UnloadScene();
             NetworkHost.StopHost();
         }

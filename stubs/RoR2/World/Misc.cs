@@ -87,7 +87,13 @@ namespace RoR2
 
     public class ForceSpectate : NetworkBehaviour
     {
+        internal static readonly List<ForceSpectate> instances = new List<ForceSpectate>();
+
         public GameObject target;
+
+        private void Awake() => instances.Add(this);
+
+        private void OnDestroy() => instances.Remove(this);
 
         public GameObject Networktarget
         {
