@@ -444,7 +444,8 @@ namespace NS_KingKombatArena
             run.availableLunarItemDropList.RemoveAll(x => bannedItems.Contains(ItemCatalog.GetItemDef(PickupCatalog.GetPickupDef(x).itemIndex)));
             run.availableBossDropList.RemoveAll(x => bannedItems.Contains(ItemCatalog.GetItemDef(PickupCatalog.GetPickupDef(x).itemIndex)));
             run.availableLunarEquipmentDropList.RemoveAll(x => bannedEquipment.Contains(EquipmentCatalog.GetEquipmentDef(PickupCatalog.GetPickupDef(x).equipmentIndex)));
-            run.availableLunarEquipmentDropList.RemoveAll(x => bannedEquipment.Contains(EquipmentCatalog.GetEquipmentDef(PickupCatalog.GetPickupDef(x).equipmentIndex)));
+            // The combined lunar list keeps only what is left in the two lunar lists above.
+            run.availableLunarCombinedDropList.RemoveAll(x => !run.availableLunarItemDropList.Contains(x) && !run.availableLunarEquipmentDropList.Contains(x));
             run.availableEquipmentDropList.RemoveAll(x => bannedEquipment.Contains(EquipmentCatalog.GetEquipmentDef(PickupCatalog.GetPickupDef(x).equipmentIndex)));
             run.availableVoidTier1DropList.RemoveAll(x => bannedItems.Contains(ItemCatalog.GetItemDef(PickupCatalog.GetPickupDef(x).itemIndex)));
             run.availableVoidTier2DropList.RemoveAll(x => bannedItems.Contains(ItemCatalog.GetItemDef(PickupCatalog.GetPickupDef(x).itemIndex)));

@@ -52,6 +52,9 @@ namespace NS_KingKombatArena
 
         private DuelCombatAIController m_duelAIController;
 
+        // Shock zones whose OnEnter halved shockFrequency during this duel and have not exited yet.
+        private readonly HashSet<EntityStates.CaptainSupplyDrop.ShockZoneMainState> m_halvedShockZones = new HashSet<EntityStates.CaptainSupplyDrop.ShockZoneMainState>();
+
 
         public override string GetDisplayName()
         {
@@ -89,19 +92,24 @@ namespace NS_KingKombatArena
                     {
                         MainPlugin.DebugWarning("StartRound(); Round Character Master Has No Body?!?!?");
                     }
-                    
-                    KingKombatArenaMainPlugin.TeleportBodyToCombatArea(body.gameObject, i);
+                    else
+                    {
+                        KingKombatArenaMainPlugin.TeleportBodyToCombatArea(body.gameObject, i);
+                    }
 
                     RoR2.CharacterAI.BaseAI duelistAI = master.GetComponent<RoR2.CharacterAI.BaseAI>();
                     m_duelAIController?.PrepareDuelistAI(duelistAI);
                 }
             }
-            // Indexes 0 and 1 assume at least two masters, each with a body. Putting them on
-            // separate teams makes the two duelists hostile to each other.
+            // Indexes 0 and 1 assume at least two masters; a master without a body is left for
+            // IsRoundOver to count as down. Putting them on separate teams makes the two duelists
+            // hostile to each other.
             m_roundCharacterMasters[0].teamIndex = KingKombatArenaMainPlugin.CHARACTER_TEAM_INDEX;
-            m_roundCharacterMasters[0].GetBody().teamComponent.teamIndex = KingKombatArenaMainPlugin.CHARACTER_TEAM_INDEX;
+            if (m_roundCharacterMasters[0].GetBody() != null)
+                m_roundCharacterMasters[0].GetBody().teamComponent.teamIndex = KingKombatArenaMainPlugin.CHARACTER_TEAM_INDEX;
             m_roundCharacterMasters[1].teamIndex = KingKombatArenaMainPlugin.CHARACTER_TEAM2_INDEX;
-            m_roundCharacterMasters[1].GetBody().teamComponent.teamIndex = KingKombatArenaMainPlugin.CHARACTER_TEAM2_INDEX;
+            if (m_roundCharacterMasters[1].GetBody() != null)
+                m_roundCharacterMasters[1].GetBody().teamComponent.teamIndex = KingKombatArenaMainPlugin.CHARACTER_TEAM2_INDEX;
             m_isFinalBattle = NetworkedGameModeManager.instance.IsFinalBattle();
 
             NetworkedGameModeManager.instance.ForcePrepareAndSendData();
@@ -385,6 +393,9 @@ namespace NS_KingKombatArena
             On.EntityStates.CaptainSupplyDrop.ShockZoneMainState.OnEnter -= ShockZoneMainState_OnEnter_Hook;
             On.EntityStates.CaptainSupplyDrop.ShockZoneMainState.OnExit -= ShockZoneMainState_OnExit_Hook;
             IL.EntityStates.CaptainDefenseMatrixItem.DefenseMatrixOn.DeleteNearbyProjectile -= DefenseMatrixOn_DeleteNearbyProjectile_ILHook;
+            foreach (var zone in m_halvedShockZones)
+                EntityStates.CaptainSupplyDrop.ShockZoneMainState.shockFrequency *= 2f;
+            m_halvedShockZones.Clear();
         }
 
         private void DefenseMatrixOn_DeleteNearbyProjectile_ILHook(ILContext il)
@@ -435,16 +446,19 @@ namespace NS_KingKombatArena
         private void ShockZoneMainState_OnEnter_Hook(On.EntityStates.CaptainSupplyDrop.ShockZoneMainState.orig_OnEnter orig, EntityStates.CaptainSupplyDrop.ShockZoneMainState self)
         {
             orig(self);
-            // shockFrequency is static and shared by every zone. Each halving must be undone by a
-            // matching OnExit while this hook is still attached. Two zones active at once leave it
-            // at a quarter until both exit.
+            // shockFrequency is static and shared by every zone. Two zones active at once leave it
+            // at a quarter until both exit. Each halving is recorded, and undone by that zone's
+            // OnExit or, for a zone that outlives the duel, by DisableHooks.
+            m_halvedShockZones.Add(self);
             EntityStates.CaptainSupplyDrop.ShockZoneMainState.shockFrequency *= 1f / 2f;
         }
 
         private void ShockZoneMainState_OnExit_Hook(On.EntityStates.CaptainSupplyDrop.ShockZoneMainState.orig_OnExit orig, EntityStates.CaptainSupplyDrop.ShockZoneMainState self)
         {
             orig(self);
-            EntityStates.CaptainSupplyDrop.ShockZoneMainState.shockFrequency *= 2f;
+            // A zone placed before the duel was never halved, so it is not doubled.
+            if (m_halvedShockZones.Remove(self))
+                EntityStates.CaptainSupplyDrop.ShockZoneMainState.shockFrequency *= 2f;
         }
 
         private void HealthComponent_TakeDamageProcess_Planula_ILHook(ILContext il)

@@ -53,7 +53,9 @@ namespace NS_KingKombatArena
                 // Duelists keep the scene camera's listener, so only one listener is active at a
                 // time.
                 bool shouldBeEnabled = currentGameModeData.IsDueling() && !isLocalUserIsDueling;
-                AkAudioListener cameraAudioListner = CameraRigController.readOnlyInstancesList[0].sceneCam.GetComponent<AkAudioListener>();
+                // With no camera rig (a dedicated server, or during a scene load) there is no scene
+                // camera listener to toggle.
+                AkAudioListener cameraAudioListner = CameraRigController.readOnlyInstancesList.Count > 0 ? CameraRigController.readOnlyInstancesList[0].sceneCam.GetComponent<AkAudioListener>() : null;
                 // Toggle only on change, so the scene camera's listener is not rewritten every
                 // frame.
                 if(m_audioListener.enabled != shouldBeEnabled)

@@ -184,8 +184,8 @@ namespace NS_KingKombatArena {
                 if (characterBody != null) {
                     if (characterBody.healthComponent.alive) {
                         KingKombatArenaMainPlugin.TeleportBodyToWaitingArea(characterBody.gameObject);
-                        uint bonusMoney = GetBonusMoneyFromTime();
-                        AccessKombatArenaInstance().GrantMoney(owningCharacterMaster, MultiplyMoneyEarnt(bonusMoney));
+                        uint bonusMoney = MultiplyMoneyEarnt(GetBonusMoneyFromTime());
+                        AccessKombatArenaInstance().GrantMoney(owningCharacterMaster, bonusMoney);
                         
                         object[] msgStrFormatData = { 
                             MainPlugin.GetBestMasterName(owningCharacterMaster),

@@ -961,7 +961,7 @@ namespace NS_KingKombatArena
                     if (networkedGameModeData.IsDueling() && networkedGameModeData.IsCharacterDueling(characterMaster) && networkedGameModeData.IsIntroDuelActive())
                     {
                         CharacterMaster otherMaster = networkedGameModeData.AccessOtherCharacterDueling(characterMaster).GetCharacterMaster();
-                        if (otherMaster != null)
+                        if (otherMaster != null && otherMaster.GetBody() != null)
                         {
                             CharacterBody otherBody = otherMaster.GetBody();
                             self.moveVector = (otherBody.transform.position - characterBody.transform.position).normalized;
@@ -1582,7 +1582,7 @@ namespace NS_KingKombatArena
             CharacterMaster characterMaster = orig(self);
             if(s_GAME_MODE_ACTIVE)
             {
-                if(characterMaster.inventory != null)
+                if(characterMaster != null && characterMaster.inventory != null)
                 {
                     // Remove Extra Lives from minions
                     characterMaster.inventory.RemoveItem(RoR2Content.Items.ExtraLife.itemIndex, characterMaster.inventory.GetItemCount(RoR2Content.Items.ExtraLife));
@@ -2574,12 +2574,15 @@ namespace NS_KingKombatArena
             int numberOfAI = AccessCurrentKombatArenaInstance().GetKombatArenaRules().aiCount;
             for (int i = 0; i < numberOfAI; i++)
             {
-                GameObject characterMasterGO = PrefabAPI.InstantiateClone(availableCharacterMasters[UnityEngine.Random.Range(0, availableCharacterMasters.Count)], string.Format("{0}_{1}_{2}", "AI", i, "SurvivorMonsterMaster"), true);
+                // The clone is only read for its body prefab, so it is not registered with the network
+                // and is destroyed once the spawn is done.
+                GameObject characterMasterGO = PrefabAPI.InstantiateClone(availableCharacterMasters[UnityEngine.Random.Range(0, availableCharacterMasters.Count)], string.Format("{0}_{1}_{2}", "AI", i, "SurvivorMonsterMaster"), false);
                 // Every request gets a generator seeded with 0.
                 if (SpawnAIPlayer(characterMasterGO.GetComponent<CharacterMaster>(), i, new Xoroshiro128Plus(0)))
                 {
                     spawnsSucceeded++;
                 }
+                GameObject.Destroy(characterMasterGO);
             }
         }
 

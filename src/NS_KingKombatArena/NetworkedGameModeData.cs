@@ -289,9 +289,9 @@ namespace NS_KingKombatArena
 			{
 				if (participantDatas[i].IsConnectedAndAlive())
 				{
-					// The comparison is strict and starts from 0, so an alive participant who has
-					// earned 0 is never selected.
-					if (participantDatas[i].totalMoneyEarnt > highestAmount)
+					// The first alive participant is always taken, even at 0 earned. Ties keep the
+					// earliest index.
+					if (highestIndex == -1 || participantDatas[i].totalMoneyEarnt > highestAmount)
 					{
 						highestAmount = participantDatas[i].totalMoneyEarnt;
 						highestIndex = i;

@@ -229,12 +229,11 @@ namespace NS_KingKombatArena
             List<ParticipantData> list = new List<ParticipantData>();
             list.AddRange( NetworkedGameModeManager.instance.m_currentNetworkedGameModeData.participantDatas );
 
-            // Connected, living entries sort by money earned, highest first, and ties put more
-            // duel wins first. An entry that is not connected and alive sorts after whatever it is
-            // compared with.
+            // Connected, living entries come first. Within each group entries sort by money earned,
+            // highest first, and ties put more duel wins first.
             list.Sort( ( ParticipantData a, ParticipantData b ) =>
             {
-                return a.IsConnectedAndAlive() ? a.totalMoneyEarnt > b.totalMoneyEarnt ? -1 : a.totalMoneyEarnt < b.totalMoneyEarnt ? 1 : a.GetDuelWins() < b.GetDuelWins() ? 1 : -1 : 1;
+                return a.IsConnectedAndAlive() != b.IsConnectedAndAlive() ? ( a.IsConnectedAndAlive() ? -1 : 1 ) : a.totalMoneyEarnt != b.totalMoneyEarnt ? b.totalMoneyEarnt.CompareTo( a.totalMoneyEarnt ) : b.GetDuelWins().CompareTo( a.GetDuelWins() );
             } );
 
             for ( int i = 0; i < list.Count; i++ )
@@ -247,21 +246,23 @@ namespace NS_KingKombatArena
                 portraitImage.color = participantData.IsConnectedAndAlive() ? Color.white : Color.black;
                 MainPlugin.FindTransformRecursive( holder.transform, "DeadImage" ).GetComponent<Image>().gameObject.SetActive( !participantData.IsConnectedAndAlive() );
                 MainPlugin.FindTransformRecursive( holder.transform, "LivesImage" ).GetComponent<Image>().color = participantData.IsConnectedAndAlive() ? Color.white : Color.black;
-                // Portrait and money update only while the participant is alive. Eliminated rows
-                // keep their last values, tinted black.
-                if ( participantData.IsConnectedAndAlive() )
+                // Rows are reassigned on every refresh, so portrait and money are always set. Once
+                // the body is gone the portrait comes from the master's body prefab; eliminated rows
+                // are tinted black.
+                CharacterMaster master = participantData.GetCharacterMaster();
+                CharacterBody cb = master != null ? master.GetBody() : null;
+                if ( cb == null && master != null && master.bodyPrefab != null )
                 {
-                    CharacterBody cb = participantData.GetCharacterMaster().GetBody();
-                    if ( cb != null )
-                    {
-                        portraitImage.texture = cb.portraitIcon;
-                    }
-
-                    MainPlugin.FindTransformRecursive( holder.transform, "MoneyText" ).GetComponent<Text>().text = participantData.totalMoneyEarnt.ToString( "n0" );
+                    cb = master.bodyPrefab.GetComponent<CharacterBody>();
                 }
+                portraitImage.texture = cb != null ? cb.portraitIcon : null;
+
+                MainPlugin.FindTransformRecursive( holder.transform, "MoneyText" ).GetComponent<Text>().text = participantData.totalMoneyEarnt.ToString( "n0" );
 
                 Image traitImage = MainPlugin.FindTransformRecursive( holder.transform, "TraitIcon" ).GetComponent<Image>();
-                // An index of -1 means no trait, and the previous sprite is left in place.
+                // An index of -1 means no trait: the icon is hidden, since the row may have shown
+                // another participant's trait.
+                traitImage.enabled = participantData.GetTraitIndex() != -1;
                 if ( participantData.GetTraitIndex() != -1 )
                 {
                     traitImage.sprite = TraitBank.GetTrait( participantData.GetTraitIndex() ).GetSpriteIcon();
@@ -272,7 +273,8 @@ namespace NS_KingKombatArena
 
                 TooltipProvider tooltipProvider = m_characterInfoList[i].GetComponent<TooltipProvider>();
                 Trait tr = TraitBank.GetTrait( participantData.GetTraitIndex() );
-                // The tooltip is only set up when a trait is found.
+                // The tooltip is only set up, and only shown, when a trait is found.
+                tooltipProvider.enabled = tr != null;
                 if ( tr != null )
                 {
                     KingKombatArenaMainPlugin.SetupTraitTooltip( in tr, tooltipProvider, false );

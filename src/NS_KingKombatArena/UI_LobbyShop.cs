@@ -206,11 +206,16 @@ namespace NS_KingKombatArena
                 float weight = GetChestItemChance(chestType, itemType);
 
                 randomChance -= weight;
-                if (randomChance <= 0)
+                // Only a type with a chance is picked. The last one also takes what float rounding
+                // leaves above zero.
+                if (weight > 0)
                 {
                     selectedType = itemType;
-                    MainPlugin.DebugLog("GeneratePickupIndex(); Selected: " + selectedType.ToString());
-                    break;
+                    if (randomChance <= 0)
+                    {
+                        MainPlugin.DebugLog("GeneratePickupIndex(); Selected: " + selectedType.ToString());
+                        break;
+                    }
                 }
             }
 
@@ -412,6 +417,10 @@ namespace NS_KingKombatArena
         public void CmdPurchaseItem(GameObject characterMasterGO, int itemIndex)
         {
             MainPlugin.DebugLog("CmdPurchaseItem() Called! " + characterMasterGO.name + " | itemIndex = " + itemIndex.ToString());
+            if (!ClaimPaidChest(characterMasterGO, PickupCatalog.FindPickupIndex((RoR2.ItemIndex)itemIndex)))
+            {
+                return;
+            }
             RoR2.CharacterMaster characterMaster = characterMasterGO.GetComponent<RoR2.CharacterMaster>();
             RoR2.Inventory inventory = characterMaster.GetBody().inventory;
             if (inventory == null)
@@ -430,6 +439,10 @@ namespace NS_KingKombatArena
         public void CmdPurchaseEquipment(GameObject characterMasterGO, int equipmentIndex)
         {
             MainPlugin.DebugLog("CmdPurchaseItem() Called! " + characterMasterGO.name + " | equipmentIndex = " + equipmentIndex.ToString());
+            if (!ClaimPaidChest(characterMasterGO, PickupCatalog.FindPickupIndex((RoR2.EquipmentIndex)equipmentIndex)))
+            {
+                return;
+            }
             RoR2.CharacterMaster characterMaster = characterMasterGO.GetComponent<RoR2.CharacterMaster>();
             RoR2.Inventory inventory = characterMaster.GetBody().inventory;
             if (inventory == null)
@@ -448,10 +461,39 @@ namespace NS_KingKombatArena
         public void CmdSpendMoney(GameObject characterMasterGO, uint moneyAmount)
         {
             RoR2.CharacterMaster characterMaster = characterMasterGO.GetComponent<RoR2.CharacterMaster>();
-            if (characterMaster != null && CanAfford(characterMaster, moneyAmount))
+            if (characterMaster != null && characterMaster == GetCharacterMaster() && CanAfford(characterMaster, moneyAmount))
             {
                 characterMaster.money -= moneyAmount;
+                m_unclaimedChestPrices.Add(moneyAmount);
             }
+        }
+
+        /// <summary>
+        /// Server only. A pick is granted only to this handler's own master, and only if the item
+        /// is in the run's drop lists and one of the chests it paid for (and has not picked from)
+        /// can offer that item's rarity. That chest is then used up.
+        /// </summary>
+        private bool ClaimPaidChest(GameObject characterMasterGO, PickupIndex pickupIndex)
+        {
+            if (characterMasterGO != GetCharacterMaster().gameObject)
+            {
+                return false;
+            }
+
+            for (int i = 0; i < (int)EItemType.MAX; ++i)
+            {
+                if (GetItemPickupList((EItemType)i).Contains(pickupIndex))
+                {
+                    for (int t = 0; t < (int)EChestType.MAX; ++t)
+                    {
+                        if (GetChestItemChance((EChestType)t, (EItemType)i) > 0 && m_unclaimedChestPrices.Remove(GetCostOfChest((EChestType)t)))
+                        {
+                            return true;
+                        }
+                    }
+                }
+            }
+            return false;
         }
         #endregion
 
@@ -602,6 +644,8 @@ namespace NS_KingKombatArena
                 Debug.LogError("RPC Function RpcForceBossItemSelection called on client.");
                 return;
             }
+            // The forced pick is free: the server counts it as a paid BOSS chest.
+            m_unclaimedChestPrices.Add(GetCostOfChest(EChestType.BOSS));
             NetworkWriter networkWriter = new NetworkWriter();
             networkWriter.Write((short)0);
             networkWriter.Write((short)2);
@@ -621,6 +665,9 @@ namespace NS_KingKombatArena
 
         private bool m_isShopOpen = false;
         private UI_LobbyShop m_ui;
+
+        // Server only: the price of each chest bought and not yet picked from.
+        private List<uint> m_unclaimedChestPrices = new List<uint>();
 
         private static int kCmdCmdPurchaseItem;
         private static int kCmdCmdPurchaseEquipment;
@@ -917,6 +964,8 @@ namespace NS_KingKombatArena
 
         private EChestType m_currentChestType = EChestType.MAX;
 
+        private bool m_currentCloseOnClick = false;
+
         private UnityEngine.GameObject m_itemPurchasePanel;
 
         private UnityEngine.GameObject m_itemChoosePanel;
@@ -964,9 +1013,9 @@ namespace NS_KingKombatArena
             this.m_rerollButton = MainPlugin.FindTransformRecursive(this.m_uiGO.transform, "RerollElementUIGO").GetComponent<UnityEngine.UI.Button>();
             this.m_rerollButton.onClick.AddListener(delegate
             {
-                // closeOnClick is worked out from the current chest type rather than stored. After
-                // a reroll, any BOSS offer closes the shop once an item is picked.
-                this.RerollChooseItemButtons(this.m_currentChestType == EChestType.BOSS);
+                // A reroll keeps the closeOnClick of the offer it replaces, so only a forced BOSS
+                // pick closes the shop.
+                this.RerollChooseItemButtons(this.m_currentCloseOnClick);
             });
             this.m_rerollCountText = MainPlugin.FindTransformRecursive(this.m_rerollButton.transform, "CountText").GetComponent<UnityEngine.UI.Text>();
 
@@ -1023,6 +1072,7 @@ namespace NS_KingKombatArena
             // This produces three offers, matching the fixed loop in RefreshChooseItemButtons. The
             // generated list must hold at least three entries.
             List<PickupIndex> pickupIndexList = LobbyShopHandler.GeneratePickupIndexes(this.m_currentChestType, 3);
+            this.m_currentCloseOnClick = closeOnClick;
 
             this.RefreshChooseItemButtons(pickupIndexList, closeOnClick);
         }

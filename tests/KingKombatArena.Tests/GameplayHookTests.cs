@@ -5,6 +5,7 @@ using RoR2;
 using RoR2.CharacterAI;
 using UnityEngine;
 using Xunit;
+using ShockZone = EntityStates.CaptainSupplyDrop.ShockZoneMainState;
 
 namespace KingKombatArena.Tests
 {
@@ -21,6 +22,7 @@ namespace KingKombatArena.Tests
         static CharacterBody Cpu => Arena.Instance.s_currentAICharacterMasters[0].GetBody();
         static CharacterBody[] Monsters => CharacterMaster.readOnlyInstancesList.Where(m => m.teamIndex == TeamIndex.Monster).Select(m => m.GetBody()).ToArray();
         static BuffDef PvpStun => KingKombatArenaMainPlugin.s_pvpStunBuffDef;
+        static void PlaceShockZone() => new GameObject("ShockZone").AddComponent<EntityStateMachine>().SetState(new ShockZone());
 
         // The player takes a trait that changes no damage, so the hits below show the mode's rules alone.
         static void Start(Action rules = null)
@@ -83,10 +85,22 @@ namespace KingKombatArena.Tests
                 Configuration.HealingMultDuringDuels.Value = 0.5f;
                 Configuration.EnableStunsAndShocksDuringDuels.Value = true;
                 Start();
-                DuelCombatState duel = ToDuel();
+                float shockFrequency = ShockZone.shockFrequency;
+                Arena.ToFarming();
+                foreach (CharacterBody m in Monsters)
+                    Lost(m, Me, 1e7f);
+                Assert.True(Arena.RunUntilState<LobbyWaitDuelState>(10f), Arena.Describe());
+                // A shock zone placed before the duel is cleared as it begins, and one placed in it
+                // shocks twice as often until the duel's end clears it.
+                PlaceShockZone();
+                Assert.True(Arena.RunUntilState<DuelCombatState>(10f), Arena.Describe());
+                DuelCombatState duel = (DuelCombatState)Arena.CurrentState;
                 Assert.True(Arena.RunUntil(duel.CanAIPlayersBeActive, 8f));
                 Arena.RunFor(0.1f);
                 Assert.Equal(4, DuelHooks(duel));
+                Assert.Equal(shockFrequency, ShockZone.shockFrequency);
+                PlaceShockZone();
+                Assert.Equal(shockFrequency / 2f, ShockZone.shockFrequency);
 
                 Me.healthComponent.health -= 50f;
                 Assert.Equal(10f, Me.healthComponent.Heal(20f, default), 3);
@@ -106,6 +120,8 @@ namespace KingKombatArena.Tests
                 Cpu.healthComponent.Suicide();
                 Assert.True(Arena.RunUntil(() => !(Arena.CurrentState is DuelCombatState), 4f), Arena.Describe());
                 Assert.Equal(0, DuelHooks(duel));
+                Arena.RunFor(0.1f);
+                Assert.Equal(shockFrequency, ShockZone.shockFrequency);
                 Me.healthComponent.health -= 50f;
                 Assert.Equal(20f, Me.healthComponent.Heal(20f, default), 3);
             }

@@ -77,11 +77,21 @@ namespace KingKombatArena.Tests
 
             Assert.True(Arena.RunUntil(() => Arena.CurrentState is DuelCombatState d && d.CanAIPlayersBeActive(), 15f), Arena.Describe());
             Assert.True(Hud("VideoImageUIGO").GetComponent<Image>().enabled);
+            // The richer CPU heads the list; once eliminated it drops below the living player and
+            // its new row shows its own money and portrait.
+            Arena.Instance.GrantMoney(cpu, 5000);
+            Arena.RunFor(0.1f);
+            Assert.Equal(Arena.Data.AccessParticipantData(cpu).GetBestMasterName(), Text("TitleText", rows[0]));
+            Texture cpuPortrait = cpu.GetBody().portraitIcon;
             cpu.GetBody().healthComponent.Suicide();
             Arena.RunFor(0.1f);
             VideoPlayer video = Hud("VideoImageUIGO").GetComponent<VideoPlayer>();
             Assert.True(video.isPlaying);
             Assert.Equal("KO", video.clip.name);
+            Arena.RunFor(0.6f);
+            Assert.Equal(new[] { "Player1", Arena.Data.AccessParticipantData(cpu).GetBestMasterName() }, rows.Select(r => Text("TitleText", r)));
+            Assert.Equal(Arena.Data.AccessParticipantData(cpu).totalMoneyEarnt.ToString("n0"), Text("MoneyText", rows[1]));
+            Assert.Equal(cpuPortrait, Hud("PortraitImage", rows[1]).GetComponent<RawImage>().texture);
         }
 
         [Theory]

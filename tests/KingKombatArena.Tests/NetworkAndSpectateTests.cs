@@ -47,6 +47,13 @@ namespace KingKombatArena.Tests
             Transform winner = Tv().root.GetComponentsInChildren<Transform>(true).Single(t => t.name == "WinnerDisplay");
             Assert.True(winner.gameObject.activeSelf);
             Assert.EndsWith(" has won the duel!", winner.GetComponentInChildren<Text>().text);
+
+            // With no camera rig (as on a dedicated server) the spectator still listens from the intro camera.
+            foreach (CameraRigController rig in CameraRigController.readOnlyInstancesList.ToList())
+                Object.Destroy(rig.gameObject);
+            Assert.True(Arena.RunUntilState<DuelCombatState>(120f), Arena.Describe());
+            Arena.RunFor(0.6f);
+            Assert.True(introCamera.GetComponent<AkAudioListener>().enabled);
         }
 
         [Fact]

@@ -101,6 +101,7 @@ namespace RoR2
         public List<PickupIndex> availableLunarItemDropList = new List<PickupIndex>();
         public List<PickupIndex> availableEquipmentDropList = new List<PickupIndex>();
         public List<PickupIndex> availableLunarEquipmentDropList = new List<PickupIndex>();
+        public List<PickupIndex> availableLunarCombinedDropList = new List<PickupIndex>();
         public List<PickupIndex> availableVoidTier1DropList = new List<PickupIndex>();
         public List<PickupIndex> availableVoidTier2DropList = new List<PickupIndex>();
         public List<PickupIndex> availableVoidTier3DropList = new List<PickupIndex>();
@@ -140,7 +141,7 @@ namespace RoR2
         private void BuildDropTablePlain()
         {
             foreach (List<PickupIndex> list in new[] { availableTier1DropList, availableTier2DropList, availableTier3DropList, availableBossDropList,
-                availableLunarItemDropList, availableEquipmentDropList, availableLunarEquipmentDropList, availableVoidTier1DropList,
+                availableLunarItemDropList, availableEquipmentDropList, availableLunarEquipmentDropList, availableLunarCombinedDropList, availableVoidTier1DropList,
                 availableVoidTier2DropList, availableVoidTier3DropList, availableVoidBossDropList })
             {
                 list.Clear();
@@ -156,7 +157,7 @@ namespace RoR2
                     case ItemTier.Tier2: availableTier2DropList.Add(pickup); break;
                     case ItemTier.Tier3: availableTier3DropList.Add(pickup); break;
                     case ItemTier.Boss: availableBossDropList.Add(pickup); break;
-                    case ItemTier.Lunar: availableLunarItemDropList.Add(pickup); break;
+                    case ItemTier.Lunar: availableLunarItemDropList.Add(pickup); availableLunarCombinedDropList.Add(pickup); break;
                     case ItemTier.VoidTier1: availableVoidTier1DropList.Add(pickup); break;
                     case ItemTier.VoidTier2: availableVoidTier2DropList.Add(pickup); break;
                     case ItemTier.VoidTier3: availableVoidTier3DropList.Add(pickup); break;
@@ -169,6 +170,8 @@ namespace RoR2
                     continue;
                 PickupIndex pickup = PickupCatalog.FindPickupIndex(equipmentDef.equipmentIndex);
                 (equipmentDef.isLunar ? availableLunarEquipmentDropList : availableEquipmentDropList).Add(pickup);
+                if (equipmentDef.isLunar)
+                    availableLunarCombinedDropList.Add(pickup);
             }
         }
 
