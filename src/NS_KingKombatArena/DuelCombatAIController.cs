@@ -651,23 +651,23 @@ namespace NS_KingKombatArena
                 return;
             }
 
-            var inputBankTest = self.bodyInputBank;
+            var inputBank = self.bodyInputBank;
             var skillLocator = self.bodySkillLocator;
             if (skillLocator.primary && skillLocator.primary.IsReady())
             {
                 // Primary fires whenever ready. Values 0 to 9 give other chances per tick:
                 // secondary 4 in 10, utility 3 in 10, special and equipment 2 in 10.
-                inputBankTest.skill1.PushState(true);
+                inputBank.skill1.PushState(true);
             }
 
             if (skillLocator.secondary && skillLocator.secondary.IsReady() && UnityEngine.Random.Range(0, 10) <= 3)
             {
-                inputBankTest.skill2.PushState(true);
+                inputBank.skill2.PushState(true);
             }
 
             if (skillLocator.utility && skillLocator.utility.IsReady() && UnityEngine.Random.Range(0, 10) <= 2)
             {
-                inputBankTest.skill3.PushState(true);
+                inputBank.skill3.PushState(true);
             }
 
             if (skillLocator.special && skillLocator.special.IsReady() && UnityEngine.Random.Range(0, 10) <= 1)
@@ -677,13 +677,13 @@ namespace NS_KingKombatArena
                 if (skillLocator.special.activationState.stateType != typeof(EntityStates.Toolbot.StartToolbotStanceSwap) &&
                     self.body.baseNameToken != RoR2.RoR2Content.Survivors.Captain.displayNameToken)
                 {
-                    inputBankTest.skill4.PushState(true);
+                    inputBank.skill4.PushState(true);
                 }
             }
 
             if (self.body.equipmentSlot && self.body.equipmentSlot.stock > 0 && UnityEngine.Random.Range(0, 10) <= 1)
             {
-                inputBankTest.activateEquipment.PushState(true);
+                inputBank.activateEquipment.PushState(true);
             }
         }
 

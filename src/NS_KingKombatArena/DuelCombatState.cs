@@ -117,7 +117,7 @@ namespace NS_KingKombatArena
 
         protected override bool IsRoundOver()
         {
-            int num = 0;
+            int downedCount = 0;
             for(int i = 0; i < m_roundCharacterMasters.Count; i++)
             {
                 RoR2.CharacterBody currCharacterBody = m_roundCharacterMasters[i].GetBody();
@@ -125,20 +125,20 @@ namespace NS_KingKombatArena
                 {
                     if (!currCharacterBody.healthComponent.alive)
                     {
-                        num++;
+                        downedCount++;
                     }
                 }
                 else
                 {
                     // A missing body counts as down, so a disconnect ends the round.
-                    num++;
+                    downedCount++;
                     MainPlugin.DebugWarning("DuelCombatState::IsRoundOver(); Duelist Body Missing, probably dead/disconnected...");
                 }
             }
             
             // One downed or missing duelist is enough to end the round; it does not wait for all
             // of them.
-            return num > 0 || HasRoundTimerElapsed();
+            return downedCount > 0 || HasRoundTimerElapsed();
         }
 
         
@@ -154,7 +154,7 @@ namespace NS_KingKombatArena
             MainPlugin.DebugLog("OnRoundEnd()");
 
             EDuelResult duelResult = EDuelResult.KO;
-            RoR2.CharacterBody pWinnerBody = null;
+            RoR2.CharacterBody winnerBody = null;
 
             int livingDuelistCount = 0;
             for (int i = 0; i < m_roundCharacterMasters.Count; i++)
@@ -163,7 +163,7 @@ namespace NS_KingKombatArena
                 if (currCharacterBody != null && currCharacterBody.healthComponent.alive)
                 {
                     livingDuelistCount++;
-                    pWinnerBody = currCharacterBody;
+                    winnerBody = currCharacterBody;
                 }
             }
 
@@ -173,7 +173,7 @@ namespace NS_KingKombatArena
             if (livingDuelistCount == m_roundCharacterMasters.Count && HasRoundTimerElapsed())
             {
                 duelResult = EDuelResult.TIMEOUT;
-                pWinnerBody = null;
+                winnerBody = null;
                 MainPlugin.DebugLog("OnRoundEnd(); Result: Timer Ran Out | Deciding Winner by Health");
                 List<float> healthList = new List<float>();
                 float maxRemainingHealthFraction = 0f;
@@ -188,7 +188,7 @@ namespace NS_KingKombatArena
                     if(currCharacterBody != null && currCharacterBody.healthComponent.combinedHealthFraction > maxRemainingHealthFraction)
                     {
                         maxRemainingHealthFraction = currCharacterBody.healthComponent.combinedHealthFraction;
-                        pWinnerBody = currCharacterBody;
+                        winnerBody = currCharacterBody;
                     }
                 }
 
@@ -196,7 +196,7 @@ namespace NS_KingKombatArena
                 {
                     if (healthList[i] == healthList[0])
                     {
-                        pWinnerBody = null;
+                        winnerBody = null;
                         MainPlugin.DebugLog("OnRoundEnd(); All Health Fractions are the same; calculate winner based on health value");
                         break;
                     }
@@ -204,9 +204,9 @@ namespace NS_KingKombatArena
 
                 // This is reached when no body was picked by fraction, or when the fractions are
                 // equal. The highest raw health
-                // wins; if every body has zero health, pWinnerBody stays null and the round is a
+                // wins; if every body has zero health, winnerBody stays null and the round is a
                 // draw.
-                if (pWinnerBody == null)
+                if (winnerBody == null)
                 {
                     float maxRemainingHealth = 0f;
                     for (int i = 0; i < m_roundCharacterMasters.Count; i++)
@@ -215,7 +215,7 @@ namespace NS_KingKombatArena
                         if (currCharacterBody != null && currCharacterBody.healthComponent.health > maxRemainingHealth)
                         {
                             maxRemainingHealth = currCharacterBody.healthComponent.health;
-                            pWinnerBody = currCharacterBody;
+                            winnerBody = currCharacterBody;
                         }
                     }
                 }
@@ -224,7 +224,7 @@ namespace NS_KingKombatArena
                 for (int i = 0; i < m_roundCharacterMasters.Count; i++)
                 {
                     RoR2.CharacterBody currCharacterBody = m_roundCharacterMasters[i].GetBody();
-                    if (currCharacterBody != pWinnerBody)
+                    if (currCharacterBody != winnerBody)
                     {
                         currCharacterBody.healthComponent.Suicide(null, null, DamageType.Generic);
                     }
@@ -235,25 +235,25 @@ namespace NS_KingKombatArena
                 MainPlugin.DebugLog("OnRoundEnd(); Result: Opponent Died");
             }
 
-            if(pWinnerBody != null)
+            if(winnerBody != null)
             {
-                MainPlugin.DebugLog("ROUND WINNER:  " + pWinnerBody.GetUserName() + " | " + pWinnerBody.master.name);
+                MainPlugin.DebugLog("ROUND WINNER:  " + winnerBody.GetUserName() + " | " + winnerBody.master.name);
                 // This is a ref local, so AddDuelResult and other changes write into the stored
                 // participant data.
-                ref ParticipantData participantData = ref NetworkedGameModeManager.instance.m_currentNetworkedGameModeData.AccessParticipantData(pWinnerBody.master);
+                ref ParticipantData participantData = ref NetworkedGameModeManager.instance.m_currentNetworkedGameModeData.AccessParticipantData(winnerBody.master);
                 
                 uint betDividendRewardAmount = (uint)(Mathf.RoundToInt(NetworkedGameModeManager.instance.m_betManager.GetTotalBetPool() * DUEL_WINNER_BET_DIVIDEND_MULT));
                 // Reward = round(100 × (1 + 0.05 × (currentRound − 1))) + round(total bet pool ×
                 // 0.25). Example: round 5 with a pool of 400 gives 120 + 100 = 220. Round 1 gets
                 // no scaling.
-                uint roundScaledReward = (uint)(Mathf.RoundToInt(DUEL_WINNER_BASE_REWARD * (1f + DUEL_WINNER_BASE_REWARD_MULT_PER_ROUND * (NetworkedGameModeManager.instance.m_currentNetworkedGameModeData.currentRound - 1)))) + betDividendRewardAmount;
+                uint winnerReward = (uint)(Mathf.RoundToInt(DUEL_WINNER_BASE_REWARD * (1f + DUEL_WINNER_BASE_REWARD_MULT_PER_ROUND * (NetworkedGameModeManager.instance.m_currentNetworkedGameModeData.currentRound - 1)))) + betDividendRewardAmount;
                 string winMessage;
                 if (participantData.HasTrait("DuelistTrait"))
                 {
                     // The trait bonus is 25% of the whole reward, dividends included: 220 becomes
                     // 220 + 55 = 275.
-                    uint traitBonus = (uint)(Mathf.RoundToInt(((float)roundScaledReward) * 1.25f - roundScaledReward));
-                    roundScaledReward += traitBonus;
+                    uint traitBonus = (uint)(Mathf.RoundToInt(((float)winnerReward) * DuelistTrait.DUEL_MONEY_WIN_MULT - winnerReward));
+                    winnerReward += traitBonus;
 
                 }
 
@@ -261,35 +261,35 @@ namespace NS_KingKombatArena
 
                 // A winner who placed no bets gets the reward doubled after the trait bonus, so
                 // 275 becomes 550.
-                if (NetworkedGameModeManager.instance.m_betManager.GetTotalBetAmount(pWinnerBody.master) == 0)
+                if (NetworkedGameModeManager.instance.m_betManager.GetTotalBetAmount(winnerBody.master) == 0)
                 {
-                    roundScaledReward *= 2;
-                    winMessage += "earned Jackpot: $" + RoR2.Util.GenerateColoredString(roundScaledReward.ToString("n0"), ColorCatalog.GetColor(ColorCatalog.ColorIndex.Money));
+                    winnerReward *= 2;
+                    winMessage += "earned Jackpot: $" + RoR2.Util.GenerateColoredString(winnerReward.ToString("n0"), ColorCatalog.GetColor(ColorCatalog.ColorIndex.Money));
                 }
                 else
                 {
-                    winMessage += "earned bet dividends: $" + RoR2.Util.GenerateColoredString(roundScaledReward.ToString("n0"), ColorCatalog.GetColor(ColorCatalog.ColorIndex.Money));
+                    winMessage += "earned bet dividends: $" + RoR2.Util.GenerateColoredString(winnerReward.ToString("n0"), ColorCatalog.GetColor(ColorCatalog.ColorIndex.Money));
                 }
 
                 MainPlugin.SendChatMessageToAll(winMessage);
 
-                AccessKombatArenaInstance().GrantMoney(pWinnerBody.master, roundScaledReward);
+                AccessKombatArenaInstance().GrantMoney(winnerBody.master, winnerReward);
 
-                NetworkedGameModeManager.instance.m_betManager.ProcessWinnings(pWinnerBody.master);
+                NetworkedGameModeManager.instance.m_betManager.ProcessWinnings(winnerBody.master);
 
                 participantData.AddDuelResult(true);
-                NetworkedGameModeManager.instance.m_currentNetworkedGameModeData.lastWinnerParticipantDataIndex = NetworkedGameModeManager.instance.m_currentNetworkedGameModeData.FindParticipantDataIndex(pWinnerBody.master);
+                NetworkedGameModeManager.instance.m_currentNetworkedGameModeData.lastWinnerParticipantDataIndex = NetworkedGameModeManager.instance.m_currentNetworkedGameModeData.FindParticipantDataIndex(winnerBody.master);
 
                 if (!m_isFinalBattle && !IsLastOneStanding())
                 {
-                    NetworkedGameModeManager.instance.CallCmdSpawnAboveHeadFX(pWinnerBody.gameObject, KingKombatArenaAssets.WinnerDuelFXGO.name, 5f);
+                    NetworkedGameModeManager.instance.CallCmdSpawnAboveHeadFX(winnerBody.gameObject, KingKombatArenaAssets.WinnerDuelFXGO.name, 5f);
                 }
-                NetworkedGameModeManager.instance.CallCmdPlaySoundEvent(pWinnerBody.gameObject, KombatArenaSounds.ka_duelwinfanfare);
-                RoR2.Util.CleanseBody(pWinnerBody, true, false, true, true, false, true);
+                NetworkedGameModeManager.instance.CallCmdPlaySoundEvent(winnerBody.gameObject, KombatArenaSounds.ka_duelwinfanfare);
+                RoR2.Util.CleanseBody(winnerBody, true, false, true, true, false, true);
                 // Immune keeps the winner alive through the TIME_AFTER_DUEL wait before the return
                 // to the lobby.
-                pWinnerBody.AddBuff(RoR2.RoR2Content.Buffs.Immune);
-                m_winnerBody = pWinnerBody;
+                winnerBody.AddBuff(RoR2.RoR2Content.Buffs.Immune);
+                m_winnerBody = winnerBody;
             }
             else
             {
@@ -302,9 +302,9 @@ namespace NS_KingKombatArena
             List<RoR2.CharacterMaster> duelLosers = new List<RoR2.CharacterMaster>();
             // Remove drops only the winner's master. On a draw every duelist records a loss.
             duelLosers.AddRange(m_roundCharacterMasters);
-            if(pWinnerBody != null)
+            if(winnerBody != null)
             {
-                duelLosers.Remove(pWinnerBody.master);
+                duelLosers.Remove(winnerBody.master);
             }
             foreach(RoR2.CharacterMaster loser in duelLosers)
             {
@@ -498,7 +498,7 @@ namespace NS_KingKombatArena
         {
             float healMult = 0.5f;
 
-            ILCursor throatCursor = MainPlugin.CreateILHook(il, new Func<Mono.Cecil.Cil.Instruction, bool>[]
+            ILCursor c = MainPlugin.CreateILHook(il, new Func<Mono.Cecil.Cil.Instruction, bool>[]
             {
                 x => x.MatchLdcR4(4f),
                 x => x.MatchLdloc(2),
@@ -507,9 +507,9 @@ namespace NS_KingKombatArena
             },
             debug: false);
 
-            throatCursor.Next.Operand = ((float)throatCursor.Next.Operand) * 20f * 0.5f * healMult;
-            throatCursor.Index -= 3;
-            throatCursor.Next.Operand = ((float)throatCursor.Next.Operand) * 20f * 0.5f * healMult;
+            c.Next.Operand = ((float)c.Next.Operand) * 20f * 0.5f * healMult;
+            c.Index -= 3;
+            c.Next.Operand = ((float)c.Next.Operand) * 20f * 0.5f * healMult;
         }
 
         private void HealingWard_HealOccupants_ILHook(ILContext il)
@@ -544,7 +544,7 @@ namespace NS_KingKombatArena
             }, debug: false);
             c.Index -= 1;
             // The 2f stun duration passed to SetStun becomes 0.5 seconds.
-            c.Next.Operand = 0.5f;
+            c.Next.Operand = KingKombatArenaMainPlugin.S_STUN_GRENADE_DURATION;
         }
 
         private void SetStateOnHurt_OnTakeDamageServer_ILHook(ILContext il)
@@ -556,7 +556,7 @@ namespace NS_KingKombatArena
             }, debug: false);
             c.Index -= 1;
             // The 5f constant becomes 1.25, a quarter of its value.
-            c.Next.Operand = 1.25f;
+            c.Next.Operand = KingKombatArenaMainPlugin.S_PVP_SHOCK_DURATION;
         }
 
         private void CharacterBody_AddTimedBuff_BuffDef_float_Hook(On.RoR2.CharacterBody.orig_AddTimedBuff_BuffDef_float orig, RoR2.CharacterBody self, RoR2.BuffDef buffDef, float duration)
@@ -592,18 +592,18 @@ namespace NS_KingKombatArena
             c.Emit(Mono.Cecil.Cil.OpCodes.Ldloc, 20);
             c.Emit(Mono.Cecil.Cil.OpCodes.Ldloc, 19);
             c.Emit(Mono.Cecil.Cil.OpCodes.Ldarg_1);
-            var dInfoType = typeof(RoR2.DamageInfo).GetField("procCoefficient");
-            c.Emit(Mono.Cecil.Cil.OpCodes.Ldfld, dInfoType);
+            var procCoefficientField = typeof(RoR2.DamageInfo).GetField("procCoefficient");
+            c.Emit(Mono.Cecil.Cil.OpCodes.Ldfld, procCoefficientField);
             c.Emit(Mono.Cecil.Cil.OpCodes.Ldloc, 21);
             c.EmitDelegate<Action<RoR2.HealthComponent, int, float, RoR2.ProcChainMask>>((healthComponent, itemCount, procCoeffecient, procChainMask) =>
             {
                 float healMult = 0.9f;
-                float itemCount2 = itemCount * procCoeffecient;
-                itemCount2 *= 10 * healMult;
+                float healAmount = itemCount * procCoeffecient;
+                healAmount *= 10 * healMult;
 
                 if (healthComponent != null)
                 {
-                    healthComponent.Heal(itemCount2, procChainMask, true);
+                    healthComponent.Heal(healAmount, procChainMask, true);
                 }
             });
         }
@@ -624,21 +624,21 @@ namespace NS_KingKombatArena
 
         private void MushroomBodyBehavior_FixedUpdate_ILHook(ILContext il)
         {
-            float leechMult = 0.83f;
+            float healMult = 0.83f;
             ILCursor c = MainPlugin.CreateILHook(il, new Func<Mono.Cecil.Cil.Instruction, bool>[] {
             x => x.MatchLdcR4(0.045f),
             x => x.MatchLdcR4(0.0225f),
             }, debug: false);
             // Both constants get the same 0.5 × 0.83 = 0.415 factor, so the order the cursor
             // visits them does not matter. 0.045 becomes 0.018675 and 0.0225 becomes 0.0093375.
-            c.Next.Operand = (float)c.Next.Operand * 0.5f * leechMult;
+            c.Next.Operand = (float)c.Next.Operand * 0.5f * healMult;
             c.Index -= 1;
-            c.Next.Operand = (float)c.Next.Operand * 0.5f * leechMult;
+            c.Next.Operand = (float)c.Next.Operand * 0.5f * healMult;
         }
 
         private void CharacterBody_RemoveBuff_BuffIndex_Medkit_ILHook(ILContext il)
         {
-            float leechMult = 1f;
+            float healMult = 1f;
             ILCursor c = MainPlugin.CreateILHook(il, new Func<Mono.Cecil.Cil.Instruction, bool>[] {
             x => x.MatchStloc(0),
             x => x.MatchLdcR4(20f),
@@ -646,10 +646,10 @@ namespace NS_KingKombatArena
             x => x.MatchLdarg(0),
             }, debug: false);
             c.Index -= 2;
-            // Two ldc.r4 operands, four instructions apart, are each halved; leechMult is 1.
-            c.Next.Operand = (float)c.Next.Operand * 0.5f * leechMult;
+            // Two ldc.r4 operands, four instructions apart, are each halved; healMult is 1.
+            c.Next.Operand = (float)c.Next.Operand * 0.5f * healMult;
             c.Index += 4;
-            c.Next.Operand = (float)c.Next.Operand * 0.5f * leechMult;
+            c.Next.Operand = (float)c.Next.Operand * 0.5f * healMult;
         }
 
         private float HealthComponent_Heal_Hook(On.RoR2.HealthComponent.orig_Heal orig, RoR2.HealthComponent self, float amount, RoR2.ProcChainMask procChainMask, bool nonRegen)
@@ -724,14 +724,14 @@ namespace NS_KingKombatArena
         {
             for (int i = 0; i < COUNTDOWN_COUNT; i++)
             {
-                int currInt = i + 1;
+                int countdownNumber = i + 1;
 
                 // Each number from 1 to 10 fires once, when the round timer first drops to it or
                 // below. If the timer is already at 7.4 when the duel starts, 8, 9 and 10 all fire
                 // on the same frame.
-                if (GetRoundTimer() <= currInt && !m_announcerSaidCountdown[i])
+                if (GetRoundTimer() <= countdownNumber && !m_announcerSaidCountdown[i])
                 {
-                    switch(currInt)
+                    switch(countdownNumber)
                     {
                         case 1:
                             NetworkedGameModeManager.instance.CallCmdPlayAnnouncerSoundEvent(KombatArenaSounds.ka_announcer_duel_countdown_1);

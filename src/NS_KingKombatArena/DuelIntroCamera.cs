@@ -43,10 +43,10 @@ namespace NS_KingKombatArena
             if (NetworkedGameModeManager.instance != null)
             {
                 NetworkedGameModeData currentGameModeData = NetworkedGameModeManager.instance.m_currentNetworkedGameModeData;
-                bool isDueling = currentGameModeData.IsDueling() && currentGameModeData.IsIntroDuelActive();
+                bool isDuelIntroActive = currentGameModeData.IsDueling() && currentGameModeData.IsIntroDuelActive();
                 bool isLocalUserIsDueling = KingKombatArenaMainPlugin.s_cachedLocalCharacterMaster != null
                     && currentGameModeData.IsCharacterDueling(KingKombatArenaMainPlugin.s_cachedLocalCharacterMaster);
-                m_forcedCamera.enabled = isDueling && isLocalUserIsDueling;
+                m_forcedCamera.enabled = isDuelIntroActive && isLocalUserIsDueling;
 
                  
                 // Spectators listen from the anchor for the whole duel, not only the intro.
@@ -67,7 +67,7 @@ namespace NS_KingKombatArena
                     }
                 }
 
-                if (isDueling)
+                if (isDuelIntroActive)
                 {
                     DoDuelIntroCameraAnimation();
                 }
@@ -88,20 +88,20 @@ namespace NS_KingKombatArena
             if (m_currentDuelIntroSequence == null)
             {
                 Vector3 duelistCameraPosition = new Vector3(0.0f, -0.2f, -1.2f);
-                float videoIntroHalfTime = DUEL_INTRO_TIME/2.0f;
+                float introHalfTime = DUEL_INTRO_TIME/2.0f;
 
                 m_currentDuelIntroSequence = LeanTween.sequence(true);
                 // One pass per duelist: snap to their spawn at arena height, reset the camera
                 // offset, then rise to 0.4 over half the intro time.
-                for(int i = 0; i < 2; i++)
+                for(int i = 0; i < KingKombatArenaMainPlugin.NUMBER_OF_DUELISTS; i++)
                 {
-                    Vector3 duelist_Position = KingKombatArenaMainPlugin.GetCombatAreaSpawnPosition(i);
-                    duelist_Position.y = KingKombatArenaMainPlugin.COMBAT_AREA_POSITION.y;
-                    // duelist_Position is declared inside the loop, so each callback captures its
+                    Vector3 duelistPosition = KingKombatArenaMainPlugin.GetCombatAreaSpawnPosition(i);
+                    duelistPosition.y = KingKombatArenaMainPlugin.COMBAT_AREA_POSITION.y;
+                    // duelistPosition is declared inside the loop, so each callback captures its
                     // own duelist's position.
-                    m_currentDuelIntroSequence.append(() => transform.position = duelist_Position);
+                    m_currentDuelIntroSequence.append(() => transform.position = duelistPosition);
                     m_currentDuelIntroSequence.append(LeanTween.moveLocal(m_forcedCamera.gameObject, duelistCameraPosition, 0.0f));
-                    m_currentDuelIntroSequence.append(LeanTween.moveLocalY(m_forcedCamera.gameObject, 0.4f, videoIntroHalfTime));
+                    m_currentDuelIntroSequence.append(LeanTween.moveLocalY(m_forcedCamera.gameObject, 0.4f, introHalfTime));
                 }
             }
         }

@@ -124,7 +124,7 @@ namespace NS_KingKombatArena {
                     List<FarmableMonsterData> farmableMonsterDatas = GetCurrentFarmingRoundData().farmableMonsterDatas;
                     foreach (FarmableMonsterData farmMonsterData in farmableMonsterDatas) {
                         uint spawnCount = farmMonsterData.count;
-                        for(int i2 = 0; i2 < spawnCount; i2++) {
+                        for(int spawnIndex = 0; spawnIndex < spawnCount; spawnIndex++) {
                             FarmMonsterSpawnRequest farmMonsterSpawnRequest = new FarmMonsterSpawnRequest() {
                                 farmableMonsterData = farmMonsterData,
                                 monsterFarmIndex = i
@@ -189,7 +189,7 @@ namespace NS_KingKombatArena {
                         
                         object[] msgStrFormatData = { 
                             MainPlugin.GetBestMasterName(owningCharacterMaster),
-                            Util.GenerateColoredString(bonusMoney.ToString("n0"), (Color32)ColorCatalog.GetColor(ColorCatalog.ColorIndex.Money))
+                            Util.GenerateColoredString(bonusMoney.ToString("n0"), ColorCatalog.GetColor(ColorCatalog.ColorIndex.Money))
                         };
                         MainPlugin.SendChatMessageToAll(string.Format("{0} has finished farming and earnt a bonus ${1}", msgStrFormatData));
                     
@@ -303,13 +303,13 @@ namespace NS_KingKombatArena {
                                 
                                 // Each difficulty rank adds 25% monster damage, e.g. rank 2 gives
                                 // 1.5x.
-                                float statMult = 1f + rank * 0.25f;
+                                float statMult = 1f + rank * KingKombatArenaMainPlugin.FARMING_DIFFICULTY_DAMAGE_MULT_INTERVAL;
                                 
                                 statHandler.m_forceStatChanges = true;
                                 BonusStatBundle bsb = new BonusStatBundle("FARMINGDIFFICULTY_BSB", null, 0f);
                                 
-                                BonusStat damageStat = new BonusStat("damage", 0f, statMult);
-                                bsb.AddBonusStat(ref damageStat);
+                                BonusStat bonusStat = new BonusStat("damage", 0f, statMult);
+                                bsb.AddBonusStat(ref bonusStat);
                                 
                                 statHandler.AddBonusStatBundle(bsb);
 
@@ -321,14 +321,14 @@ namespace NS_KingKombatArena {
                                     statHandler.m_forceStatChanges = true;
                                     BonusStatBundle bsb2 = new BonusStatBundle("MONSTERBOOST_BSB", BaseAssets.Aura_KK_FX, 0f);
                                     
-                                    damageStat = new BonusStat("moveSpeed", 0f, 2f * mult);
-                                    bsb2.AddBonusStat(ref damageStat);
+                                    bonusStat = new BonusStat("moveSpeed", 0f, 2f * mult);
+                                    bsb2.AddBonusStat(ref bonusStat);
                                     
-                                    damageStat = new BonusStat("attackSpeed", 0f, 2f * mult);
-                                    bsb2.AddBonusStat(ref damageStat);
+                                    bonusStat = new BonusStat("attackSpeed", 0f, 2f * mult);
+                                    bsb2.AddBonusStat(ref bonusStat);
                                     
-                                    damageStat = new BonusStat("damage", 0f, 2f * mult);
-                                    bsb2.AddBonusStat(ref damageStat);
+                                    bonusStat = new BonusStat("damage", 0f, 2f * mult);
+                                    bsb2.AddBonusStat(ref bonusStat);
                                     
                                     statHandler.AddBonusStatBundle(bsb2);
                                 }

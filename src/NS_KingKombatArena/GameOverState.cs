@@ -34,7 +34,7 @@ namespace NS_KingKombatArena {
                 MainPlugin.DebugWarning("GameoverState::OnEnter() Winner = " + winnerMaster.name);
                 
                 string winnerName = MainPlugin.GetBestMasterName(winnerMaster);
-                MainPlugin.SendChatMessageToAll(Util.GenerateColoredString($"{winnerName} has won the King Kombat Arena!", (Color32)ColorCatalog.GetColor(ColorCatalog.ColorIndex.Artifact)));
+                MainPlugin.SendChatMessageToAll(Util.GenerateColoredString($"{winnerName} has won the King Kombat Arena!", ColorCatalog.GetColor(ColorCatalog.ColorIndex.Artifact)));
 
                 NetworkedGameModeManager.instance.CallCmdSpawnAboveHeadFX(winnerMaster.GetBody().gameObject, KingKombatArenaAssets.WinnerCrownFXGO.name, 100f);
                 NetworkedGameModeManager.instance.CallCmdPlaySoundEvent(winnerMaster.GetBody().gameObject, KombatArenaSounds.ka_game_winner_sound  );
@@ -71,14 +71,14 @@ namespace NS_KingKombatArena {
                 NetworkedGameModeManager.instance.CallCmdPlayAnnouncerGameOverSound(winnerMaster.GetBody().gameObject);
                 if (CanEarnLunarCoins()) {
                     // math milestone bonus rounds beyond required rounds
-                    int roundRewardCount = 0;
+                    int intervalCount = 0;
                     if (AccessKombatArenaInstance().GetCurrentRound() >= GetRequiredRoundsToEarnLunarCoins()) {
                         // Every full 5 rounds past the requirement adds one interval. For example,
                         // 32 rounds with a requirement of 20 gives floor(12 / 5) = 2.
-                        roundRewardCount = Mathf.FloorToInt((AccessKombatArenaInstance().GetCurrentRound() - GetRequiredRoundsToEarnLunarCoins()) / (float)ROUND_INTERVAL_REQ);
+                        intervalCount = Mathf.FloorToInt((AccessKombatArenaInstance().GetCurrentRound() - GetRequiredRoundsToEarnLunarCoins()) / (float)ROUND_INTERVAL_REQ);
                     }
             
-                    int intervalReward = (LUNAR_COIN_PER_INTERVAL * roundRewardCount);
+                    int intervalReward = (LUNAR_COIN_PER_INTERVAL * intervalCount);
                     
                     // bonus lunar coins for hard AI
                     int aiBonus = 0;
@@ -86,7 +86,7 @@ namespace NS_KingKombatArena {
                     if (hardAIMult > 0f && NetworkedGameModeManager.instance.m_currentNetworkedGameModeData.m_cachedKombatArenaRules.aiCount > 0) {
                         // Each 0.5 of hardAIMult adds a coin, but only when AI players are
                         // present, e.g. 1.0 gives 2.
-                        aiBonus += Mathf.FloorToInt(hardAIMult / 0.5f);
+                        aiBonus += Mathf.FloorToInt(hardAIMult / KingKombatArenaMainPlugin.HARD_AI_MULT_INTERVAL);
                     }
                     
                     // bonus according to farming difficulty
