@@ -413,10 +413,10 @@ namespace NS_KingKombatArena
             self.DestroyBody();
             if (self.bodyPrefab != null)
             {
-                CharacterBody componentInChildren = self.bodyPrefab.GetComponent<CharacterBody>();
-                if (componentInChildren != null)
+                CharacterBody prefabCharacterBody = self.bodyPrefab.GetComponent<CharacterBody>();
+                if (prefabCharacterBody != null)
                 {
-                    NS_KingModUtilities.MainPlugin.DebugLog(string.Format("Spawning {0} At footPosition={1} | waitingAreaPos={2}", componentInChildren.name, footPosition, GetWaitingAreaSpawnPosition(self)));
+                    NS_KingModUtilities.MainPlugin.DebugLog(string.Format("Spawning {0} At footPosition={1} | waitingAreaPos={2}", prefabCharacterBody.name, footPosition, GetWaitingAreaSpawnPosition(self)));
                     Vector3 forcedPosition = FindAvailablePosition(footPosition);
 
                     NS_KingModUtilities.MainPlugin.DebugLog(string.Format("{0}: {1} => finalSpawnPosition={2}", "CharacterMaster_Respawn_Vector3_Quaternion_bool_Hook", self.bodyPrefab.name, forcedPosition));
@@ -469,7 +469,7 @@ namespace NS_KingKombatArena
             float lastHealthCost = EntityStates.Treebot.Weapon.AimFlower.healthCostFraction;
             if (s_GAME_MODE_ACTIVE)
             {
-                EntityStates.Treebot.Weapon.AimFlower.healthCostFraction *= 0.5f;
+                EntityStates.Treebot.Weapon.AimFlower.healthCostFraction *= REX_HEALTH_COST_MULT;
             }
             orig(self);
             if (s_GAME_MODE_ACTIVE)
@@ -486,7 +486,7 @@ namespace NS_KingKombatArena
             float lastHealthCost = self.healthCostFraction;
             if (s_GAME_MODE_ACTIVE)
             {
-                self.healthCostFraction *= 0.5f;
+                self.healthCostFraction *= REX_HEALTH_COST_MULT;
             }
             orig(self);
             if (s_GAME_MODE_ACTIVE)
@@ -503,7 +503,7 @@ namespace NS_KingKombatArena
             float lastHealthCost = EntityStates.Treebot.Weapon.FirePlantSonicBoom.healthCostFraction;
             if (s_GAME_MODE_ACTIVE)
             {
-                EntityStates.Treebot.Weapon.FirePlantSonicBoom.healthCostFraction *= 0.5f;
+                EntityStates.Treebot.Weapon.FirePlantSonicBoom.healthCostFraction *= REX_HEALTH_COST_MULT;
             }
             orig(self);
             if (s_GAME_MODE_ACTIVE)
@@ -520,7 +520,7 @@ namespace NS_KingKombatArena
             float lastHealthCost = EntityStates.Treebot.Weapon.FireMortar2.healthCostFraction;
             if (s_GAME_MODE_ACTIVE)
             {
-                EntityStates.Treebot.Weapon.FireMortar2.healthCostFraction *= 0.5f;
+                EntityStates.Treebot.Weapon.FireMortar2.healthCostFraction *= REX_HEALTH_COST_MULT;
             }
             orig(self);
             if (s_GAME_MODE_ACTIVE)
@@ -1234,23 +1234,22 @@ namespace NS_KingKombatArena
                     }
                 }
             }
-            var list = currentList;
 
-            if(list.Count == 0)
+            if(currentList.Count == 0)
             {
                 return null;
             }
-            CharacterBody self = (bool)currentGameObject ? currentGameObject.GetComponent<CharacterBody>() : null;
-            int num = !(bool)self ? 0 : list.IndexOf(self);
-            for (int index = num + 1; index < list.Count; ++index)
+            CharacterBody currentBody = (bool)currentGameObject ? currentGameObject.GetComponent<CharacterBody>() : null;
+            int currentIndex = !(bool)currentBody ? 0 : currentList.IndexOf(currentBody);
+            for (int index = currentIndex + 1; index < currentList.Count; ++index)
             {
-                if (CanUserSpectateBody_Hack(viewer, list[index]))
-                    return list[index].gameObject;
+                if (CanUserSpectateBody_Hack(viewer, currentList[index]))
+                    return currentList[index].gameObject;
             }
-            for (int index = 0; index <= num; ++index)
+            for (int index = 0; index <= currentIndex; ++index)
             {
-                if (CanUserSpectateBody_Hack(viewer, list[index]))
-                    return list[index].gameObject;
+                if (CanUserSpectateBody_Hack(viewer, currentList[index]))
+                    return currentList[index].gameObject;
             }
             return null;
         }
@@ -1273,22 +1272,21 @@ namespace NS_KingKombatArena
                 }
             }
 
-            var list = currentList;
-            if (list.Count == 0)
+            if (currentList.Count == 0)
             {
                 return null;
             }
-            CharacterBody self = (bool)currentGameObject ? currentGameObject.GetComponent<CharacterBody>() : null;
-            int index1 = !(bool)self ? 0 : list.IndexOf(self);
-            for (int index2 = index1 - 1; index2 >= 0; --index2)
+            CharacterBody currentBody = (bool)currentGameObject ? currentGameObject.GetComponent<CharacterBody>() : null;
+            int currentIndex = !(bool)currentBody ? 0 : currentList.IndexOf(currentBody);
+            for (int index = currentIndex - 1; index >= 0; --index)
             {
-                if (CanUserSpectateBody_Hack(viewer, list[index2]))
-                    return list[index2].gameObject;
+                if (CanUserSpectateBody_Hack(viewer, currentList[index]))
+                    return currentList[index].gameObject;
             }
-            for (int index2 = list.Count - 1; index2 >= index1; --index2)
+            for (int index = currentList.Count - 1; index >= currentIndex; --index)
             {
-                if (CanUserSpectateBody_Hack(viewer, list[index2]))
-                    return list[index2].gameObject;
+                if (CanUserSpectateBody_Hack(viewer, currentList[index]))
+                    return currentList[index].gameObject;
             }
             return null;
         }
@@ -1414,9 +1412,9 @@ namespace NS_KingKombatArena
                 R2API.Utils.Reflection.InvokeMethod(self, "SetStripCount", new object[] { count });
                 for (int index = 0; index < count; ++index)
                 {
-                    UIElementAllocator<ScoreboardStrip> buffer = R2API.Utils.Reflection.GetFieldValue<UIElementAllocator<ScoreboardStrip>>(self, "stripAllocator");
-                    buffer.elements[index].SetMaster(currentPlayerMasters[index]);
-                    R2API.Utils.Reflection.SetFieldValue<UIElementAllocator<ScoreboardStrip>>(self, "stripAllocator", buffer);
+                    UIElementAllocator<ScoreboardStrip> stripAllocator = R2API.Utils.Reflection.GetFieldValue<UIElementAllocator<ScoreboardStrip>>(self, "stripAllocator");
+                    stripAllocator.elements[index].SetMaster(currentPlayerMasters[index]);
+                    R2API.Utils.Reflection.SetFieldValue<UIElementAllocator<ScoreboardStrip>>(self, "stripAllocator", stripAllocator);
                 }
                 return;
             }
@@ -1856,10 +1854,10 @@ namespace NS_KingKombatArena
                 // Cache Local
                 if (s_cachedLocalCharacterMaster == null)
                 {
-                    ReadOnlyCollection<NetworkUser> readOnlyCollection = NetworkUser.readOnlyInstancesList;
-                    for (int i = 0; i < readOnlyCollection.Count; i++)
+                    ReadOnlyCollection<NetworkUser> networkUsers = NetworkUser.readOnlyInstancesList;
+                    for (int i = 0; i < networkUsers.Count; i++)
                     {
-                        NetworkUser networkUser = readOnlyCollection[i];
+                        NetworkUser networkUser = networkUsers[i];
                         if (networkUser != null)
                         {
                             if (networkUser.isLocalPlayer)
@@ -2035,7 +2033,7 @@ namespace NS_KingKombatArena
                 characterBody.AddTimedBuff(RoR2Content.Buffs.Immune, 1f);
             }
             Vector3 finalTeleportPosition = FindAvailablePosition(GetWaitingAreaSpawnPosition(characterBody.master));
-            (characterBodyGO.GetComponent<NS_KingModUtilities.NetworkHandler>()).CmdTeleportBody(characterBodyGO, finalTeleportPosition, true);
+            characterBodyGO.GetComponent<NS_KingModUtilities.NetworkHandler>().CmdTeleportBody(characterBodyGO, finalTeleportPosition, true);
         }
 
         /// <summary>
@@ -2082,9 +2080,9 @@ namespace NS_KingKombatArena
             {
                 charaIndex = s_characterMasters.Count;
             }
-            Vector3 finalPosition = new Vector3(0f, 4f * charaIndex, 0f);
-            NS_KingModUtilities.MainPlugin.DebugLog(string.Format("GetWaitingAreaSpawnPosition() for {0}:{1} with offset={2}", characterMaster.name, characterMaster.bodyPrefab.name, finalPosition));
-            return s_waitingSpawnGO.transform.position + finalPosition;
+            Vector3 slotOffset = new Vector3(0f, 4f * charaIndex, 0f);
+            NS_KingModUtilities.MainPlugin.DebugLog(string.Format("GetWaitingAreaSpawnPosition() for {0}:{1} with offset={2}", characterMaster.name, characterMaster.bodyPrefab.name, slotOffset));
+            return s_waitingSpawnGO.transform.position + slotOffset;
         }
 
 
@@ -2150,7 +2148,7 @@ namespace NS_KingKombatArena
             
             if(NS_KingModUtilities.MainPlugin.DEBUG_MODE)
             {
-                NodeGraphNavigationSystem.Agent agentData = (NodeGraphNavigationSystem.Agent)self.broadNavigationAgent;
+                NodeGraphNavigationSystem.Agent agentData = self.broadNavigationAgent;
                 agentData.drawPath = NS_KingModUtilities.MainPlugin.DEBUG_DISPLAY;
             }
 
@@ -2354,10 +2352,10 @@ namespace NS_KingKombatArena
         {
             // Clearing the list restarts waiting-area slots from index 0.
             s_characterMasters.Clear();
-            ReadOnlyCollection<NetworkUser> readOnlyCollection = NetworkUser.readOnlyInstancesList;
-            for (int i = 0; i < readOnlyCollection.Count; i++)
+            ReadOnlyCollection<NetworkUser> networkUsers = NetworkUser.readOnlyInstancesList;
+            for (int i = 0; i < networkUsers.Count; i++)
             {
-                NetworkUser networkUser = readOnlyCollection[i];
+                NetworkUser networkUser = networkUsers[i];
                 CharacterMaster newMaster = null;
                 if (networkUser.masterObject)
                 {
@@ -2428,18 +2426,18 @@ namespace NS_KingKombatArena
             // countable while the loop runs.
             for (var i = 0; i < all.Length; i++)
             {
-                GameObject lastDestroyed = null;
+                GameObject markedGO = null;
                 if (all[i].name.Contains("HOLDER: ") || all[i].name.Contains("FOLIAGE: "))
                 {
-                    lastDestroyed = all[i];
+                    markedGO = all[i];
                     // The zone holder itself is kept; its children are destroyed except
                     // TPBackZone.
-                    if(lastDestroyed.name.Equals("HOLDER: Zones"))
+                    if(markedGO.name.Equals("HOLDER: Zones"))
                     {
                         // Zones just remove children 1 by 1
-                        for (int j = 0; j < lastDestroyed.transform.childCount; j++)
+                        for (int j = 0; j < markedGO.transform.childCount; j++)
                         {
-                            Transform childTransform = lastDestroyed.transform.GetChild(j);
+                            Transform childTransform = markedGO.transform.GetChild(j);
                             if (childTransform != null)
                             {
                                 if (!childTransform.name.Equals("TPBackZone"))
@@ -2453,10 +2451,10 @@ namespace NS_KingKombatArena
                         continue;
                     }
                 }
-                if (lastDestroyed != null)
+                if (markedGO != null)
                 {
-                    NS_KingModUtilities.MainPlugin.DebugLog("DESTROYING " + lastDestroyed.name);
-                    GameObject.Destroy(lastDestroyed);
+                    NS_KingModUtilities.MainPlugin.DebugLog("DESTROYING " + markedGO.name);
+                    GameObject.Destroy(markedGO);
                 }
             }
             RenderSettings.ambientMode = UnityEngine.Rendering.AmbientMode.Skybox;
@@ -2607,19 +2605,19 @@ namespace NS_KingKombatArena
             };
             DirectorCore.GetMonsterSpawnDistance(monsterSpawnDistance, out placementRule.minDistance, out placementRule.maxDistance);
             DirectorSpawnRequest directorSpawnRequest = new DirectorSpawnRequest(spawnCard, placementRule, rng);
-            directorSpawnRequest.teamIndexOverride = new TeamIndex?(KingKombatArenaMainPlugin.CHARACTER_TEAM_INDEX);
+            directorSpawnRequest.teamIndexOverride = KingKombatArenaMainPlugin.CHARACTER_TEAM_INDEX;
             directorSpawnRequest.ignoreTeamMemberLimit = true;
             CombatSquad combatSquad = null;
             // The combat squad is created on the first spawn result and is networked only if one
             // was created.
-            directorSpawnRequest.onSpawnedServer += (Action<SpawnCard.SpawnResult>)(result =>
+            directorSpawnRequest.onSpawnedServer += result =>
             {
                 if (!combatSquad)
                 {
                     combatSquad = UnityEngine.Object.Instantiate(LegacyResourcesAPI.Load<GameObject>("Prefabs/NetworkedObjects/Encounters/ShadowCloneEncounter")).GetComponent<CombatSquad>();
                 }
                 combatSquad.AddMember(result.spawnedInstance.GetComponent<CharacterMaster>());
-            });
+            };
             GameObject spawnedObject = DirectorCore.instance.TrySpawnObject(directorSpawnRequest);
             if ((bool)combatSquad)
             {
@@ -2741,11 +2739,11 @@ namespace NS_KingKombatArena
             string NullSkillDefName = "NullSkill";
             RoR2.Skills.SkillDef NullSkillDef = ScriptableObject.CreateInstance<RoR2.Skills.SkillDef>();
             NullSkillDef.activationState = new EntityStates.SerializableEntityStateType();
-            System.Reflection.FieldInfo mTarget = typeof(EntityStates.SerializableEntityStateType)?.GetField("_typeName", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic);
+            System.Reflection.FieldInfo typeNameField = typeof(EntityStates.SerializableEntityStateType)?.GetField("_typeName", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic);
 
-            if (mTarget != null)
+            if (typeNameField != null)
             {
-                mTarget.SetValue(NullSkillDef.activationState, NullSkillDefName);
+                typeNameField.SetValue(NullSkillDef.activationState, NullSkillDefName);
             }
             NullSkillDef.baseRechargeInterval = 1f;
             NullSkillDef.baseMaxStock = 1;
