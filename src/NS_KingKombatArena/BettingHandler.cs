@@ -63,8 +63,8 @@ namespace NS_KingKombatArena
       bool result = false;
       if (NetworkedGameModeManager.instance != null)
       {
-        bool m_characterIsDueling = NetworkedGameModeManager.instance.m_currentNetworkedGameModeData.IsCharacterDueling(GetCharacterBody().master);
-        result = NetworkedGameModeManager.instance.m_currentNetworkedGameModeData.IsPreparingDuel() && !m_placedBet && !m_characterIsDueling && KingKombatArenaMainPlugin.IsInWaitingArea(gameObject);
+        bool characterIsDueling = NetworkedGameModeManager.instance.m_currentNetworkedGameModeData.IsCharacterDueling(GetCharacterBody().master);
+        result = NetworkedGameModeManager.instance.m_currentNetworkedGameModeData.IsPreparingDuel() && !m_placedBet && !characterIsDueling && KingKombatArenaMainPlugin.IsInWaitingArea(gameObject);
       }
       return result;
     }
@@ -114,8 +114,8 @@ namespace NS_KingKombatArena
     public static float GetMaxBetLimitMult(CharacterMaster characterMaster)
     {
       float result = DEFAULT_BETTING_LIMIT;
-      ParticipantData kKCharacterData = NetworkedGameModeManager.instance.m_currentNetworkedGameModeData.AccessParticipantData(characterMaster);
-      if (kKCharacterData.HasTrait("GamblerTrait"))
+      ParticipantData participantData = NetworkedGameModeManager.instance.m_currentNetworkedGameModeData.AccessParticipantData(characterMaster);
+      if (participantData.HasTrait("GamblerTrait"))
       {
         result = 1.0f;
       }
@@ -162,8 +162,7 @@ namespace NS_KingKombatArena
     // dont use
     public override bool OnSerialize(NetworkWriter writer, bool forceAll)
     {
-      bool flag = false;
-      return base.OnSerialize(writer, forceAll) || flag;
+      return base.OnSerialize(writer, forceAll);
     }
 
     // dont use

@@ -52,8 +52,7 @@ namespace NS_KingKombatArena
 
 					// send gamemode active
 					{
-						bool isActive = KingKombatArenaMainPlugin.s_GAME_MODE_ACTIVE;
-						CallRpcSendNetworkedGameModeActive(isActive);
+						CallRpcSendNetworkedGameModeActive(KingKombatArenaMainPlugin.s_GAME_MODE_ACTIVE);
 					}
 				}
 				else
@@ -126,8 +125,7 @@ namespace NS_KingKombatArena
 		/// </summary>
 		public override bool OnSerialize(NetworkWriter writer, bool forceAll)
 		{
-			bool result = default;
-			return result;
+			return false;
 		}
 
 		public override void OnDeserialize(NetworkReader reader, bool initialState)

@@ -244,19 +244,19 @@ namespace NS_KingKombatArena
 
 		public bool IsOnlyAILeft()
 		{
-			bool isAnyAlive = false;
+			bool isAnyHumanAlive = false;
 			foreach (var participantData in participantDatas)
 			{
 				if (participantData.IsConnectedAndAlive())
 				{
 					if (participantData.isAi == false)
 					{
-						isAnyAlive = true;
+						isAnyHumanAlive = true;
 					}
 				}
 			}
 			// This is also true when nobody at all is alive.
-			return !isAnyAlive;
+			return !isAnyHumanAlive;
 		}
 
 		/// <summary>

@@ -1365,8 +1365,7 @@ namespace NS_KingKombatArena
         // dont use
         public override bool OnSerialize(NetworkWriter writer, bool forceAll)
         {
-            bool flag = false;
-            return base.OnSerialize(writer, forceAll) || flag;
+            return base.OnSerialize(writer, forceAll);
         }
 
         // dont use
