@@ -22,11 +22,11 @@ namespace NS_KingKombatArena
         /// Each array holds one entry per duel slot and is filled in Start, so its length must stay
         /// 2.
         /// </summary>
-        private Transform[] m_childTransforms = new Transform[2];
-        private Text[] m_characterNameTexts = new Text[2];
-        private RawImage[] m_portraitRawImages = new RawImage[2];
-        private Image[] m_healthBarImages = new Image[2];
-        private Text[] m_betMoneyText = new Text[2];
+        private Transform[] m_childTransforms = new Transform[KingKombatArenaMainPlugin.NUMBER_OF_DUELISTS];
+        private Text[] m_characterNameTexts = new Text[KingKombatArenaMainPlugin.NUMBER_OF_DUELISTS];
+        private RawImage[] m_portraitRawImages = new RawImage[KingKombatArenaMainPlugin.NUMBER_OF_DUELISTS];
+        private Image[] m_healthBarImages = new Image[KingKombatArenaMainPlugin.NUMBER_OF_DUELISTS];
+        private Text[] m_betMoneyText = new Text[KingKombatArenaMainPlugin.NUMBER_OF_DUELISTS];
         private ForcedCamera m_forcedCamera;
 
         private Transform m_winnerDisplayTransform;
@@ -35,7 +35,7 @@ namespace NS_KingKombatArena
         public void Start()
         {
             // Find child transforms
-            for (int i = 0; i < 2; i++) 
+            for (int i = 0; i < KingKombatArenaMainPlugin.NUMBER_OF_DUELISTS; i++) 
             {
                 // The hierarchy must contain CharacterDuelInfo_UIGO_0 and _1, each with these
                 // named children; a missing one fails here with a null reference.
@@ -50,7 +50,7 @@ namespace NS_KingKombatArena
             // WinnerDisplay sit outside this UI's own subtree.
             GameObject cameraAnchor = MainPlugin.FindTransformRecursive(MainPlugin.FindTransformRecursive(m_uiGO.transform.root, "ForcedCameraGO"), "CameraAnchor").gameObject;
             // Make sure to enable user hud.
-            m_forcedCamera = cameraAnchor.gameObject.AddComponent<ForcedCamera>();
+            m_forcedCamera = cameraAnchor.AddComponent<ForcedCamera>();
             // Without this the forced camera would hide the spectator's HUD.
             m_forcedCamera.allowUserHud = true;
             // Starts off; UpdateForcedCamera turns it on only while a duel runs.
@@ -91,7 +91,7 @@ namespace NS_KingKombatArena
                 bool shouldDisplayWinner = false;
                 UpdateForcedCamera(duelOccurring, networkedGameModeData);
                 // Toggle the state of the UI
-                for (int i = 0; i < 2; i++)
+                for (int i = 0; i < KingKombatArenaMainPlugin.NUMBER_OF_DUELISTS; i++)
                 {
                     // Both fighter panels are shown only during a duel; outside one, the winner
                     // banner takes their place.

@@ -19,7 +19,7 @@ namespace NS_KingKombatArena
         private Text m_betAmountPercentRight;
         private Transform m_chosenSideRight;
         private Transform m_chosenSideLeft;
-        private Text[] m_betBonuses = new Text[2];
+        private Text[] m_betBonuses = new Text[KingKombatArenaMainPlugin.NUMBER_OF_DUELISTS];
 
         /// <summary>
         /// Slider steps are this many percent each, so the slider value is snapped to multiples of
@@ -40,10 +40,10 @@ namespace NS_KingKombatArena
             // money wagered.
             m_bettingSlider.onValueChanged.AddListener( ( float val ) =>
             {
-                // Here a is 20, so 0.137 becomes 2.74, is truncated to 2 and ends as 0.10.
+                // Here stepsPerUnit is 20, so 0.137 becomes 2.74, is truncated to 2 and ends as 0.10.
                 // Truncation goes toward zero, so -0.137 becomes -0.10.
-                float a = ( 100f / PERCENT_PER_STROKE );
-                m_bettingSlider.value = (float)( Math.Truncate( val * a ) / a );
+                float stepsPerUnit = ( 100f / PERCENT_PER_STROKE );
+                m_bettingSlider.value = (float)( Math.Truncate( val * stepsPerUnit ) / stepsPerUnit );
             } );
             m_betAmountDisplayText = MainPlugin.FindTransformRecursive( m_uiGO.transform, "BetAmountDisplayText" ).GetComponent<Text>();
 
@@ -115,8 +115,8 @@ namespace NS_KingKombatArena
                 // Bonus texts are indexed like the duelling participants: 0 is left, 1 is right.
                 for ( int i = 0; i < m_betBonuses.Length; i++ )
                 {
-                    float val = NetworkedGameModeManager.instance.m_currentNetworkedGameModeData.GetDuelingParticipantData( i ).betMultiplier;
-                    m_betBonuses[i].text = string.Format( "x{1}", (val > 0 ? "+" : ""), val.ToString( "n1" ));
+                    float betMultiplier = NetworkedGameModeManager.instance.m_currentNetworkedGameModeData.GetDuelingParticipantData( i ).betMultiplier;
+                    m_betBonuses[i].text = string.Format( "x{1}", (betMultiplier > 0 ? "+" : ""), betMultiplier.ToString( "n1" ));
                 }
             }
         }

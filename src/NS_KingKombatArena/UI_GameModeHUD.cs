@@ -180,8 +180,7 @@ namespace NS_KingKombatArena
         {
             // The clip is found by field name, so a clip name needs a matching "m_clip_" field.
             // Only "KO" has one here.
-            VideoClip clickedClip = Reflection.GetFieldValue<VideoClip>( this, "m_clip_" + clipName );
-            m_videoPlayer.clip = clickedClip;
+            m_videoPlayer.clip = Reflection.GetFieldValue<VideoClip>( this, "m_clip_" + clipName );
             m_videoPlayer.Play();
         }
 
@@ -218,7 +217,7 @@ namespace NS_KingKombatArena
 
 
                 // One tooltip provider is added per row and reused by every refresh.
-                TooltipProvider tooltipProvider = newHolder.AddComponent<TooltipProvider>();
+                newHolder.AddComponent<TooltipProvider>();
 
                 m_characterInfoList.Add( newHolder );
             }
@@ -343,8 +342,7 @@ namespace NS_KingKombatArena
                             // The elite icon is the pickup icon of the elite's equipment.
                             PickupDef pickupDef = PickupCatalog.GetPickupDef( PickupCatalog.FindPickupIndex( eliteDef.eliteEquipmentDef.equipmentIndex ) );
 
-                            PickupIconLoader pil = PickupIconLoader.GetOrAdd( m_monsterEliteImages[i].gameObject );
-                            pil.Show( m_monsterEliteImages[i], pickupDef );
+                            PickupIconLoader.GetOrAdd( m_monsterEliteImages[i].gameObject ).Show( m_monsterEliteImages[i], pickupDef );
                         }
                     }
                 }
@@ -426,8 +424,8 @@ namespace NS_KingKombatArena
                 GameObject preFarmInfoGO = UIManager.CreateUIElement( MainPlugin.FindTransformRecursive( gameModeHUDGO.transform, "TopPanel" ), KingKombatArenaAssets.PreFarmInfo_UIGO, EHUDSkew.Growth );
                 preFarmInfoGO.name = "PreFarmInfo_UIGO";
 
-                UI_Element newRoundManager_UIElement = new UI_GameModeHUD( gameModeHUDGO );
-                UIManager.Get().AddHUDUIElement( ref newRoundManager_UIElement );
+                UI_Element gameModeHUDElement = new UI_GameModeHUD( gameModeHUDGO );
+                UIManager.Get().AddHUDUIElement( ref gameModeHUDElement );
             }
         }
     }

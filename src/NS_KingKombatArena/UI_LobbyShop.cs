@@ -341,12 +341,12 @@ namespace NS_KingKombatArena
                     if (purchasableChests.Count > 0)
                     {
                         int randomChestIndex = UnityEngine.Random.Range(0, purchasableChests.Count);
-                        EChestType featuredChoice = purchasableChests[randomChestIndex];
+                        EChestType chosenChestType = purchasableChests[randomChestIndex];
 
-                        List<PickupIndex> pickups = GeneratePickupIndexes(featuredChoice, 3);
+                        List<PickupIndex> pickups = GeneratePickupIndexes(chosenChestType, CHEST_ITEM_SELECTION_COUNT);
                         int pickedItemID = UnityEngine.Random.Range(0, pickups.Count);
 
-                        CallCmdSpendMoney(GetCharacterMaster().gameObject, GetCostOfChest(featuredChoice));
+                        CallCmdSpendMoney(GetCharacterMaster().gameObject, GetCostOfChest(chosenChestType));
                         PurchaseItem(GetCharacterMaster(), PickupCatalog.GetPickupDef(pickups[pickedItemID]));
                     }
                 }
@@ -514,8 +514,7 @@ namespace NS_KingKombatArena
         // dont use
         public override bool OnSerialize(NetworkWriter writer, bool forceAll)
         {
-            bool flag = false;
-            return base.OnSerialize(writer, forceAll) || flag;
+            return base.OnSerialize(writer, forceAll);
         }
 
         // dont use
@@ -716,12 +715,12 @@ namespace NS_KingKombatArena
             {
                 if (NetworkedGameModeManager.instance.m_currentNetworkedGameModeData.isBuiltAndReady)
                 {
-                    int findTraitIndex = NetworkedGameModeManager.instance.m_currentNetworkedGameModeData.AccessParticipantData(GetCharacterBody().master).GetTraitIndex();
-                    if (findTraitIndex != -1)
+                    int traitIndex = NetworkedGameModeManager.instance.m_currentNetworkedGameModeData.AccessParticipantData(GetCharacterBody().master).GetTraitIndex();
+                    if (traitIndex != -1)
                     {
-                        Trait findTrait = TraitBank.GetTrait(findTraitIndex);
-                        Trait newTrait = Activator.CreateInstance(findTrait.GetType()) as Trait;
-                        newTrait.SetBuffDef(findTrait.GetBuffDef());
+                        Trait templateTrait = TraitBank.GetTrait(traitIndex);
+                        Trait newTrait = Activator.CreateInstance(templateTrait.GetType()) as Trait;
+                        newTrait.SetBuffDef(templateTrait.GetBuffDef());
                         AssignTrait(newTrait);
                     }
                 }
@@ -774,8 +773,8 @@ namespace NS_KingKombatArena
                 }
             }
 
-            int[] traitOptions = new int[3];
-            for (int i = 0; i < 3; ++i)
+            int[] traitOptions = new int[UI_TraitSelection.NUM_SELECTION_OPTIONS];
+            for (int i = 0; i < UI_TraitSelection.NUM_SELECTION_OPTIONS; ++i)
             {
                 int randomTraitOptionIndex = UnityEngine.Random.Range(0, selectableTraitIndices.Count);
                 traitOptions[i] = selectableTraitIndices[randomTraitOptionIndex];
@@ -927,8 +926,7 @@ namespace NS_KingKombatArena
         // dont use
         public override bool OnSerialize(NetworkWriter writer, bool forceAll)
         {
-            bool flag = false;
-            return base.OnSerialize(writer, forceAll) || flag;
+            return base.OnSerialize(writer, forceAll);
         }
 
         // dont use
@@ -1071,7 +1069,7 @@ namespace NS_KingKombatArena
         {
             // This produces three offers, matching the fixed loop in RefreshChooseItemButtons. The
             // generated list must hold at least three entries.
-            List<PickupIndex> pickupIndexList = LobbyShopHandler.GeneratePickupIndexes(this.m_currentChestType, 3);
+            List<PickupIndex> pickupIndexList = LobbyShopHandler.GeneratePickupIndexes(this.m_currentChestType, LobbyShopHandler.CHEST_ITEM_SELECTION_COUNT);
             this.m_currentCloseOnClick = closeOnClick;
 
             this.RefreshChooseItemButtons(pickupIndexList, closeOnClick);
@@ -1153,7 +1151,7 @@ namespace NS_KingKombatArena
         {
             if (button && this.m_parent != null)
             {
-                bool canAfford = this.m_parent.CanAfford(this.m_parent.GetCharacterBody().master, (uint)cost);
+                bool canAfford = this.m_parent.CanAfford(this.m_parent.GetCharacterBody().master, cost);
 
                 button.interactable = canAfford;
 
@@ -1176,18 +1174,15 @@ namespace NS_KingKombatArena
 
         private void RefreshChooseItemButtons(List<PickupIndex> pickupIndexList, bool closeOnClick = false)
         {
-            for (int i = 0; i < 3; i++)
+            for (int i = 0; i < LobbyShopHandler.CHEST_ITEM_SELECTION_COUNT; i++)
             {
-                UnityEngine.UI.Button assignButton = this.m_chooseItemButtons[i];
-
-                this.SetupChooseItemButton(assignButton, PickupCatalog.GetPickupDef(pickupIndexList[i]), closeOnClick);
+                this.SetupChooseItemButton(this.m_chooseItemButtons[i], PickupCatalog.GetPickupDef(pickupIndexList[i]), closeOnClick);
             }
         }
 
         private void SetupChooseItemButton(UnityEngine.UI.Button button, PickupDef pickupDef, bool closeOnClick = false)
         {
-            PickupIconLoader loader = PickupIconLoader.GetOrAdd(button.gameObject);
-            loader.Show(button.image, pickupDef);
+            PickupIconLoader.GetOrAdd(button.gameObject).Show(button.image, pickupDef);
 
             // Choose buttons are reused for every offer. Without clearing, one click would also
             // run the listeners of earlier offers and buy those items as well.

@@ -143,13 +143,13 @@ namespace NS_KingKombatArena
                 tooltip.bodyColor = UnityEngine.Color.black;
 
                 //Remove first and then add listener to ensure only one!
-                int traitCopy = this.m_traitIndexes[i];
+                int traitIndex = this.m_traitIndexes[i];
                 // Rerolls call this again on the same buttons, so old listeners are cleared before
                 // the new one is added.
                 this.m_traitSelectionButtons[i].onClick.RemoveAllListeners();
                 this.m_traitSelectionButtons[i].onClick.AddListener(delegate
                 {
-                    this.OnTraitSelected(traitCopy);
+                    this.OnTraitSelected(traitIndex);
                 });
             }
         }
