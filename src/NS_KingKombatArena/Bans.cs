@@ -99,9 +99,9 @@ namespace NS_KingKombatArena
             // Starts from the fixed base names, so they always count as banned whatever the config
             // holds.
             List<string> bannedBaseList = GetBannedBaseAIMonsterMasterList();
-            string[] bannedBossPlayerList = BannedAIMasters.Value.Split(',');
-            foreach (var bossPlayerName in bannedBossPlayerList)
-                bannedBaseList.Add(bossPlayerName);
+            string[] bannedAIMasterList = BannedAIMasters.Value.Split(',');
+            foreach (var aiMasterName in bannedAIMasterList)
+                bannedBaseList.Add(aiMasterName);
             return bannedBaseList;
         }
 
@@ -257,15 +257,14 @@ namespace NS_KingKombatArena
         {
             var baseBannedEquipmentList = GetBaseBannedEquipmentList();
             // add any equipment added by users
-            var enabledEquipmentList = additionalBannedItemAndEquipmentList;
             // Only user names that match an equipment token are added. Item names in the shared
             // list are ignored here. A name also in the base list appears twice, which Contains
             // tolerates.
             foreach (var equipmentIndex in EquipmentCatalog.allEquipment)
             {
                 var equipDef = EquipmentCatalog.GetEquipmentDef(equipmentIndex);
-                // if enabled add
-                if (enabledEquipmentList.Contains(equipDef.nameToken))
+                // if banned add
+                if (additionalBannedItemAndEquipmentList.Contains(equipDef.nameToken))
                     baseBannedEquipmentList.Add(equipDef);
             }
             return baseBannedEquipmentList;
@@ -359,14 +358,13 @@ namespace NS_KingKombatArena
             var baseBannedItemList = GetBaseBannedItemsList();
             // add any items added by users
             
-            var enabledItemList = additionalBannedItemAndEquipmentList;
             // Only user names that match an item token are added. Equipment names in the shared
             // list are ignored here.
             foreach (var itemIndex in ItemCatalog.allItems)
             {
                 var itemDef = ItemCatalog.GetItemDef(itemIndex);
-                // if enabled add
-                if (enabledItemList.Contains(itemDef.nameToken))
+                // if banned add
+                if (additionalBannedItemAndEquipmentList.Contains(itemDef.nameToken))
                     baseBannedItemList.Add(itemDef);
             }
             return baseBannedItemList;
@@ -454,8 +452,8 @@ namespace NS_KingKombatArena
 
         public static bool CanBanAISurvivors()
         {
-            int totalCount = KingKombatArenaMainPlugin.GenerateListOfAIMonsterMasterGOs(false).Count;
-            if (totalCount <= 1)
+            int unbannedCount = KingKombatArenaMainPlugin.GenerateListOfAIMonsterMasterGOs(false).Count;
+            if (unbannedCount <= 1)
                 return false;
             return true;
         }
@@ -522,9 +520,9 @@ namespace NS_KingKombatArena
 
         public static void ValidateBans_AISurvivors()
         {
-            int totalCount = KingKombatArenaMainPlugin.GenerateListOfAIMonsterMasterGOs(false).Count;
+            int unbannedCount = KingKombatArenaMainPlugin.GenerateListOfAIMonsterMasterGOs(false).Count;
             // Clears only when none remain. A single remaining fighter is still valid.
-            if (totalCount < 1)
+            if (unbannedCount < 1)
                 ClearAllAISurvivorBans();
         }
 
@@ -535,22 +533,22 @@ namespace NS_KingKombatArena
 
         public static void ValidateBan_ItemsAndEquipment()
         {
-            bool abort = true;
-            // Checks the ItemTier values 0 through 4. abort ends false when any of them falls
+            bool tiersValid = true;
+            // Checks the ItemTier values 0 through 4. tiersValid ends false when any of them falls
             // below MINIMUM_ITEMS.
             for (int i = 0; i < 5; ++i)
             {
                 if (GetTierCount((ItemTier)i, false) < MINIMUM_ITEMS)
-                    abort = false;
+                    tiersValid = false;
             }
 
-            bool abort2 = true;
+            bool equipmentValid = true;
             if (GetEquipmentCount(false) < MINIMUM_ITEMS)
-                abort2 = false;
+                equipmentValid = false;
 
             // One short tier or too little equipment clears all user item and equipment bans at
             // once. The base bans stay.
-            if (!abort2 || !abort)
+            if (!equipmentValid || !tiersValid)
                 ClearAllItemAndEquipmenBans();
         }
 

@@ -346,20 +346,20 @@ namespace NS_KingKombatArena
             if (MainPlugin.DEBUG_MODE)
             {
                 // Print out which monsters do and do not have monster data
-                int monsterDataIndex = 0;
+                int roundIndex = 0;
                 foreach (FarmingRoundData farmingRoundData in s_farmingRoundDatas)
                 {
                     foreach (FarmableMonsterData farmableMonsterData in farmingRoundData.farmableMonsterDatas)
                     {
                         if (farmableMonsterData.monsterSpawnCard == null)
                         {
-                            MainPlugin.DebugError("ValidateFarmingRounds(); Invalid farmableMonsterData; monsterSpawnCard is NULL : s_farmingRoundDatas's Index =" + monsterDataIndex);
+                            MainPlugin.DebugError("ValidateFarmingRounds(); Invalid farmableMonsterData; monsterSpawnCard is NULL : s_farmingRoundDatas's Index =" + roundIndex);
                         }
                     }
 
                     // This counts rounds, not entries, so the logged index is the farm level that
                     // holds the null card.
-                    monsterDataIndex++;
+                    roundIndex++;
                 }
             }
         }

@@ -69,7 +69,7 @@ namespace NS_KingKombatArena
 
 			TooltipProvider toggleTooltip = KingUtil.SetupTooltipProvider(m_toggleButton.gameObject);
 			toggleTooltip.titleToken = $"KING KOMBAT ARENA";
-			toggleTooltip.bodyToken = $"Duke it out in round to round farming and dueling; buy chests to enhance your character; bet on the winner of duels and win big!\n\nThe last one standing is the victor!\n\nIf you win from Round {20.ToString("n0")} onwards, you will also earn {Util.GenerateColoredString("Lunar Coins!", ColorCatalog.GetColor(ColorCatalog.ColorIndex.LunarCoin))}";
+			toggleTooltip.bodyToken = $"Duke it out in round to round farming and dueling; buy chests to enhance your character; bet on the winner of duels and win big!\n\nThe last one standing is the victor!\n\nIf you win from Round {GameOverState.MIN_ROUNDS_TO_EARN_LUNAR_COINS.ToString("n0")} onwards, you will also earn {Util.GenerateColoredString("Lunar Coins!", ColorCatalog.GetColor(ColorCatalog.ColorIndex.LunarCoin))}";
 
 			this.m_optionsPanelGO = startUI.transform.FindTransformRecursive("OptionsPanel").gameObject;
 			m_optionsPanelGO.gameObject.SetActive(false);
@@ -462,8 +462,8 @@ namespace NS_KingKombatArena
 		{
 			CleanUpBanElements();
 
-			List<string> banBans = Bans.GetAdditionalBannedItemAndEquipmentNamesList();
-			List<string> realBans = Bans.GetAllBaseBannedItemAndEquipmentNamesList();
+			List<string> additionalBans = Bans.GetAdditionalBannedItemAndEquipmentNamesList();
+			List<string> baseBans = Bans.GetAllBaseBannedItemAndEquipmentNamesList();
 
 			List<ItemDef> itemDefs = new List<ItemDef>();
 
@@ -476,7 +476,7 @@ namespace NS_KingKombatArena
 				}
 				// Items on the base ban list and items of every void tier are never offered.
 				// Equipment gets only the base-list check below.
-				if (realBans.Contains(itemDef.nameToken) ||
+				if (baseBans.Contains(itemDef.nameToken) ||
 					itemDef.tier == ItemTier.VoidTier1 ||
 					itemDef.tier == ItemTier.VoidTier2 ||
 					itemDef.tier == ItemTier.VoidTier3 ||
@@ -505,7 +505,7 @@ namespace NS_KingKombatArena
 			{
 				// Base-banned names were skipped above. Names on the additional list still get an
 				// icon, shown as banned.
-				CreateItemEquipmentBanElement(itemDef.nameToken, PickupCatalog.GetPickupDef(PickupCatalog.FindPickupIndex(itemDef.itemIndex)), itemDef.nameToken, itemDef.descriptionToken, banBans.Contains(itemDef.nameToken));
+				CreateItemEquipmentBanElement(itemDef.nameToken, PickupCatalog.GetPickupDef(PickupCatalog.FindPickupIndex(itemDef.itemIndex)), itemDef.nameToken, itemDef.descriptionToken, additionalBans.Contains(itemDef.nameToken));
 			}
 
 			foreach (EquipmentIndex equipmentIndex in EquipmentCatalog.allEquipment)
@@ -516,7 +516,7 @@ namespace NS_KingKombatArena
 					continue;
 				}
 
-				if (realBans.Contains(equipmentDef.nameToken))
+				if (baseBans.Contains(equipmentDef.nameToken))
 				{
 					continue;
 				}
@@ -526,7 +526,7 @@ namespace NS_KingKombatArena
 					continue;
 				}
 
-				CreateItemEquipmentBanElement(equipmentDef.nameToken, PickupCatalog.GetPickupDef(PickupCatalog.FindPickupIndex(equipmentDef.equipmentIndex)), equipmentDef.nameToken, equipmentDef.descriptionToken, banBans.Contains(equipmentDef.nameToken));
+				CreateItemEquipmentBanElement(equipmentDef.nameToken, PickupCatalog.GetPickupDef(PickupCatalog.FindPickupIndex(equipmentDef.equipmentIndex)), equipmentDef.nameToken, equipmentDef.descriptionToken, additionalBans.Contains(equipmentDef.nameToken));
 			}
 		}
 
@@ -534,7 +534,7 @@ namespace NS_KingKombatArena
 		{
 			CleanUpBanElements();
 
-			List<string> banBans = Bans.GetBannedBaseAIMonsterMasterList();
+			List<string> baseBans = Bans.GetBannedBaseAIMonsterMasterList();
 
 			List<GameObject> enabledAISurvivors = KingKombatArenaMainPlugin.GenerateListOfAIMonsterMasterGOs(false);
 			List<GameObject> allAISurvivors = KingKombatArenaMainPlugin.GenerateListOfAIMonsterMasterGOs(true);
@@ -549,7 +549,7 @@ namespace NS_KingKombatArena
 				}
 				// Masters on the banned base list get no icon at all. Component.name is the
 				// GameObject's name, so this matches the name passed to the element below.
-				if (banBans.Contains(characterMaster.name))
+				if (baseBans.Contains(characterMaster.name))
 				{
 					continue;
 				}
@@ -682,9 +682,9 @@ namespace NS_KingKombatArena
 			{
 				// Icon i goes to row i / 4 and column i - 4 * row. For i = 5 that is row 1, column
 				// 1, placed at x = 36 + 80 = 116 and y = -34 - 80 = -114.
-				int rowCount = Mathf.FloorToInt((float)i / (float)MAXROWCOUNT);
-				float yOff = -OPTIONUIYOFFSET + rowCount * -OPTIONUIWIDTH;
-				float xOff = OPTIONUIXOFFSET + (i - MAXROWCOUNT * rowCount) * OPTIONUIWIDTH;
+				int rowIndex = Mathf.FloorToInt((float)i / (float)MAXROWCOUNT);
+				float yOff = -OPTIONUIYOFFSET + rowIndex * -OPTIONUIWIDTH;
+				float xOff = OPTIONUIXOFFSET + (i - MAXROWCOUNT * rowIndex) * OPTIONUIWIDTH;
 				m_banElements[i].transform.localPosition = new Vector3(xOff, yOff, 120);
 			}
 		}
