@@ -35,8 +35,7 @@ namespace NS_KingKombatArena
                 {
                     // A fresh bundle is built every update, so the bonus follows the current gold.
                     BonusStatBundle bonusStatBundle = new BonusStatBundle(m_bsbName, null, 0f);
-                    float damage = CalculateDamageBoost();
-                    BonusStat bonusStat = new BonusStat("damage", 0f, damage);
+                    BonusStat bonusStat = new BonusStat("damage", 0f, CalculateDamageBoost());
                     bonusStatBundle.AddBonusStat(ref bonusStat);
                     m_bonusStatHandler.AddBonusStatBundle(bonusStatBundle);
                 }
@@ -49,17 +48,17 @@ namespace NS_KingKombatArena
         /// </summary>
         private float CalculateDamageBoost()
         {
-            float damage = 0f; 
+            float damageBoost = 0f; 
             if(m_characterBody != null)
             {
                 CharacterMaster master = m_characterBody.master;
                 if(master != null)
                 {
                     // Every GOLD_AMOUNT gold you have gives you a DAMAGE_MULT_INCREASE_PER_GOLD_AMOUNT buff to damage.
-                    damage = DAMAGE_MULT_INCREASE_PER_GOLD_AMOUNT * Mathf.FloorToInt(master.money / GOLD_AMOUNT);
+                    damageBoost = DAMAGE_MULT_INCREASE_PER_GOLD_AMOUNT * Mathf.FloorToInt(master.money / GOLD_AMOUNT);
                 }
             }
-            return damage;
+            return damageBoost;
         }
 
         /// <summary>

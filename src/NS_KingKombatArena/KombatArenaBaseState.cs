@@ -170,17 +170,17 @@ namespace NS_KingKombatArena
                     if (participantData.GetCharacterMaster() != null &&
                         participantData.isAi)
                     {
-                        RoR2.CharacterAI.BaseAI aiTarget = participantData.GetCharacterMaster().GetComponent<RoR2.CharacterAI.BaseAI>();
-                        if (aiTarget != null)
+                        RoR2.CharacterAI.BaseAI baseAI = participantData.GetCharacterMaster().GetComponent<RoR2.CharacterAI.BaseAI>();
+                        if (baseAI != null)
                         {
-                            aiTarget.enabled = CanAIPlayersBeActive();
+                            baseAI.enabled = CanAIPlayersBeActive();
                             if( !CanAIPlayersBeActive())
                             {
                                 // Targets are dropped so a disabled AI holds none from the
                                 // previous round when it is enabled again.
-                                aiTarget.skillDriverEvaluation.aimTarget = null;
-                                aiTarget.skillDriverEvaluation.target = null;
-                                aiTarget.skillDriverEvaluation.dominantSkillDriver = null;
+                                baseAI.skillDriverEvaluation.aimTarget = null;
+                                baseAI.skillDriverEvaluation.target = null;
+                                baseAI.skillDriverEvaluation.dominantSkillDriver = null;
                             }
                         }
                     }

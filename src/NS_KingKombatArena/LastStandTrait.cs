@@ -119,8 +119,8 @@ namespace NS_KingKombatArena
 
                     m_characterBody.AddTimedBuff(RoR2Content.Buffs.HiddenInvincibility, IMMUNITY_DURATION);
 
-                    BonusStatHandler bnStatHandler = m_characterBody.GetComponent<BonusStatHandler>();
-                    if (bnStatHandler != null)
+                    BonusStatHandler bonusStatHandler = m_characterBody.GetComponent<BonusStatHandler>();
+                    if (bonusStatHandler != null)
                     {
                         BonusStatBundle bonusStatBundle = new BonusStatBundle("LastStandTraitBSB", null, BUFF_DURATION);
                         BonusStat newBonusStat = new BonusStat("damage", 0f, BUFF_VALUE_MULT);
@@ -130,7 +130,7 @@ namespace NS_KingKombatArena
                         newBonusStat = new BonusStat("attackSpeed", 0f, BUFF_VALUE_MULT);
                         bonusStatBundle.AddBonusStat(ref newBonusStat);
 
-                        bnStatHandler.AddBonusStatBundle(bonusStatBundle);
+                        bonusStatHandler.AddBonusStatBundle(bonusStatBundle);
 
                         var effectData = new EffectData()
                         {

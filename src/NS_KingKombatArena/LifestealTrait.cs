@@ -57,8 +57,7 @@ namespace NS_KingKombatArena
                             // This is read before orig runs, so the heal uses the hit's raw
                             // damage. The heal happens even if the target's own handling lowers or
                             // blocks the hit.
-                            float value = damageInfo.damage * m_healthGained;
-                            attackerBody.healthComponent.Heal(value, damageInfo.procChainMask, nonRegen: true);
+                            attackerBody.healthComponent.Heal(damageInfo.damage * m_healthGained, damageInfo.procChainMask, nonRegen: true);
                         }
                     }
                 }

@@ -130,24 +130,24 @@ namespace NS_KingKombatArena
                             // majority voting is enabled. With no alive humans the float division
                             // gives infinity instead of throwing.
                             float playerSkipRatio = (float)skipRequestCount / (float)NetworkedGameModeManager.instance.m_currentNetworkedGameModeData.GetNumberOfAliveHumans();
-                            bool isSkipUpdateSuccessful = Configuration.EnableMajorityVotingForSkip.Value && playerSkipRatio >= 0.75f;
+                            bool isMajorityVoteSkip = Configuration.EnableMajorityVotingForSkip.Value && playerSkipRatio >= 0.75f;
                             // A unanimous skip works even when majority voting is disabled.
-                            bool areAllPlayersSkippingClose = skipRequestCount >= NetworkedGameModeManager.instance.m_currentNetworkedGameModeData.GetNumberOfAliveHumans();
+                            bool areAllPlayersSkipping = skipRequestCount >= NetworkedGameModeManager.instance.m_currentNetworkedGameModeData.GetNumberOfAliveHumans();
 
-                            if ((areAllPlayersSkippingClose || isSkipUpdateSuccessful) && GetRoundTimer() > minimumTimerRemaining)
+                            if ((areAllPlayersSkipping || isMajorityVoteSkip) && GetRoundTimer() > minimumTimerRemaining)
                             {
                                 SetRoundTimer(minimumTimerRemaining);
 
-                                string doSkipMessage = $"Round Timer Quickened!";
+                                string skipMessage = $"Round Timer Quickened!";
 
                                 // The suffix only appears when the majority rule was what
                                 // shortened the timer.
-                                if (isSkipUpdateSuccessful && !areAllPlayersSkippingClose)
+                                if (isMajorityVoteSkip && !areAllPlayersSkipping)
                                 {
-                                    doSkipMessage += " [Majority Voted]";
+                                    skipMessage += " [Majority Voted]";
                                 }
 
-                                MainPlugin.SendChatMessageToAll(Util.GenerateColoredString(doSkipMessage, ColorCatalog.GetColor(ColorCatalog.ColorIndex.Teleporter)));
+                                MainPlugin.SendChatMessageToAll(Util.GenerateColoredString(skipMessage, ColorCatalog.GetColor(ColorCatalog.ColorIndex.Teleporter)));
                             }
                         }
                     }

@@ -75,9 +75,9 @@ namespace NS_KingKombatArena
         {
             if (characterMaster != null)
             {
-                ParticipantData participantData = instance.m_currentNetworkedGameModeData.AccessParticipantData(characterMaster); ;
+                ParticipantData participantData = instance.m_currentNetworkedGameModeData.AccessParticipantData(characterMaster);
                 // Always at least 1. For example, 3 duels gives 7.
-                return 1 + (participantData.GetDuelTotal() * 2);
+                return 1 + (participantData.GetDuelTotal() * WEIGHT_MULT);
             }
 
             return 0;
@@ -87,11 +87,11 @@ namespace NS_KingKombatArena
         {
             if (characterMaster != null)
             {
-                ParticipantData participantData = instance.m_currentNetworkedGameModeData.AccessParticipantData(characterMaster); ;
+                ParticipantData participantData = instance.m_currentNetworkedGameModeData.AccessParticipantData(characterMaster);
                 // Using the highest weight as the reference keeps every result at 1 or more. Duel
                 // totals 0, 1 and 3 give weights 1, 3 and 7, so the reference is 7 and the inverse
                 // weights are 7, 5 and 1.
-                return referenceWeight - ( participantData.GetDuelTotal() * 2);
+                return referenceWeight - ( participantData.GetDuelTotal() * WEIGHT_MULT);
             }
 
             return 0;
@@ -135,8 +135,8 @@ namespace NS_KingKombatArena
                 // Remove previous duel results
                 if (instance.m_currentNetworkedGameModeData.HasDueledPreviously())
                 {
-                    CharacterMaster[] previousDuelists = new CharacterMaster[2];
-                    for (int i = 0; i < 2; ++i)
+                    CharacterMaster[] previousDuelists = new CharacterMaster[KingKombatArenaMainPlugin.NUMBER_OF_DUELISTS];
+                    for (int i = 0; i < KingKombatArenaMainPlugin.NUMBER_OF_DUELISTS; ++i)
                     {
                         previousDuelists[i] = instance.m_currentNetworkedGameModeData.AccessDuelingParticipantData(i).GetCharacterMaster();
                     }
@@ -171,7 +171,7 @@ namespace NS_KingKombatArena
                 // the value lies in [0, totalWeight) and always falls inside one weight band. For
                 // example, with weights 7, 5 and 1, values 0–6 pick the first, 7–11 the second and
                 // 12 the third.
-                for (int i = 0; i < 2; ++i)
+                for (int i = 0; i < KingKombatArenaMainPlugin.NUMBER_OF_DUELISTS; ++i)
                 {
                     int randomSelectionValue = UnityEngine.Random.Range(0, totalWeight);
                     int accumulatedWeight = 0;
@@ -200,7 +200,7 @@ namespace NS_KingKombatArena
 
             // With a single candidate, the second pass has a total of 0 and finds nobody. The
             // count stays at 1 and no duel starts.
-            return m_roundCharacterMasters.Count == 2;
+            return m_roundCharacterMasters.Count == KingKombatArenaMainPlugin.NUMBER_OF_DUELISTS;
         }
 
         protected override void OnRoundStart()
@@ -247,7 +247,7 @@ namespace NS_KingKombatArena
                         {
                             if (UnityEngine.Random.Range(0f, 1f) > NO_PREFERENCE_RATIO)
                             {
-                                betPreference = instance.m_currentNetworkedGameModeData.GetDuelingParticipantData(UnityEngine.Random.Range(0, 2)).GetCharacterMaster();
+                                betPreference = instance.m_currentNetworkedGameModeData.GetDuelingParticipantData(UnityEngine.Random.Range(0, KingKombatArenaMainPlugin.NUMBER_OF_DUELISTS)).GetCharacterMaster();
                             }
                         }
 
@@ -255,8 +255,8 @@ namespace NS_KingKombatArena
                         {
                             // The integer Random.Range excludes the upper bound. With 100 money
                             // and a max multiplier of 0.5, the bet is between 20 and 49.
-                            uint money = (uint)UnityEngine.Random.Range(Mathf.RoundToInt((float)aiMaster.money * MIN_BET_RATIO_BAND), Mathf.RoundToInt((float)aiMaster.money * maxBetRatioBand));
-                            aiBettingHandler.AddBetServer(money, aiMaster, betPreference);
+                            uint betAmount = (uint)UnityEngine.Random.Range(Mathf.RoundToInt((float)aiMaster.money * MIN_BET_RATIO_BAND), Mathf.RoundToInt((float)aiMaster.money * maxBetRatioBand));
+                            aiBettingHandler.AddBetServer(betAmount, aiMaster, betPreference);
                         }
                     }
                 }

@@ -138,7 +138,7 @@ namespace NS_KingKombatArena
                 {
                     // The bonus grows by 400 every 8 rounds. Round 8 gives 400, round 16 gives
                     // 800, and round 24 gives 1200.
-                    int comebackBonus = 400 * Mathf.FloorToInt(AccessKombatArenaInstance().GetCurrentRound() / 8f);
+                    int comebackBonus = KingKombatArenaMainPlugin.COMEBACK_MONEY_BONUS * Mathf.FloorToInt(AccessKombatArenaInstance().GetCurrentRound() / 8f);
                     AccessKombatArenaInstance().GrantMoney(worstCharacterMaster, (uint)comebackBonus);
                     MainPlugin.SendChatMessageToAll(string.Format("Granting {0} comeback bonus to {1}", Util.GenerateColoredString("$" + comebackBonus.ToString("n0"), ColorCatalog.GetColor(ColorCatalog.ColorIndex.Money)), worstParticipantData.GetBestMasterName()));
                 }

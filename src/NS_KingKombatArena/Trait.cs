@@ -158,20 +158,19 @@ namespace NS_KingKombatArena
 
         public static int GetRandomTraitIndex(bool includeBanned)
         {
-            List<int> newList = new List<int>();
+            List<int> candidateIndices = new List<int>();
             for (int i = 0; i < Traits.GetCount(); i++)
             {
                 if (!Bans.IsTraitBanned(TraitBank.GetTrait(i).GetDBName(), Bans.GetBannedTraitsList()) || includeBanned)
                 {
-                    newList.Add(i);
+                    candidateIndices.Add(i);
                 }
             }
 
             // The int overload of Range excludes the upper bound, so every candidate can be
             // picked. At least one candidate is expected: if every trait is banned and
             // includeBanned is false, the list is empty and the index read throws.
-            int traitIndex = UnityEngine.Random.Range(0, newList.Count);
-            return newList[traitIndex];
+            return candidateIndices[UnityEngine.Random.Range(0, candidateIndices.Count)];
         }
     }
 }
