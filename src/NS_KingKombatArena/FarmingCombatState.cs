@@ -272,8 +272,8 @@ namespace NS_KingKombatArena {
         protected override void OnRoundEnd() {
             // AI players do not farm. They get the full round reward plus a random 20%–80% time
             // bonus, e.g. 200 + 0.5 × 200 = 300, before the level multiplier.
-            for (int i = 0; i < AccessKombatArenaInstance().s_currentAICharacterMasters.Count; i++) {
-                CharacterMaster aiMaster = AccessKombatArenaInstance().s_currentAICharacterMasters[i];
+            for (int i = 0; i < AccessKombatArenaInstance().m_currentAICharacterMasters.Count; i++) {
+                CharacterMaster aiMaster = AccessKombatArenaInstance().m_currentAICharacterMasters[i];
                 uint bonusMoney = FarmingDataContainer.GetCurrentFarmingRoundData(AccessKombatArenaInstance().GetFarmingLevel()).GetTotalMoneyReward();
                 bonusMoney += GetBonusMoneyFromTime(UnityEngine.Random.Range(0.2f, 0.8f));
                 AccessKombatArenaInstance().GrantMoney(aiMaster, MultiplyMoneyEarnt(bonusMoney));

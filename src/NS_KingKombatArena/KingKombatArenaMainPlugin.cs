@@ -2159,7 +2159,7 @@ namespace NS_KingKombatArena
                 {
                     // Masters registered by SpawnAIPlayer are exempt, so arena AIs keep chasing
                     // cloaked targets.
-                    if(AccessCurrentKombatArenaInstance().s_currentAICharacterMasters.Contains(self.master))
+                    if(AccessCurrentKombatArenaInstance().m_currentAICharacterMasters.Contains(self.master))
                     {
                         return; // Do NOT do this for our AIs, use vanilla behaviour
                     }
@@ -2365,14 +2365,14 @@ namespace NS_KingKombatArena
                 // the local user's machine asks for that user's respawn.
                 if (NetworkServer.active)
                 {
-                    AccessCurrentKombatArenaInstance().s_currentPlayerCharacterMasters.Add(newMaster);
+                    AccessCurrentKombatArenaInstance().m_currentPlayerCharacterMasters.Add(newMaster);
                     newMaster.money = (uint)AccessCurrentKombatArenaInstance().GetKombatArenaRules().startingMoney;
                 }
                 if (networkUser.isLocalPlayer)
                 {
                     newMaster.CallCmdRespawn("");
                 }
-                NS_KingModUtilities.MainPlugin.DebugLog("s_currentPlayerCharacterMasters; Added New Player Character Master : Auth = " + newMaster.hasAuthority);
+                NS_KingModUtilities.MainPlugin.DebugLog("m_currentPlayerCharacterMasters; Added New Player Character Master : Auth = " + newMaster.hasAuthority);
             }
             if(NetworkServer.active)
             {
@@ -2658,7 +2658,7 @@ namespace NS_KingKombatArena
 
             // Registration here exempts this AI from the invisible-target clearing in the BaseAI
             // hook.
-            AccessCurrentKombatArenaInstance().s_currentAICharacterMasters.Add(characterMasterCurrent);
+            AccessCurrentKombatArenaInstance().m_currentAICharacterMasters.Add(characterMasterCurrent);
             TeleportBodyToWaitingArea(bodyCurrent.gameObject);
             return true;
         }

@@ -65,11 +65,8 @@ namespace NS_KingKombatArena
             m_currentRound = value;
         }
 
-        /// <summary>
-        /// Despite the s_ prefix these are per-instance lists, not static ones.
-        /// </summary>
-        public List<CharacterMaster> s_currentPlayerCharacterMasters = new List<CharacterMaster>();
-        public List<CharacterMaster> s_currentAICharacterMasters = new List<CharacterMaster>();
+        public List<CharacterMaster> m_currentPlayerCharacterMasters = new List<CharacterMaster>();
+        public List<CharacterMaster> m_currentAICharacterMasters = new List<CharacterMaster>();
 
         public KombatArenaInstance(KombatArenaRules newKombatArenaRules)
         {
@@ -79,7 +76,7 @@ namespace NS_KingKombatArena
 
         public int GetHumanPlayerCount()
         {
-            return s_currentPlayerCharacterMasters.Count;
+            return m_currentPlayerCharacterMasters.Count;
         }
 
 
@@ -91,8 +88,8 @@ namespace NS_KingKombatArena
         {
             List<CharacterMaster> tempCharcterMasters = new List<CharacterMaster>();
 
-            tempCharcterMasters.AddRange(s_currentPlayerCharacterMasters);
-            tempCharcterMasters.AddRange(s_currentAICharacterMasters);
+            tempCharcterMasters.AddRange(m_currentPlayerCharacterMasters);
+            tempCharcterMasters.AddRange(m_currentAICharacterMasters);
 
             return tempCharcterMasters;
         }
@@ -106,9 +103,9 @@ namespace NS_KingKombatArena
         {
             if (m_allCharacterMasters == null)
             {
-                int numCharacters = s_currentPlayerCharacterMasters.Count + s_currentAICharacterMasters.Count;
+                int numCharacters = m_currentPlayerCharacterMasters.Count + m_currentAICharacterMasters.Count;
                 MainPlugin.DebugWarning("BuildAllCharacterMastersCache(); numCharacters = " + numCharacters);
-                m_allCharacterMasters = new CharacterMaster[(s_currentPlayerCharacterMasters.Count + s_currentAICharacterMasters.Count)];
+                m_allCharacterMasters = new CharacterMaster[(m_currentPlayerCharacterMasters.Count + m_currentAICharacterMasters.Count)];
                 List<CharacterMaster> tempCharacterMasters = GetAllCurrentCharacterMasters();
                 for (int i = 0; i < tempCharacterMasters.Count; i++)
                 {

@@ -211,9 +211,9 @@ namespace NS_KingKombatArena
             m_parent.GoToState(duelCombatState);
             
             // Generate
-            for (int i = 0; i < AccessKombatArenaInstance().s_currentAICharacterMasters.Count; ++i)
+            for (int i = 0; i < AccessKombatArenaInstance().m_currentAICharacterMasters.Count; ++i)
             {
-                CharacterMaster aiMaster = AccessKombatArenaInstance().s_currentAICharacterMasters[i];
+                CharacterMaster aiMaster = AccessKombatArenaInstance().m_currentAICharacterMasters[i];
                 if (aiMaster != null &&
                     aiMaster.GetBody() != null)
                 {

@@ -124,8 +124,8 @@ namespace KingKombatArena.Tests
 
                 Arena.StartMatch(cpus: 3);
                 GameObject body = left[0].GetComponent<CharacterMaster>().bodyPrefab;
-                Assert.Equal(3, Arena.Instance.s_currentAICharacterMasters.Count);
-                Assert.All(Arena.Instance.s_currentAICharacterMasters, m => Assert.Equal(body, m.bodyPrefab));
+                Assert.Equal(3, Arena.Instance.m_currentAICharacterMasters.Count);
+                Assert.All(Arena.Instance.m_currentAICharacterMasters, m => Assert.Equal(body, m.bodyPrefab));
 
                 select = OpenBanGrid("CPU SURVIVORS");
                 ClickElement(Grid(select)[0]);

@@ -19,7 +19,7 @@ namespace KingKombatArena.Tests
         }
 
         static CharacterBody Me => Arena.LocalMaster.GetBody();
-        static CharacterBody Cpu => Arena.Instance.s_currentAICharacterMasters[0].GetBody();
+        static CharacterBody Cpu => Arena.Instance.m_currentAICharacterMasters[0].GetBody();
         static CharacterBody[] Monsters => CharacterMaster.readOnlyInstancesList.Where(m => m.teamIndex == TeamIndex.Monster).Select(m => m.GetBody()).ToArray();
         static BuffDef PvpStun => KingKombatArenaMainPlugin.s_pvpStunBuffDef;
         static void PlaceShockZone() => new GameObject("ShockZone").AddComponent<EntityStateMachine>().SetState(new ShockZone());

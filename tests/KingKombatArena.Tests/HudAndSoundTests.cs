@@ -55,7 +55,7 @@ namespace KingKombatArena.Tests
             Transform[] rows = Hud("CharacterInfoListHolder").Cast<Transform>().ToArray();
             Assert.Equal(2, rows.Length);
             Assert.Contains(rows, r => Text("TitleText", r) == "Player1");
-            CharacterMaster cpu = Arena.Instance.s_currentAICharacterMasters.Single();
+            CharacterMaster cpu = Arena.Instance.m_currentAICharacterMasters.Single();
             Trait cpuTrait = TraitBank.GetTrait(Arena.Data.AccessParticipantData(cpu).GetTraitIndex());
             Transform cpuRow = rows.Single(r => Text("TitleText", r) != "Player1");
             Assert.Equal(cpuTrait.GetSpriteIcon(), Hud("TraitIcon", cpuRow).GetComponent<Image>().sprite);

@@ -64,7 +64,7 @@ namespace KingKombatArena.Tests
             Arena.RunFor(1f);
             ForcedCamera introCamera = Object.FindObjectOfType<DuelIntroCamera>().GetComponentInChildren<ForcedCamera>(true);
             HUDBossHealthBarController bossBar = HUD.readOnlyInstanceList[0].bossHealthBarController;
-            CharacterBody me = Arena.LocalMaster.GetBody(), opponent = Arena.Instance.s_currentAICharacterMasters[0].GetBody();
+            CharacterBody me = Arena.LocalMaster.GetBody(), opponent = Arena.Instance.m_currentAICharacterMasters[0].GetBody();
             Assert.True(introCamera.enabled);
             Assert.False(introCamera.GetComponent<AkAudioListener>().enabled);
             Assert.False(Tv().root.GetComponentsInChildren<ForcedCamera>(true).Single().enabled);
@@ -88,7 +88,7 @@ namespace KingKombatArena.Tests
             Arena.RunFor(1f);
             Arena.LocalMaster.GetBody().healthComponent.Suicide();
             Assert.True(Arena.RunUntilState<GameOverState>(2f), Arena.Describe());
-            CharacterMaster cpu = Arena.Instance.s_currentAICharacterMasters[0];
+            CharacterMaster cpu = Arena.Instance.m_currentAICharacterMasters[0];
             Assert.Equal(cpu, ((GameOverState)Arena.CurrentState).winnerMaster);
             Arena.RunFor(0.1f);
             Assert.Equal(cpu.GetBody().gameObject, Object.FindObjectsOfType<ForceSpectate>().Single().target);
@@ -145,7 +145,7 @@ namespace KingKombatArena.Tests
             Assert.True(Arena.RunUntilState<LobbyWaitFarmingState>(10f), Arena.Describe());
             Arena.RunFor(0.1f);
             NetworkedGameModeManager m = NetworkedGameModeManager.instance;
-            CharacterMaster cpuMaster = Arena.Instance.s_currentAICharacterMasters[0];
+            CharacterMaster cpuMaster = Arena.Instance.m_currentAICharacterMasters[0];
             GameObject me = Arena.LocalMaster.GetBody().gameObject, cpu = cpuMaster.GetBody().gameObject;
             int posted = AkSoundEngine.postedEvents.Count;
             m.CallCmdPlaySoundEvent(cpu, 101u);

@@ -17,7 +17,7 @@ namespace KingKombatArena.Tests
         }
 
         static CharacterBody Me => Arena.LocalMaster.GetBody();
-        static List<CharacterMaster> Cpus => Arena.Instance.s_currentAICharacterMasters;
+        static List<CharacterMaster> Cpus => Arena.Instance.m_currentAICharacterMasters;
         static List<CharacterMaster> Monsters => CharacterMaster.readOnlyInstancesList.Where(m => m.teamIndex == TeamIndex.Monster && m.GetBody() && m.GetBody().healthComponent.alive).ToList();
         static ref ParticipantData Data(CharacterMaster m) => ref Arena.Data.AccessParticipantData(m);
         static bool Waiting(CharacterBody b) => KingKombatArenaMainPlugin.IsInWaitingArea(b.gameObject);

@@ -58,7 +58,7 @@ namespace KingKombatArena.Tests
             foreach (CharacterMaster m in CharacterMaster.readOnlyInstancesList.Where(m => m.teamIndex == TeamIndex.Monster).ToList())
                 m.GetBody().healthComponent.TakeDamage(new DamageInfo { damage = 1e7f, attacker = Me.GetBody().gameObject });
             Assert.True(Arena.RunUntilState<LobbyWaitDuelState>(5f), Arena.Describe());
-            CharacterMaster[] duelists = Arena.Instance.s_currentAICharacterMasters.Take(2).ToArray();
+            CharacterMaster[] duelists = Arena.Instance.m_currentAICharacterMasters.Take(2).ToArray();
             ((LobbyWaitDuelState)Arena.CurrentState).SetRoundCharacterMasters(duelists.ToList());
             Arena.RunFor(0.6f);
             return duelists;
@@ -115,7 +115,7 @@ namespace KingKombatArena.Tests
         public void Cpus_buy_chests_they_can_afford_on_entering_the_lobby_but_never_the_boss_chest()
         {
             ToFarmingLobby(cpus: 3, startingMoney: 3000);
-            foreach (CharacterMaster cpu in Arena.Instance.s_currentAICharacterMasters)
+            foreach (CharacterMaster cpu in Arena.Instance.m_currentAICharacterMasters)
             {
                 Assert.InRange(cpu.money, 0u, 2880u);
                 Assert.True(Items(cpu) > 0 || cpu.inventory.currentEquipmentIndex != EquipmentIndex.None);
@@ -203,7 +203,7 @@ namespace KingKombatArena.Tests
             bets.AddBet(new Bet { amount = 10, ownerMaster = Me, targetMaster = duelists[0] });
             Assert.Equal((50u, 50u), (Me.money, bets.GetTotalBetPool()));
 
-            CharacterMaster[] bettors = Arena.Instance.s_currentAICharacterMasters.Skip(2).ToArray();
+            CharacterMaster[] bettors = Arena.Instance.m_currentAICharacterMasters.Skip(2).ToArray();
             foreach (CharacterMaster cpu in bettors)
                 cpu.money = 1000;
             ToDuelStart();

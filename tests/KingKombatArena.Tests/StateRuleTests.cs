@@ -15,7 +15,7 @@ namespace KingKombatArena.Tests
         {
             Arena.StartMatch(cpus: 1);
             int chat = Chat.readOnlyLog.Count;
-            Object.Destroy(Arena.Instance.s_currentAICharacterMasters[0].GetBody().gameObject);
+            Object.Destroy(Arena.Instance.m_currentAICharacterMasters[0].GetBody().gameObject);
             Assert.False(Arena.RunUntilState<GameOverState>(19f));
             Assert.True(Arena.RunUntilState<GameOverState>(2f), Arena.Describe());
             Assert.Null(((GameOverState)Arena.CurrentState).winnerMaster);
@@ -28,7 +28,7 @@ namespace KingKombatArena.Tests
         {
             Arena.StartMatch(cpus: 1, rules: () => Arena.Rules.lifeCount = 3);
             Assert.True(Arena.RunUntilState<LobbyWaitFarmingState>(10f), Arena.Describe());
-            CharacterMaster cpu = Arena.Instance.s_currentAICharacterMasters[0];
+            CharacterMaster cpu = Arena.Instance.m_currentAICharacterMasters[0];
             Assert.All(new[] { Arena.LocalMaster, cpu }, m => Assert.Equal(2, m.inventory.GetItemCount(RoR2Content.Items.ExtraLife)));
             ParticipantData[] participants = Arena.Data.participantDatas;
             Assert.Equal(new[] { false, true }, participants.Select(p => p.isAi));
@@ -55,7 +55,7 @@ namespace KingKombatArena.Tests
             Assert.True(Arena.RunUntilState<LobbyWaitFarmingState>(10f), Arena.Describe());
             Arena.Instance.DEBUG_SetRound(25);
             Arena.RunFor(1f);
-            Arena.Instance.s_currentAICharacterMasters[0].GetBody().healthComponent.Suicide();
+            Arena.Instance.m_currentAICharacterMasters[0].GetBody().healthComponent.Suicide();
             Assert.True(Arena.RunUntilState<GameOverState>(2f), Arena.Describe());
             Assert.Equal(Arena.LocalMaster, ((GameOverState)Arena.CurrentState).winnerMaster);
             Assert.Contains(Chat.readOnlyLog.Skip(chat), l => l.Contains("Player1 has won the King Kombat Arena!"));
@@ -93,7 +93,7 @@ namespace KingKombatArena.Tests
             Assert.True(Arena.RunUntilState<LobbyWaitFarmingState>(10f), Arena.Describe());
             Arena.Instance.DEBUG_SetRound(22);
             Arena.RunFor(1f);
-            Arena.Instance.s_currentAICharacterMasters[0].GetBody().healthComponent.Suicide();
+            Arena.Instance.m_currentAICharacterMasters[0].GetBody().healthComponent.Suicide();
             Assert.True(Arena.RunUntil(() => Run.instance.isGameOverServer, 6f), Arena.Describe());
             Assert.Equal(0u, Arena.LocalMaster.playerCharacterMasterController.networkUser.lunarCoins);
         }

@@ -43,9 +43,9 @@ namespace KingKombatArena.Tests
         public void Players_and_cpus_spawn_in_the_waiting_area_with_money_components_and_hud()
         {
             Arena.StartMatch(cpus: 3, rules: () => Arena.Rules.startingMoney = 150);
-            CharacterMaster[] cpus = Arena.Instance.s_currentAICharacterMasters.ToArray();
+            CharacterMaster[] cpus = Arena.Instance.m_currentAICharacterMasters.ToArray();
             Assert.Equal(3, cpus.Length);
-            Assert.Equal(Arena.LocalMaster, Arena.Instance.s_currentPlayerCharacterMasters.Single());
+            Assert.Equal(Arena.LocalMaster, Arena.Instance.m_currentPlayerCharacterMasters.Single());
             foreach (CharacterMaster master in cpus.Append(Arena.LocalMaster))
             {
                 CharacterBody body = master.GetBody();
